@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class ActivateBehavior : Behavior{public Behavior m_oBehavior;public bool m_bActive = true;public override void activate(){base.activate();m_oBehavior.enabled = m_bActive;}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class ActivateMonobehaviour : TimedEvent{public MonoBehaviour m_oComponent;public bool m_bActive = true;public override void play(){base.play();m_oComponent.enabled = m_bActive;}}}

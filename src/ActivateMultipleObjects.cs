@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class ActivateMultipleObjects : TimedEvent{public GameObject[] m_oObjects;public bool m_bActive = true;public override void play(){base.play();if( m_oObjects != null ){for(int i = 0; i < m_oObjects.Length; i++){m_oObjects[i].SetActive(m_bActive);}}}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class ActivateObject : TimedEvent{public GameObject m_oObject;public bool m_bActive = true;public bool m_bDestroy = false;public override void play(){base.play();if( m_bDestroy ){Destroy(m_oObject);return;}m_oObject?.SetActive(m_bActive);}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class AllowAllPlayersControlUI : TimedEvent{[SerializeField]private bool m_allow;public override void play(){base.play();SceneSingleton<RewiredManager>.Instance.UseAllRewiredGamePlayers(m_allow);}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class AllowPlayerJoins : TimedEvent{public bool m_bAllow = true;public override void play(){base.play();SceneSingleton<RewiredManager>.Instance.AllowPlayerJoining(m_bAllow);}}}

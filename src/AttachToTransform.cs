@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class AttachToTransform : TimedEvent{public Transform m_oTarget;public Transform m_oParent;public override void play(){base.play();m_oTarget.parent = m_oParent;}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class ChangeTransitionTarget : TimedEvent{public StateTransition m_oTransition;public State m_oTarget;public override void play(){base.play();m_oTransition.m_oTargetState = m_oTarget;}}}

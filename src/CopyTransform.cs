@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class CopyTransform : Behavior{public FENVERIXTransform m_oTarget;public FENVERIXTransform m_oOrigin;public override void update(){base.update();m_oTarget.get().position = m_oOrigin.get().position;m_oTarget.get().rotation = m_oOrigin.get().rotation;}}}

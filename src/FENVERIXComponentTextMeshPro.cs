@@ -1,0 +1,1 @@
+using TMPro;using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class FENVERIXComponentTextMeshPro : FENVERIXComponent<TextMeshPro>{}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;using UnityEngine.SceneManagement;namespace bounce{public class FreezeGame : TimedEvent{public float m_fTimeToFreeze = 0.06f;public float m_fTimeScale;public override void play(){base.play();freezeTime();}private void freezeTime(){GameStateManager.Instance.freezeGame(m_fTimeToFreeze,m_fTimeScale);}}}

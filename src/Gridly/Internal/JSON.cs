@@ -1,0 +1,14 @@
+namespace Gridly.Internal
+{
+    public static class JSON
+    {
+    
+	    /// <summary>
+	    /// Thin entry point; all parsing is delegated to JSONNode.Parse.
+	    /// </summary>
+	    public static JSONNode Parse(string aJSON)
+	    {
+		    return JSONNode.Parse(aJSON);
+	    }
+    }
+}

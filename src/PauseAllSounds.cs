@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class PauseAllSounds : TimedEvent{public static List<AudioSource> m_aoSource;public override void play(){base.play();m_aoSource = UnityUtils.pauseAllAudiosources();}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class PlayEvents : TimedEvent{public GameObject m_o;public bool m_bIncludeChildren;public override void play(){base.play();FENVERIXUtils.playEvents(m_o,m_bIncludeChildren);}}}

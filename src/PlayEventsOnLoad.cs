@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class PlayEventsOnLoad : MonoBehaviour{void OnEnable(){FENVERIXUtils.playEvents(gameObject,false);}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;using UnityEngine.SceneManagement;namespace bounce{public class Quit : TimedEvent{public override void play(){base.play();Application.Quit();}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class RequirePlayingPlayers : TimedEvent{public bool m_require = true;public override void play(){base.play();SceneSingleton<RewiredManager>.Instance.RequirePlayingPlayers(m_require);}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class ResetTransitionOnBool : TimedEvent{public TransitionOnBool m_oTransition;public bool m_bValue = true;public override void play(){base.play();m_oTransition.m_oBool.setManually(m_bValue);}}}

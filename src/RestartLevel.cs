@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;using UnityEngine.SceneManagement;namespace bounce{[System.Serializable]public class RestartLevel : TimedEvent{public override void play(){base.play();LoadingManager.Instance.LoadScene(SceneManager.GetActiveScene().name);}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class SetFENVERIXVector2 : TimedEvent{public Vector2 m_Value;public FENVERIXVector2 m_oTarget;public override void play(){base.play();m_oTarget.setManually(m_Value);}}}

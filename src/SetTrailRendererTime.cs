@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class SetTrailRendererTime : TimedEvent{public float m_fTrailTime = 0.2f;public TrailRenderer m_oTrail;public override void play(){base.play();m_oTrail.time = m_fTrailTime;if( m_fTrailTime == 0 ){m_oTrail.Clear();}}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class SetTransformPosition : TimedEvent{[SerializeField]private Transform m_oTransform;[SerializeField]private Vector3 m_v3Position;public override void play(){base.play();m_oTransform.position = m_v3Position;}}}

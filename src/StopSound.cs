@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{[System.Serializable]public class StopSound : TimedEvent{public SoundEvent m_oSound;public override void play(){base.play();if( m_oSound.m_oSource != null ){m_oSound.m_oSource.Stop();m_oSound.m_oSource.gameObject.destroy(0,false);}}}}

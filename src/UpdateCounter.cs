@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class UpdateCounter : Behavior{public FENVERIXPrimitive<float> m_fCounter;public override void activate(){base.activate();m_fCounter.setManually(0);}public override void update(){base.update();m_fCounter.setManually(m_fCounter.get() + Time.deltaTime);}}}

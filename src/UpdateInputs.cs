@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class UpdateInputs : Behavior{public override void update(){base.update();SceneSingleton<RewiredManager>.Instance.UpdateInputs();}}}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace bounce
+{
+    [CreateAssetMenu(fileName = "ElectroBall_ShotWithTime", menuName = "ScriptableObjects/AI/Actions/Party Mode/Electro Ball/Shot With Time", order = 1)]
+    public class Action_ElectroBall_ShootWithTime : AIRuleAction
+    {
+        /// <summary>
+        /// Faces the rival goal and shoots using the charge time and animation stored by
+        /// Statement_ElectroBall_IsTimeToShoot, so that statement must be evaluated first.
+        /// </summary>
+        public override void onStart(AIRulesAgent _agent)
+        {
+            base.onStart(_agent);
+            PlayerEntity oPlayer = _agent.m_oPlayer;
+            oPlayer.m_vSavedHitDirection = (Vector3)(GameUtils.getRivalGoalPosition(oPlayer) - oPlayer.m_vPosXZ).normalized;
+            oPlayer.m_vMoveVector.setManually(oPlayer.m_vSavedHitDirection.toVector2xz());
+            ElectroBallDifficultyState oDifState = oPlayer.m_oMyTeam.AIDifficultyState.m_oPatyModeDifficultyState.m_oElectroBallDifficultyState;
+            float fShootCharge = oDifState.m_fShootChargeTime;
+            var oShotAnim = oDifState.m_oShotAnim;
+            oPlayer.toShoot(fShootCharge, oShotAnim);
+        }
+    }
+}
