@@ -68,27 +68,12 @@ namespace bounce
 	//----------------------------------------------------------------------------------------------------------
 	#region Player Ball Physics Enums
 
-	public enum ePrimitiveReferenceType
-	{
-		Direct = 0,
-		Container,
-		ContainerName
-	}
 
 
 	#endregion
 	//----------------------------------------------------------------------------------------------------------
 	#region FENVERIX Enums
 
-	public enum eReferenceType
-	{
-		Direct = 0,
-		Name,
-		Container,
-		Parents,
-		Type,
-		Tag,
-	}
 	#endregion
 	//----------------------------------------------------------------------------------------------------------
 	#region Test Condition

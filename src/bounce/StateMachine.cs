@@ -1,7 +1,42 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace bounce
 {
+    /// <summary>
+    /// A state that carries out the changes asked of the states below it: they wait in
+    /// m_aoInterruptionQueue until the start of its next update.
+    /// </summary>
+    public class StateMachine : State
+    {
+        [NonSerialized] public List<InterruptionData> m_aoInterruptionQueue = new List<InterruptionData>();
+
+        public override void update()
+        {
+            if (!m_bPaused && m_bActive)
+            {
+                // Changes asked while entering states join the queue and are carried out in the
+                // same pass. One whose source state was left meanwhile is dropped.
+                for (int i = 0; i < m_aoInterruptionQueue.Count; i++)
+                {
+                    InterruptionData oData = m_aoInterruptionQueue[i];
+                    if (oData.m_oFrom == null || oData.m_oFrom.m_bActive) oData.m_oTarget.enter();
+                }
+                m_aoInterruptionQueue.Clear();
+            }
+            base.update();
+        }
+
+        /// <summary>
+        /// Drops the changes asked so far.
+        /// </summary>
+        public void cleanOnTransition()
+        {
+            m_aoInterruptionQueue.Clear();
+        }
+    }
+
     /// <summary>
     /// Holds several candidate targets; no choice among them is made here.
     /// </summary>
