@@ -15,6 +15,9 @@ namespace UnityEngine
 
         public void SetFloat(string _sName, float _fValue) { m_dFloats[_sName] = _fValue; }
         public float GetFloat(string _sName) { return m_dFloats.TryGetValue(_sName, out float f) ? f : 0f; }
+        /// <summary>Stand-in only: the state last played.</summary>
+        public string currentState { get; private set; }
+        public void Play(string _sState, int _iLayer = -1, float _fNormalizedTime = float.NegativeInfinity) { currentState = _sState; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int _iLayer) { return default; }
         public bool IsInTransition(int _iLayer) { return false; }
     }

@@ -53,6 +53,7 @@ namespace UnityEngine
         internal Component attachDormant(Type _t)
         {
             Component oComponent = (Component)Activator.CreateInstance(_t, true);
+            fillSerializedDefaults(oComponent);
             oComponent.attach(this);
             componentList.Add(oComponent);
             return oComponent;

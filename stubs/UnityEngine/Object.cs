@@ -136,6 +136,30 @@ namespace UnityEngine
             }
         }
 
+        // The engine's serializer leaves no serialized string, array, list or plain serializable
+        // object null: a component added or loaded holds empty ones.
+        internal static void fillSerializedDefaults(object _o, int _iDepth = 0)
+        {
+            if (_iDepth > 7) return;
+            for (Type t = _o.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!isSerialized(f) || f.GetValue(_o) != null || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsValueType) continue;
+                    Type tField = f.FieldType;
+                    object oValue = tField == typeof(string) ? "" : tField.IsArray ? Array.CreateInstance(tField.GetElementType(), 0) : newInstance(tField);
+                    f.SetValue(_o, oValue);
+                    if (!(oValue is string) && !(oValue is IEnumerable)) fillSerializedDefaults(oValue, _iDepth + 1);
+                }
+            }
+        }
+
+        static object newInstance(Type _t)
+        {
+            return _t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(_t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_t);
+        }
+
         static bool isSerialized(FieldInfo _f)
         {
             if (_f.IsInitOnly || _f.IsLiteral || _f.IsNotSerialized) return false;
@@ -173,8 +197,7 @@ namespace UnityEngine
                 foreach (object oItem in lSource) lCopy.Add(copyValue(oItem, _dMap));
                 return lCopy;
             }
-            object oCopy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            object oCopy = newInstance(t);
             _dMap[_o] = oCopy;
             copySerializedFields(_o, oCopy, _dMap);
             return oCopy;

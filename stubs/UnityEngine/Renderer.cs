@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material[] materials = { new Material() };
+        public Material material { get { return materials[0]; } set { materials[0] = value; } }
     }
 
     public class SpriteRenderer : Renderer

@@ -11,6 +11,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type _t)
         {
             var o = (ScriptableObject)Activator.CreateInstance(_t, true);
+            fillSerializedDefaults(o);
             foreach (string sMessage in new[] { "Awake", "OnEnable" })
             {
                 _t.GetMethod(sMessage, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(o, null);
