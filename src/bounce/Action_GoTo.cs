@@ -16,7 +16,7 @@ namespace bounce
 				? getWaitForTargetPosition(ball, player)
 				: getWaitReboundPosition(player);
 
-			_oAgent.m_oPlayer.goToAndWait(destinationPosition);
+			_oAgent.m_oPlayer.goToAndWait(destinationPosition.toVector3xz());
 		}
 
 		static Vector2 getWaitReboundPosition(PlayerEntity _oPlayer)

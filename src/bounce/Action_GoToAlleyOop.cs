@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace bounce
 {
@@ -10,7 +9,7 @@ namespace bounce
         {
             // Runs to the centre of the closest dunk area.
             PlayerDunk dunk = _oAgent.m_oPlayer.GetClosestDunk();
-            _oAgent.m_oPlayer.runTo(dunk.getAreaCenter());
+            _oAgent.m_oPlayer.runTo(dunk.getAreaCenter().toVector3xz());
         }
     }
 }

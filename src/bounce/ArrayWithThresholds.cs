@@ -24,4 +24,7 @@ namespace bounce
 			return null;
 		}
 	}
+
+	[System.Serializable]
+	public class ParticlesWithThresholds : ArrayWithThresholds<ParticleSystem> {}
 }

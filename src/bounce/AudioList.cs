@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Rewired.Integration.UnityUI;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.Rendering.VirtualTexturing;
 
 namespace bounce
 {

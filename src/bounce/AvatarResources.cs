@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
+using Object = UnityEngine.Object;
 
 namespace bounce{
 	/// <summary>
@@ -118,7 +119,7 @@ namespace bounce{
 				List<Resource> aoResources = new List<Resource>();
 				for (int i = 0; i < m_aoResources.Count; i++)
 				{
-					if(m_aoResources[i].m_eGender == eGender.NONE || (m_aoResources[i].m_eGender == eGender.FEMALE && _bFemale) || (m_aoResources[i].m_eGender == eGender.MALE && !_bFemale))
+					if(m_aoResources[i].m_eGender == eGender.ANY || (m_aoResources[i].m_eGender == eGender.FEMALE && _bFemale) || (m_aoResources[i].m_eGender == eGender.MALE && !_bFemale))
 					{
 						if (!_bCheckUnlocks || m_aoResources[i].m_sUnlockable.checkUnlock())
 						{

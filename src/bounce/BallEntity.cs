@@ -2,7 +2,6 @@ using Sirenix.OdinInspector;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -1294,7 +1293,7 @@ namespace bounce
             return ParabolaUtils.updateTime(m_vHitInitialPosition, m_vHitInitialVelocity, _fCalculateTime, m_fGravity, Vector3.zero, m_fFrictionByMass);
         }
 
-        public void executeBoardShot(PlayerEntity _oPlayer)
+        public void executeBoardShot(PlayerEntity _oPlayer = null)
         {
             m_bIsBoardShot = true;
             executeShot(_oPlayer);
@@ -1408,7 +1407,7 @@ namespace bounce
             return PlayerOwner != null;
         }
 
-        public void takeBall(PlayerEntity _oPlayer, bool _bForceToZero)
+        public void takeBall(PlayerEntity _oPlayer, bool _bForceToZero = false)
         {
             // The ball is fully reset before it is attached, so a held ball never carries an old
             // trajectory or state.
@@ -1445,7 +1444,7 @@ namespace bounce
             if (PlayerOwner != null)
             {
                 // Drops a held ball toward a point one unit ahead of and one unit below the owner.
-                GameUtils.shotTime(this, PlayerOwner, PlayerOwner.transform.position + PlayerOwner.getForward() + Vector3.down);
+                GameUtils.shotTime(this, PlayerOwner, PlayerOwner.transform.position + PlayerOwner.getForward() + Vector3.down, 0.3f);
             }
 
             releaseBall();

@@ -7,6 +7,15 @@ using UnityEngine.EventSystems;
 namespace bounce
 {
 	/// <summary>
+	/// What the colour picker reports to: each colour picked, and the close.
+	/// </summary>
+	public interface ColorPickerUser
+	{
+		void SetColor(Color _oColor);
+		void OnColorPickerClose();
+	}
+
+	/// <summary>
 	/// One shared colour grid for all ColorPickerUsers. Buttons are cloned from m_oReferenceButton
 	/// on first show, one per entry in AvatarResources.m_aoPickerColors.
 	/// </summary>

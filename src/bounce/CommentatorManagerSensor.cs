@@ -110,7 +110,7 @@ namespace bounce
     {
         private ePartyModifier _partyModifier;
         private readonly bool m_bIsStartOfMatch;
-        public QuarterStartedEvent(ePartyModifier partyModifier, bool bIsStartOfMatch = false)
+        public QuarterStartedEvent(ePartyModifier partyModifier = ePartyModifier.None, bool bIsStartOfMatch = false)
         {
             _partyModifier = partyModifier;
             m_bIsStartOfMatch = bIsStartOfMatch;
@@ -247,7 +247,7 @@ namespace bounce
         private readonly bool _isEnemyGoldenStreakBreak;
         private readonly PlayerEntity oPlayer;
 
-        public FailedShootEvent(bool isFailedDunk, bool isNormalShoot, PlayerEntity oPlayer, bool isAlleyOop)
+        public FailedShootEvent(bool isFailedDunk, bool isNormalShoot, PlayerEntity oPlayer, bool isAlleyOop = false)
         {
             _isFailedDunk = isFailedDunk;
             _isNormalShoot = isNormalShoot;

@@ -1,4 +1,3 @@
-using Rewired.Integration.UnityUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

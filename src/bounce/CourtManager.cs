@@ -450,7 +450,7 @@ namespace bounce
 		/// </summary>
 		public void checkForbiddenZones(Vector2 _vPrevious, PlayerEntity _oPlayer, bool _bModifyPosition = true)
 		{
-			if (GameplayManager.Instance.m_oMode.getMode() != eGameMode.STORY)
+			if (GameplayManager.Instance.m_oMode.getMode() != eGameplayMode.STORY)
 			{
 				return;
 			}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using BaCon;
 using UnityEngine;
 
 namespace bounce

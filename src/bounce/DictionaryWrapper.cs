@@ -9,6 +9,13 @@ namespace bounce
     /// Key can be string or Enum like eTutorialStep
     /// </summary>
     /// <typeparam name="Key"></typeparam>
+    /// <summary>
+    /// Something whose content a localization pass fills.
+    /// </summary>
+    public interface ILocatable
+    {
+    }
+
     [Serializable]
     public class DictionaryWrapper<Key> : ILocatable
     {

@@ -4,6 +4,14 @@ namespace bounce
 {
     public static class Extensions
     {
+        /// <summary>
+        /// At least two digits, e.g. "05".
+        /// </summary>
+        public static string toString2(this int _i)
+        {
+            return _i.ToString("00");
+        }
+
         public static bool hasIndex<T>(this T[] _ao, int _iIndex)
         {
             return _ao != null && _iIndex >= 0 && _iIndex < _ao.Length;

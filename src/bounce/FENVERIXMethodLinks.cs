@@ -12,7 +12,7 @@ namespace bounce
         /// Plays the timed events on _oObject (and below it with _bIncludeChildren). Unless
         /// notCancel, the delayed ones still waiting from an earlier play are dropped first.
         /// </summary>
-        public static void playEvents(GameObject _oObject, bool _bIncludeChildren = false, bool notCancel = false)
+        public static void playEvents(this GameObject _oObject, bool _bIncludeChildren = false, bool notCancel = false)
         {
             if (!notCancel) cancelEvents(_oObject, _bIncludeChildren);
             foreach (TimedEvent oEvent in getEvents(_oObject, _bIncludeChildren)) if (oEvent.enabled) playEvent(oEvent);
@@ -49,8 +49,7 @@ namespace bounce
         public static void changeState(State _oFrom, State _oTarget, State _oCaller = null, bool _bForce = false, bool _bStack = false)
         {
             State oFrom = _oFrom != null ? _oFrom : _oCaller;
-            if (_bStack) oFrom.stackState(_oTarget, _bForce);
-            else oFrom.changeState(_oTarget, oFrom, _bForce);
+            oFrom.changeState(_oTarget, oFrom, _bForce, _bStack);
         }
 
         /// <summary>

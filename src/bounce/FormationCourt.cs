@@ -1,4 +1,3 @@
-using BOUNCE.Threading;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BOUNCE.Core;
 using Sirenix.OdinInspector;
 using System;
 using UnityEngine;
@@ -10,8 +9,19 @@ namespace bounce
         [Flags]
         public enum Mirror
         {
+            None = 0,
             X = 0x01,
             Z = 0x02
+        }
+
+        /// <summary>
+        /// Bit i of an attack mask puts player i on his attack spot (see interpolatePositions).
+        /// </summary>
+        [Flags]
+        public enum AttackMovement
+        {
+            NONE = 0,
+            ALL = ~0
         }
 
         static private bool ENABLE_RANDOMIZE = true;

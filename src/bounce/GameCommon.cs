@@ -1,4 +1,3 @@
-using EvraLia;
 using UnityEngine;
 using bounce;
 

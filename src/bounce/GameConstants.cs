@@ -39,6 +39,16 @@ namespace bounce
 		PLAYOFFS,
 	}
 
+	/// <summary>
+	/// The in-season tournament's knockout rounds, as the starting rounds of
+	/// InSeasonCPU.CreateInSeasonCPUTournament.
+	/// </summary>
+	public static class eSeasonMatchType
+	{
+		public const int INSEASON_QUARTERS = 1;
+		public const int INSEASON_SEMIS = 2;
+	}
+
 	public enum eTournamentType
 	{
 		Season,
@@ -94,6 +104,43 @@ namespace bounce
 
 	#endregion
 	//----------------------------------------------------------------------------------------------------------
+	#region Avatar Customization Enums.
+	/// <summary>
+	/// What an avatar control changes on the model.
+	/// </summary>
+	public enum ControlType
+	{
+		MeshSelect,
+		MeshChange,
+		MoveRelative,
+		RotateAxis,
+		AnimationLayer,
+		AnimatorParameterFloat,
+		Blendshape,
+		Scale,
+		ScaleDecal,
+		Color,
+		VertexColor,
+		TextureChange,
+		SpriteChange,
+		Text
+	}
+
+	public enum ControlValueType
+	{
+		Float,
+		Color,
+		String
+	}
+
+	/// <summary>
+	/// The avatar editor's category screens; the scene names them.
+	/// </summary>
+	public enum CustomizableCategoriesEnum
+	{
+	}
+	#endregion
+	//----------------------------------------------------------------------------------------------------------
 	#region User Profile Enums.
 
 	public enum eGender
@@ -109,6 +156,7 @@ namespace bounce
 	[Flags]
 	public enum eMechanics
 	{
+		NONE = 0,
 		MOVE = 1 << 0,
 		PASS = 1 << 1,
 		SHOOT = 1 << 2,
@@ -224,6 +272,7 @@ namespace bounce
 	[Flags]
 	public enum ePlatform
 	{
+		NONE = 0,
 		SWITCH = 1 << 0,
 		SWITCH_NEXT = 1 << 1,
 		PS4 = 1 << 2,
@@ -258,7 +307,8 @@ namespace bounce
 	public enum eGameplayMode
 	{
 		Match,
-		Practice
+		Practice,
+		STORY
 	}
 
 	#endregion

@@ -6,6 +6,16 @@ using Rewired;
 namespace bounce
 {
 	#region Player AI Enums.
+	/// <summary>
+	/// Any is 0: a CPU-only team reads the default as Cpu (TeamEntity.getNearestPlayerToPosition).
+	/// </summary>
+	public enum ControlledBy
+	{
+		Any = 0,
+		Cpu,
+		Player
+	}
+
 	public enum eAIAction
 	{
 		JUMPBALLBLOCK,
@@ -58,7 +68,8 @@ namespace bounce
 		Shot,
 		Rebound,
 		PreparingShot,
-		Unblockable
+		Unblockable,
+		Idle
 	}
 	#endregion
 	//----------------------------------------------------------------------------------------------------------
@@ -96,6 +107,13 @@ namespace bounce
 	//----------------------------------------------------------------------------------------------------------
 	#region Play Offs
 
+	/// <summary>
+	/// What a tournament strategy needs to start its empty data (see PlayOffsInitializationData).
+	/// </summary>
+	public interface ITournamentInitializationStrategyData
+	{
+	}
+
 	public interface ISeasonTournamentStrategy
 	{
 		void CreateTournament(int iPlayingTeamID = 0);
@@ -118,7 +136,8 @@ namespace bounce
 	{
 		PlayOffs32 = 0,
 		PlayOffs16,
-		PlayOffs8
+		PlayOffs8,
+		MANUAL
 	}
 
 	public enum ePredictedPossession
@@ -176,6 +195,8 @@ namespace bounce
 		SOFT,
 		MEDIUM,
 		STRONG,
+		_2Point,
+		_3Point,
 	}
 
 	public enum eAudioFade
@@ -254,6 +275,7 @@ namespace bounce
 	[Flags]
 	public enum eLogFlags
 	{
+		NONE = 0,
 		FENVERIX = 1 << 0,
 		ALSAVIO = 1 << 1,
 		GAMEPLAY = 1 << 2,
@@ -263,7 +285,9 @@ namespace bounce
 		TALREFEN = 1 << 6,
 		MENU = 1 << 7,
 		TEMP = 1 << 8,
-		SIGNALBUS = 1 << 9
+		SIGNALBUS = 1 << 9,
+		DIEGO = 1 << 10,
+		PITIKU = 1 << 11
 	}
 	#endregion
 	//----------------------------------------------------------------------------------------------------------

@@ -10,6 +10,11 @@ namespace bounce
         /// </summary>
         [System.NonSerialized] public Vector2 m_vPosXZ;
 
+        /// <summary>
+        /// Shows this entity's debug drawing and log lines.
+        /// </summary>
+        public bool m_bDebugState;
+
         public override void lateUpdate()
         {
             base.lateUpdate();

@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 using Rewired;
 using UnityEngine.EventSystems;
 using TMPro;
-using UnityEngine.Networking;
-using UnityEngine.Playables;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 
@@ -1013,7 +1011,7 @@ namespace bounce
         /// An alley-oop receiver takes priority. Otherwise the best teammate in the input direction
         /// from the ball is chosen. Can return null if neither finds one.
         /// </summary>
-        public static PlayerEntity getPassTarget(PlayerEntity _oPlayer)
+        public static PlayerEntity getPassTarget(this PlayerEntity _oPlayer)
         {
             var oClosestPlayer = _oPlayer.m_oMyTeam.getAlleyOopReceiver();
 
@@ -1348,7 +1346,7 @@ namespace bounce
         /// NONE means no restriction and always passes. Otherwise the result depends on contains on
         /// the current platform.
         /// </summary>
-        public static bool checkPlatform(ePlatform _ePlatform)
+        public static bool checkPlatform(this ePlatform _ePlatform)
         {
             return _ePlatform == ePlatform.NONE || getCurrentPlatform().contains(_ePlatform);
         }
@@ -1356,7 +1354,7 @@ namespace bounce
         /// <summary>
         /// A null or empty id counts as unlocked without checking the save data.
         /// </summary>
-        public static bool checkUnlock(string _sUnlockId)
+        public static bool checkUnlock(this string _sUnlockId)
         {
             return _sUnlockId.isNullOrEmpty() || SaveManager.saveData.m_aoUnlockedUnlockables.Contains(_sUnlockId);
         }

@@ -1,4 +1,3 @@
-using NBA2023;
 using Sirenix.Utilities;
 using System;
 using System.Collections.Generic;

@@ -44,11 +44,11 @@ namespace bounce
 				if (m_bMascot)
 				{
 					// Uses the first mascot returned for the favourite team.
-					AvatarData avatarData = SceneSingleton<AvatarManager>.Instance.getAvatars(eAvatarFilter.MASCOTS | eAvatarFilter.SUPERFANS, SaveManager.saveData.m_iFavoriteTeam, bIgnoreSuperfans: true)[0];
+					AvatarData avatarData = SceneSingleton<AvatarManager>.Instance.getAvatars(eAvatarFilter.MASCOTS | eAvatarFilter.SUPERFANS, SaveManager.saveData.m_iFavoriteTeam, _bIgnoreUnlocks: true)[0];
 					m_oPlayer.m_oAvatar.SetAvatarData(avatarData, true, false, true);
 					m_oPlayer.m_oAvatar.SetTeamData(SceneSingleton<BasketTeamManager>.Instance.getTeam(SaveManager.saveData.m_iFavoriteTeam).m_aoJerseys[0].m_oTexture);
 					m_oPlayer.initialize();
-					m_oPlayer.blink(bBlink: false);
+					m_oPlayer.blink(_bValue: false);
 					SceneSingleton<CrowdManager>.Instance.setTeams(SceneSingleton<BasketTeamManager>.Instance.getTeam(SaveManager.saveData.m_iFavoriteTeam), SceneSingleton<BasketTeamManager>.Instance.getTeam(SaveManager.saveData.m_iFavoriteTeam));
 				}
 				else

@@ -4,13 +4,31 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using Valkyrie.Pooling;
 
 namespace bounce
 {
+    /// <summary>
+    /// A menu screen: its m_screen object shows while the state runs.
+    /// </summary>
+    public class MenuScreenState : State
+    {
+        public GameObject m_screen;
+
+        public override void activate()
+        {
+            m_screen.SetActive(true);
+            base.activate();
+        }
+
+        public override void deactivate()
+        {
+            base.deactivate();
+            m_screen.SetActive(false);
+        }
+    }
+
     /// <summary>
     /// Shows each boot object in turn for m_fTransitionTime seconds, then moves to the next sibling
     /// state. When inactive, it skips straight on.

@@ -5,7 +5,7 @@ namespace bounce {
     public class OnBallNetReleased : Behavior {
         public float m_fTimer = 1f;
         public State m_oTargetState = null;
-        private Timer m_oTimer = null;
+        private Timer m_oTimer;
         private bool m_bActivated;
 
         public override void activate() {

@@ -16,7 +16,9 @@ namespace bounce
             THROW_IN_THROWER,
             PASS_TARGET,
             TARGET_HOOP,
-            COURT_EDGE
+            COURT_EDGE,
+            NONE,
+            IN_HAND_BALL
         }
 
         [SerializeField]

@@ -1,4 +1,3 @@
-using FTUE_Namespace;
 using RTLTMPro;
 using System;
 using System.Collections.Generic;

@@ -58,7 +58,7 @@ namespace bounce
                     data.m_PlayOffsTournamentSaveData = new PlayOffsTournamentSaveData();
                 }
                 
-                if (data.m_ePlayOffsState == ePlayOffsState.NotStarted)
+                if (data.m_ePlayOffsState == ePlayOffsTournamentState.NotStarted)
                 {
                     m_oButtonsTexts[i].m_oTexts.ForEach((text) => {
                         text.text = Localization.getTranslation("menus_ui", "season_menu_new", false);
@@ -136,7 +136,7 @@ namespace bounce
 
         private void CheckSelectedSlot()
         {
-            var eButtons = m_oPlayOffsTournaments[m_iSelectedSlot].m_ePlayOffsState == ePlayOffsState.NotStarted
+            var eButtons = m_oPlayOffsTournaments[m_iSelectedSlot].m_ePlayOffsState == ePlayOffsTournamentState.NotStarted
                 ? MenuNavigation.Button.Back | MenuNavigation.Button.Apply
                 : MenuNavigation.Button.Back | MenuNavigation.Button.Apply | MenuNavigation.Button.Delete;
 
@@ -179,7 +179,7 @@ namespace bounce
             if (m_bPressedDelete)
             {
                 m_bPressedDelete = false; 
-                if (m_oPlayOffsTournaments[iIndex].m_ePlayOffsState == ePlayOffsState.NotStarted)
+                if (m_oPlayOffsTournaments[iIndex].m_ePlayOffsState == ePlayOffsTournamentState.NotStarted)
                 {
                     return;
                 }
@@ -189,7 +189,7 @@ namespace bounce
             }
             
             SceneSingleton<PlayOffsManager>.Instance.SetSelectedPlayOffsTournamentSlot(iIndex);
-            SceneSingleton<EventManager>.Instance.TriggerEvent(m_oPlayOffsTournaments[iIndex].m_ePlayOffsState == ePlayOffsState.NotStarted ? "NEW_PLAYOFFS" : "CONTINUE_PLAYOFFS");
+            SceneSingleton<EventManager>.Instance.TriggerEvent(m_oPlayOffsTournaments[iIndex].m_ePlayOffsState == ePlayOffsTournamentState.NotStarted ? "NEW_PLAYOFFS" : "CONTINUE_PLAYOFFS");
         }
     }
 }

@@ -1,11 +1,8 @@
 using System;
-using MenuNavigation;
-using NBA.ExtraGameData;
 using RTLTMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Utils = NutsUtils.Utils;
-using Button = MenuNavigation.Button;
+using Button = bounce.MenuNavigation.Button;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
@@ -645,12 +642,12 @@ namespace bounce
                 }
                
             }
-            SceneSingleton<MenuNavigation.MenuNavigation>.Instance.setButtons(iButtons);
+            SceneSingleton<MenuNavigation>.Instance.setButtons(iButtons);
         }
 
         private void SimulateNextRound()
         {
-            m_oTournamentPlayOffs.SimulateAllPlayOffsRounds();
+            m_oTournamentPlayOffs.SimulateAllPlayOffsRounds(null);
             
             // After simulating, the screen is redrawn in the same order OnEnable uses, so the
             // selector is updated before the highlighted elements.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sirenix.Utilities;
-using UI;
 using UnityEngine;
 
 namespace bounce
@@ -166,7 +165,7 @@ namespace bounce
                 // The loop index doubles as the round number, so visualizer i must belong to round
                 // i; the player id is always 0 here.
                 SetUpPlayOffsRound(oBracket,
-                    l_oTournamentData[global::SeasonManager.BasketTeam.eConference.EASTERN, i].ToList(),
+                    l_oTournamentData[BasketTeam.eConference.EASTERN, i].ToList(),
                     iPlayerId,
                     l_oTournamentData.m_EasternPlayOffsMatches[i].oBracketMatches, i);
             }
@@ -177,7 +176,7 @@ namespace bounce
                 int iPlayerId = 0;
 
                 SetUpPlayOffsRound(oBracket,
-                    l_oTournamentData[global::SeasonManager.BasketTeam.eConference.WESTERN, i].ToList(),
+                    l_oTournamentData[BasketTeam.eConference.WESTERN, i].ToList(),
                     iPlayerId,
                     l_oTournamentData.m_WesternPlayOffsMatches[i].oBracketMatches, i);
             }
@@ -185,7 +184,7 @@ namespace bounce
             // The finals are passed the highest round value so the player highlight only shows
             // when the tournament state has reached that round.
             SetUpPlayOffsRound(oFinalsVisualizer.oBracket,
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.EASTERN,0,true].ToList(),
+                l_oTournamentData[BasketTeam.eConference.EASTERN,0,true].ToList(),
                 0,
                 l_oTournamentData.m_oPlayOffsFinalMatchUp.oBracketMatches, 
                 SceneSingleton<PlayOffsManager>.Instance.PlayingPlayOffsTournament.GetMaxRoundValue);
@@ -199,34 +198,34 @@ namespace bounce
             // Setup Eastern Team
 
             SetupRound(oEasternVisualizers.m_oFirstRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.EASTERN, 1].ToList(),
+                l_oTournamentData[BasketTeam.eConference.EASTERN, 1].ToList(),
                 0
                 );
             
             SetupRound(oEasternVisualizers.m_oSecondRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.EASTERN, 2].ToList(),
+                l_oTournamentData[BasketTeam.eConference.EASTERN, 2].ToList(),
                 0
             );
             
             SetupRound(oEasternVisualizers.m_oThirdRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.EASTERN, 2].ToList(),
+                l_oTournamentData[BasketTeam.eConference.EASTERN, 2].ToList(),
                 0
             );
             
             // Setup Western Team
             
             SetupRound(oWesternVisualizers.m_oFirstRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.WESTERN, 1].ToList(),
+                l_oTournamentData[BasketTeam.eConference.WESTERN, 1].ToList(),
                 0
             );
             
             SetupRound(oWesternVisualizers.m_oSecondRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.WESTERN, 2].ToList(),
+                l_oTournamentData[BasketTeam.eConference.WESTERN, 2].ToList(),
                 0
             );
             
             SetupRound(oWesternVisualizers.m_oThirdRound, 
-                l_oTournamentData[global::SeasonManager.BasketTeam.eConference.WESTERN, 2].ToList(),
+                l_oTournamentData[BasketTeam.eConference.WESTERN, 2].ToList(),
                 0
             );
         }
@@ -240,7 +239,7 @@ namespace bounce
         /// </summary>
         public void SetUpPlayOffsRound(SelectTeamElement[] visualizers , List<int> bracket, int iSelfPlayingId, List<PlayOffsMatchUp> oMatches, int iPlayOffsRound = -1)
         {
-            const global::SeasonManager.BasketTeam l_oDefaultTeam = null;
+            const BasketTeamRecord l_oDefaultTeam = null;
             
             if (bracket.Count == 0)
             {
@@ -255,7 +254,7 @@ namespace bounce
             for (int i = 0 ; i < visualizers.Length; i++)
             {
                 int iTeamId = bracket[i];
-                global::SeasonManager.BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
+                BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
                 
 
                 // Id 0 marks a slot whose team is not decided yet.
@@ -300,7 +299,7 @@ namespace bounce
                 }
                 else
                 {
-                    global::SeasonManager.BasketTeam l_oBasketTeam = m_oBasketTeamManager.getTeam(aoBracket[i]);
+                    BasketTeam l_oBasketTeam = m_oBasketTeamManager.getTeam(aoBracket[i]);
                     visualizer.setPlayInClassified(l_oBasketTeam, m_iPlayOffsFirstRoundPositions[i]);
                 }
             }
@@ -321,7 +320,7 @@ namespace bounce
             for (int i = 0 ; i < visualizers.Length; i++)
             {
                 int teamId = bracket[i];
-                global::SeasonManager.BasketTeam oTeam = m_oBasketTeamManager.getTeam(teamId);
+                BasketTeam oTeam = m_oBasketTeamManager.getTeam(teamId);
 
                 if (teamId == 0)
                 {
@@ -352,7 +351,7 @@ namespace bounce
             {
                 foreach (SelectTeamElement visualizer in visualizers)
                 {
-                    global::SeasonManager.BasketTeam oTeam = m_oBasketTeamManager.getTeam(0);
+                    BasketTeam oTeam = m_oBasketTeamManager.getTeam(0);
                     visualizer.setupTBC();
                 }
                 
@@ -362,7 +361,7 @@ namespace bounce
             for (int i = 0; i < visualizers.Length; i++)
             {
                 int iTeamId = bracket[i];
-                global::SeasonManager.BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
+                BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
 
                 if (iTeamId == 0)
                 {
@@ -395,7 +394,7 @@ namespace bounce
                 }
                 else
                 {
-                    global::SeasonManager.BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
+                    BasketTeam oTeam = m_oBasketTeamManager.getTeam(iTeamId);
                     visualizers[i].setInSeasonDrawVisualizer(oTeam).NameAsInitials();
                 }
             }
@@ -424,7 +423,7 @@ namespace bounce
             int iTeamAScore = iPlayingTeamID == oBracket.m_iPlayerAID ? oBracket.m_iTeamAScores.First : oBracket.m_iTeamBScores.First;
             int iTeamBScore = iPlayingTeamID == oBracket.m_iPlayerAID ? oBracket.m_iTeamBScores.First : oBracket.m_iTeamAScores.First;
 
-            global::SeasonManager.BasketTeam oBasketTeam = m_oBasketTeamManager.getTeam(iPlayingTeamID);
+            BasketTeam oBasketTeam = m_oBasketTeamManager.getTeam(iPlayingTeamID);
 
             int iBracketPosition = m_iPlayOffsFirstRoundPositions[Array.IndexOf(basketTeamRecords, iPlayingTeamID)];
             oVisualizer.setSeasonPlayOffsBracket(oBasketTeam, iTeamAScore, iTeamBScore, iBracketPosition);
@@ -452,7 +451,7 @@ namespace bounce
                     int iTeamAScore = (bLeft ? l_oPlayOffsKnockOut.m_iTeamAScores.First : l_oPlayOffsKnockOut.m_iTeamBScores.First);
                     int iTeamBScore = (bLeft ? l_oPlayOffsKnockOut.m_iTeamBScores.First : l_oPlayOffsKnockOut.m_iTeamAScores.First);
                     
-                    global::SeasonManager.BasketTeam oBasketTeam = m_oBasketTeamManager.getTeam(iTeamId);
+                    BasketTeam oBasketTeam = m_oBasketTeamManager.getTeam(iTeamId);
 
                     int iBracketPosition = m_iPlayOffsFirstRoundPositions[Array.IndexOf(basketTeamRecords, iTeamId)];
                     aoVisualizers[i].setSeasonPlayOffsBracket(oBasketTeam, iTeamAScore, iTeamBScore, iBracketPosition);
@@ -486,7 +485,7 @@ namespace bounce
                     // The displayed position is the team's 1-based index in its conference
                     // records; a team found at index 2 shows 3.
                     BasketTeamRecord l_oBasketTeamRecord = basketTeamRecords.FirstOrDefault(record => record.m_iPlayingTeamID == iTeamID);
-                    global::SeasonManager.BasketTeam l_oBasketTeam = m_oBasketTeamManager.getTeam(iTeamID);
+                    BasketTeam l_oBasketTeam = m_oBasketTeamManager.getTeam(iTeamID);
 
                     int iPosition = Array.IndexOf(basketTeamRecords, l_oBasketTeamRecord);
                     iPosition += 1;

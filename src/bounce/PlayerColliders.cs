@@ -32,7 +32,7 @@ namespace bounce
 			m_bCollidersActive = true;
 			for (int i = 0; i < m_aoPlayerColliders.Count; i++)
 			{
-				m_aoPlayerColliders[i].m_oCollider.gameObject.SetActive(m_aoPlayerColliders[i].m_eSide.Contains(_eSide));
+				m_aoPlayerColliders[i].m_oCollider.gameObject.SetActive(m_aoPlayerColliders[i].m_eSide.contains(_eSide));
 			}
 		}
 

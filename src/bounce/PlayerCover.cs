@@ -70,10 +70,10 @@ namespace bounce
 			Sprinting
 
 		} //CoverSprintState
-		private Timer m_oStartSprintDelayTimer = null;
-		private Timer m_oMinimumSprintTimer = null;
+		private Timer m_oStartSprintDelayTimer;
+		private Timer m_oMinimumSprintTimer;
 
-		private Timer m_oTimeToRecomputeCoverOffset = null;
+		private Timer m_oTimeToRecomputeCoverOffset;
 		private float m_fCurrentClosestDistanceOffset = 0.0f;
 		private float m_fCurrentTargetAngleOffset = 0.0f;
 
@@ -334,8 +334,8 @@ namespace bounce
 		{
 			// Computing player speed
 			// Player sprint -> We use this parameter for run or simple walk
-			float fRunningSpeed = m_oPlayer.getMaxSpeed(bCanSprint: false, bCrazyMode: true) * _fIntensity0To1;
-			float fRunningMaxSpeed = m_oPlayer.getMaxSpeed(bCanSprint: false, bCrazyMode:  false);
+			float fRunningSpeed = m_oPlayer.getMaxSpeed(_bHasBall: false, _bSprint: true) * _fIntensity0To1;
+			float fRunningMaxSpeed = m_oPlayer.getMaxSpeed(_bHasBall: false, _bSprint:  false);
 			
 			bool bCanSprint = fRunningSpeed > fRunningMaxSpeed && Utils.sqrDistance(m_oPlayer.m_vPosXZ, _v2Destiny) > m_fDistanceToSprint * m_fDistanceToSprint;
 			if (!bCanSprint)

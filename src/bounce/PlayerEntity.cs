@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using bounce.cinematics;
 
 namespace bounce
 {
@@ -771,7 +770,7 @@ namespace bounce
             m_oPlayerFollowFormation.CurrentTargetModifier = _oTargetModifier;
         }
 
-        public bool updateVelocityToPoint(Vector2 _vCurrentPos, Vector2 _vPoint, float _fMaxSpeed, bool _bArriveStopped, float _fRadiusToPoint)
+        public bool updateVelocityToPoint(Vector2 _vCurrentPos, Vector2 _vPoint, float _fMaxSpeed, bool _bArriveStopped = true, float _fRadiusToPoint = 0f)
         {
             Vector2 vDiscard;
             return updateVelocityToPoint(_vCurrentPos, _vPoint, _fMaxSpeed, _bArriveStopped, _fRadiusToPoint, out vDiscard);
@@ -948,12 +947,12 @@ namespace bounce
         }
         #endregion acceleration / deceleration
 
-        public float getMaxSpeedWithoutBall(bool _bSprint)
+        public float getMaxSpeedWithoutBall(bool _bSprint = false)
         {
             return getMaxSpeed(false, _bSprint);
         }
 
-        public float getMaxSpeed(bool _bHasBall, bool _bSprint)
+        public float getMaxSpeed(bool _bHasBall = false, bool _bSprint = false)
         {
             return m_oStats.getSpeed(_bHasBall, _bSprint, m_bInContact);
         }
@@ -2001,23 +2000,23 @@ namespace bounce
             }
         }
 
-        public void goToAndWait(Vector3 _v3Position, Vector3 _vFinalForward, bool _bAllowTouchBall, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true)
+        public void goToAndWait(Vector3 _v3Position, Vector3 _vFinalForward, bool _bAllowTouchBall = false, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true)
         {
             m_oPlayerGoTo.goToAndWait(_v3Position, _bAllowTouchBall, _fMaxSpeed, _bOrientWithVelocity);
             m_oPlayerGoTo.setFinalForward(_vFinalForward);
         }
 
-        public void goToAndWait(Vector3 _v3Position, bool _bAllowTouchBall, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false)
+        public void goToAndWait(Vector3 _v3Position, bool _bAllowTouchBall = false, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false)
         {
             m_oPlayerGoTo.goToAndWait(_v3Position, _bAllowTouchBall, _fMaxSpeed, _bOrientWithVelocity, _bIgnoreObstacles);
         }
 
-        public void goTo(Vector3 _v3Position, bool _bAllowTouchBall, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false, System.Action _oOnArrivalCallback = null)
+        public void goTo(Vector3 _v3Position, bool _bAllowTouchBall = false, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false, System.Action _oOnArrivalCallback = null)
         {
             m_oPlayerGoTo.goTo(_v3Position, _bAllowTouchBall, _fMaxSpeed, _bOrientWithVelocity, _bIgnoreObstacles, _oOnArrivalCallback);
         }
 
-        public void runTo(Vector3 _v3Position, bool _bAllowTouchBall, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false, System.Action _oOnArrivalCallback = null)
+        public void runTo(Vector3 _v3Position, bool _bAllowTouchBall = false, float _fMaxSpeed = -1, bool _bOrientWithVelocity = true, bool _bIgnoreObstacles = false, System.Action _oOnArrivalCallback = null)
         {
             m_oPlayerGoTo.runTo(_v3Position, _bAllowTouchBall, _fMaxSpeed, _bOrientWithVelocity, _bIgnoreObstacles, _oOnArrivalCallback);
         }
@@ -2142,7 +2141,7 @@ namespace bounce
             }
         }
 
-        public void setJumpWon(bool _bValue)
+        public void setJumpWon(bool _bValue = true)
         {
             m_oPlayerJumpBall.setJumpWon(_bValue);
         }

@@ -1,8 +1,6 @@
 using System;
-using static Core.FSM;
 using UnityEngine;
 using bounce;
-using Core;
 
 namespace bounce {
 //-----------------------------------------------------------------------------------

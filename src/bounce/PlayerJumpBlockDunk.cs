@@ -61,12 +61,12 @@ namespace bounce {
                 SceneSingleton<VFXManager>.Instance.playHit();
 
                 BallBlockedEvent block_event = new BallBlockedEvent(
-                    groundBlock: false,
-                    isDunk: false,
-                    blockedInAir: true,
-                    isPalm: true,
-                    isJumpBlockShot: false,
-                    isPump: m_bPalmed
+                    isGroundBlock: false,
+                    isDunkBlock: false,
+                    isJumpBlock: true,
+                    bIsPalmed: true,
+                    isSteal: false,
+                    isSmackBlock: m_bPalmed
                 );
 
                 FENVERIXUtils.playEvents(m_oPlayer.m_oBlockEvent);

@@ -80,12 +80,12 @@ namespace bounce
                 SceneSingleton<RewiredManager>.Instance.vibrate(m_oPlayer.m_iPlayerId, eVibrate.STRONG);
 
                 BallBlockedEvent block_event = new BallBlockedEvent(
-                    groundBlock: false,
-                    isDunk: false,
-                    blockedInAir: true,
-                    isPalm: m_bPalmed,
-                    isJumpBlockShot: false,
-                    isPump: false
+                    isGroundBlock: false,
+                    isDunkBlock: false,
+                    isJumpBlock: true,
+                    bIsPalmed: m_bPalmed,
+                    isSteal: false,
+                    isSmackBlock: false
                 ) {
                     IsPriorityEvent = true
                 };

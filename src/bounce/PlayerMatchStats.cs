@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using bounce_stats;
 
 namespace bounce {
     

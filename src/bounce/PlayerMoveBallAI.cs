@@ -26,7 +26,7 @@ namespace bounce
                 PartyModifier pCurrentPartyModifierManager = SceneSingleton<PartyManager>.Instance.EnabledPartyModifier;
                 if (pCurrentPartyModifierManager != null)
                 {
-                    PartyAttractor attractor = pCurrentPartyModifierManager.getBestAttractor(m_oPlayer);
+                    IAttractor attractor = pCurrentPartyModifierManager.getBestAttractor(m_oPlayer);
                     if (attractor != null)
                         return attractor.Position;
                 }

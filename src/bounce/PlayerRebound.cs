@@ -235,7 +235,7 @@ namespace bounce
 
         private void setOrientedToPass(bool _bValue)
         {
-            OrientToTarget.eTarget eTarget = _bValue ? OrientToTarget.eTarget.PASS : OrientToTarget.eTarget.NONE;
+            OrientToTarget.eTarget eTarget = _bValue ? OrientToTarget.eTarget.PASS_TARGET : OrientToTarget.eTarget.NONE;
             m_oOrientToTargetComponent.HeadTarget = eTarget;
             m_oOrientToTargetComponent.BodyTarget = eTarget;
         }

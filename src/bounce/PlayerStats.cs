@@ -3,7 +3,6 @@ using Sirenix.OdinInspector;
 
 using System;
 using System.Collections.Generic;
-using UnityEngine.Rendering;
 
 namespace bounce {
     /// <summary>
@@ -109,7 +108,7 @@ namespace bounce {
         }
 
         //--------------------------------------------------------------------
-        public float getSpeed(bool _bHasBall, bool _bSprint, bool _bContact) {
+        public float getSpeed(bool _bHasBall = false, bool _bSprint = false, bool _bContact = false) {
             float fMaxSpeed;
 
             if (_bHasBall) {

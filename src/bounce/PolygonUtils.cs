@@ -16,6 +16,16 @@ namespace bounce {
         }
 
         //--------------------------------------------------------------------
+        public static Rect getBounds(ReadOnlySpan<Vector2> _aoVertices) {
+            Vector2 vMin = _aoVertices[0], vMax = _aoVertices[0];
+            foreach (Vector2 vertex in _aoVertices) {
+                vMin = new Vector2(Mathf.Min(vMin.x, vertex.x), Mathf.Min(vMin.y, vertex.y));
+                vMax = new Vector2(Mathf.Max(vMax.x, vertex.x), Mathf.Max(vMax.y, vertex.y));
+            }
+            return new Rect(vMin.x, vMin.y, vMax.x - vMin.x, vMax.y - vMin.y);
+        }
+
+        //--------------------------------------------------------------------
         private static int getConvexHullVertexIndex(ReadOnlySpan<Vector2> _aoVertices) {
             int result = 0;
             float minX = float.PositiveInfinity;

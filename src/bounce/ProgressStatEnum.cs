@@ -2,7 +2,6 @@ namespace bounce
 {
 	using TMPro;
 	using UnityEngine;
-	using static UnityEngine.GraphicsBuffer;
 
 	/// <summary>
 	/// Values are set explicitly; changing them would remap stats already stored by number.

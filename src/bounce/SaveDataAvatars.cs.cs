@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Rewired;
-using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace bounce;
 

@@ -126,7 +126,7 @@ namespace bounce
                 Image playingTeamImage = m_oPlayingTeamImages[i];
 
                 // Empty slots show the "new" label and no team icon or notification.
-                if (oTournament.m_eSeasonTournamentState == eSeasonTournamentState.NOT_STARTED)
+                if (oTournament.m_eSeasonTournamentState == eSeasonTournamentState.NonStarted)
                 {
                     playingTeamImage.gameObject.SetActive(false);
                     m_oButtonsTexts[i].m_oTexts.ForEach(text =>
@@ -168,7 +168,7 @@ namespace bounce
             if (m_bPressedDelete)
             {
                 m_bPressedDelete = false;
-                if (m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NOT_STARTED)
+                if (m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NonStarted)
                 {
                     return;
                 }
@@ -181,7 +181,7 @@ namespace bounce
             team.m_aoPlayers[0].gameObject.SetActive(true);
             team.m_aoPlayers[1].gameObject.SetActive(true);
             SceneSingleton<SeasonManager>.Instance.SetSelectedSeasonTournamentSlot(iIndex);
-            SceneSingleton<EventManager>.Instance.TriggerEvent(m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NOT_STARTED ? "NEW_SEASON" : "CONTINUE_SEASON");
+            SceneSingleton<EventManager>.Instance.TriggerEvent(m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NonStarted ? "NEW_SEASON" : "CONTINUE_SEASON");
 
             BasketTeam oPlayerTeam = SceneSingleton<BasketTeamManager>.Instance.getTeam(m_otournaments[iIndex].m_iPlayingTeamID);
 
@@ -191,7 +191,7 @@ namespace bounce
             //Se añaden a una lista de equipos usados en todas las partidas y camrapañas guardados
             m_otournaments.ForEach(tournament =>
             {
-                if (tournament.m_eSeasonTournamentState != eSeasonTournamentState.NOT_STARTED)
+                if (tournament.m_eSeasonTournamentState != eSeasonTournamentState.NonStarted)
                 {
                     oProtectedTeams.addIfNotContains(SceneSingleton<BasketTeamManager>.Instance.getTeam(tournament.m_iPlayingTeamID));
                 }
@@ -202,7 +202,7 @@ namespace bounce
             {
                 // Free every used team except the one for the chosen slot. For a new season all of
                 // them are freed.
-                if (m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NOT_STARTED || oTeam.m_oData.m_iTeamUniqueId != m_otournaments[iIndex].m_iPlayingTeamID)
+                if (m_otournaments[iIndex].m_eSeasonTournamentState == eSeasonTournamentState.NonStarted || oTeam.m_oData.m_iTeamUniqueId != m_otournaments[iIndex].m_iPlayingTeamID)
                 {
                     oTeam.unloadReferences();
                 }
@@ -245,13 +245,13 @@ namespace bounce
             SceneSingleton<InGameUI>.Instance.showFakeShadow(false);
             eSeasonTournamentState eState = m_otournaments[m_iSelectedSlot].m_eSeasonTournamentState;
             // MOVE is only offered for started slots.
-            MenuNavigation.Button buttons = eState == eSeasonTournamentState.NOT_STARTED ? MenuNavigation.Button.SELECT : MenuNavigation.Button.SELECT | MenuNavigation.Button.MOVE;
+            MenuNavigation.Button buttons = eState == eSeasonTournamentState.NonStarted ? MenuNavigation.Button.SELECT : MenuNavigation.Button.SELECT | MenuNavigation.Button.MOVE;
             SceneSingleton<MenuNavigation>.Instance.setButtons(buttons);
             BasketTeam eLastSelectedTeam = SceneSingleton<BasketTeamManager>.Instance.getTeam(m_otournaments[m_iSelectedSlot].m_iPlayingTeamID);
 
             bounce.PlayerEntity playerEntity = bounce.StateMachineSingleton<bounce.MenuManager>.Instance.m_aoTeams[0].m_aoPlayers[1];
 
-            if (eState == eSeasonTournamentState.NOT_STARTED)
+            if (eState == eSeasonTournamentState.NonStarted)
             {
                 playerEntity.gameObject.SetActive(false);
             }

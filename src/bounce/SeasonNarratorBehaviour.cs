@@ -26,8 +26,8 @@ namespace bounce
         private bool TrySeasonGameType(SeasonNarrationEvent seasonEvent, out AudioList narrationSound)
         {
             narrationSound = null;
-            // None means no game type, so that lookup is skipped.
-            if (seasonEvent.eSeasonType == eSeasonGamesType.None)
+            // Empty means no game type, so that lookup is skipped.
+            if (seasonEvent.eSeasonType == eSeasonGamesType.Empty)
             {
                 return false;
             }

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using NBA_2K._scripts._career._season;
-using Rewired.Utils;
 
 namespace bounce
 {

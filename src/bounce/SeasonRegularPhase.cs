@@ -222,7 +222,7 @@ namespace bounce
         {
             //get all teams from concrete conference that are from other division, random them.
             List<BasketTeam> outOfDivisionTeams = m_oBasketTeamManager.getTeams().Where(team => team.m_eDivision != playingBasketTeam.m_eDivision 
-                                                                                                && team.m_eDivision != BasketTeam.eDivision.INVALID 
+                                                                                                && team.m_eDivision != eDivision.NONE 
                                             && team.m_eConference == playingBasketTeam.m_eConference).ToList();
             // A random 6 of the conference's other-division teams become the four-game opponents;
             // the rest play three times.
@@ -273,7 +273,7 @@ namespace bounce
             
             //getallOT teams from the other conference
             List<BasketTeam> outOfConferenceTeams = m_oBasketTeamManager.getTeams().Where(team => team.m_eConference != playingBasketTeam.m_eConference 
-                                                                                                  && team.m_eDivision != BasketTeam.eDivision.INVALID).ToList();
+                                                                                                  && team.m_eDivision != eDivision.NONE).ToList();
             
             int iPlayingTeamID = playingBasketTeam.m_iTeamUniqueId;
             //create two sets of games.

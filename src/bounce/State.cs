@@ -46,6 +46,7 @@ namespace bounce
         TimedEvent[] m_aoEvents = new TimedEvent[0];
         ValidTargetStateHandler m_oTransitionFromValidator;
         State m_oEnterChild;
+        State m_oPreviousState;
         bool m_bInitialized;
         internal bool m_bActive;
 
@@ -166,11 +167,16 @@ namespace bounce
         /// <summary>
         /// Asks for a change from _oFrom (this state when null) to _oTarget. The target's machine
         /// carries it out at the start of its next update, and drops it if _oFrom is no longer
-        /// active then.
+        /// active then. With _bStack the target is stacked on _oFrom at once (stackState).
         /// </summary>
-        public void changeState(State _oTarget, State _oFrom = null, bool _bForce = false)
+        public void changeState(State _oTarget, State _oFrom = null, bool _bForce = false, bool _bStack = false)
         {
             State oFrom = _oFrom != null ? _oFrom : this;
+            if (_bStack)
+            {
+                oFrom.stackState(_oTarget, _bForce);
+                return;
+            }
             if (_oTarget == null || !_oTarget.accepts(oFrom, _bForce)) return;
 
             InterruptionData oData = new InterruptionData();
@@ -206,6 +212,14 @@ namespace bounce
             if (iIndex < 0) return;
             oParent.popChildren(iIndex);
             if (oParent.m_aoStack.Count == 0 && oParent.m_aoChildStates.Count > 0) oParent.pushChild(oParent.m_aoChildStates[0]);
+        }
+
+        /// <summary>
+        /// Goes back to the sibling that was running before this state was entered.
+        /// </summary>
+        public void BackToPreviousState()
+        {
+            if (m_oPreviousState != null) changeState(m_oPreviousState);
         }
 
         public void setTransitionFromValidator(ValidTargetStateHandler _oValidator)
@@ -253,6 +267,7 @@ namespace bounce
                 oParent.enter();
                 return;
             }
+            m_oPreviousState = oParent.getActiveChildState();
             oParent.popChildren(0);
             oParent.pushChild(this);
         }

@@ -35,6 +35,24 @@ namespace bounce
         {
             m_aoInterruptionQueue.Clear();
         }
+
+        /// <summary>
+        /// Leaves every running state, the machine's own included, and drops the changes asked.
+        /// </summary>
+        public void resetStates()
+        {
+            deactivate();
+            cleanOnTransition();
+        }
+
+        /// <summary>
+        /// Starts the machine again from its first states.
+        /// </summary>
+        public void reset()
+        {
+            resetStates();
+            activate();
+        }
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace bounce {
             for (int i = 0; i < otherTeammates.Length; i++) {
                 // A rival within the difficulty cover radius of a teammate counts that teammate as
                 // covered.
-                if (GameUtils.nearestRivalCircle(otherTeammates[i], Vector2.zero, radius) != null) {
+                if (GameUtils.nearestRivalCircle(otherTeammates[i], Vector2.zero, radius, 0f) != null) {
                     result.Value -= ponderationBase;
                 }
             }

@@ -552,7 +552,7 @@ namespace bounce
 			for (int i=0; null == piMean && i < m_aoPlayers.Length; ++i)
 			{
 				PlayerEntity oPlayer = m_aoPlayers[i];
-				piMean = oPlayer.isInDunk(checkCurrentMove: false, checkFinished: true) ? oPlayer : null;
+				piMean = oPlayer.isInDunk(_bIsBallStolen: false, _bCanReceiveAlleiOop: true) ? oPlayer : null;
 			}
 			return piMean;
 		}

@@ -26,12 +26,13 @@ namespace bounce
 
         public static Vector2 toVector2xz(this Vector3 _v) { return new Vector2(_v.x, _v.z); }
         public static Vector2 toVector2zy(this Vector3 _v) { return new Vector2(_v.z, _v.y); }
+        public static Vector2 toVector2xy(this Vector3 _v) { return new Vector2(_v.x, _v.y); }
         public static Vector3 toYAt(this Vector3 _v, float _fY) { return new Vector3(_v.x, _fY, _v.z); }
         public static Vector3 toVector3(this Color _c) { return new Vector3(_c.r, _c.g, _c.b); }
         public static bool isZero(this Vector2 _v) { return _v.x == 0f && _v.y == 0f; }
         public static bool isZero(this Vector3 _v) { return _v.x == 0f && _v.y == 0f && _v.z == 0f; }
 
-        public static float absolute(float _f) { return Mathf.Abs(_f); }
+        public static float absolute(this float _f) { return Mathf.Abs(_f); }
         public static float difference(float _a, float _b) { return Mathf.Abs(_a - _b); }
         public static float interpolate(float _a, float _b, float _t) { return Mathf.Lerp(_a, _b, _t); }
         public static Vector3 interpolate(Vector3 _a, Vector3 _b, float _t) { return Vector3.Lerp(_a, _b, _t); }
@@ -227,14 +228,15 @@ namespace bounce
         public static bool isNullOrDestroyed(this Object _o) { return _o == null; }
 
         /// <summary>
-        /// Parents _oChild keeping its local values; with the flags its local position or rotation
-        /// are reset too.
+        /// Parents _oChild keeping its local values; with the flags its local position, rotation or
+        /// scale are reset too.
         /// </summary>
-        public static void setParent(this Transform _oChild, Transform _oParent, bool _bResetPosition = false, bool _bResetRotation = false)
+        public static void setParent(this Transform _oChild, Transform _oParent, bool _bResetPosition = false, bool _bResetRotation = false, bool _bResetScale = false)
         {
             _oChild.SetParent(_oParent, false);
             if (_bResetPosition) _oChild.localPosition = Vector3.zero;
             if (_bResetRotation) _oChild.localRotation = Quaternion.identity;
+            if (_bResetScale) _oChild.localScale = Vector3.one;
         }
 
         public static void setActive(List<GameObject> _ao, bool _bActive)

@@ -17,7 +17,7 @@ namespace bounce
                 m_oBall.m_vFirstFixedAfterUpdatePosition = m_oBall.transform.position;
 
             //More iterations for more accuracy when the velocity is too high
-            m_oBall.updateStep(Time.fixedDeltaTime, iMaxIterations: 10);
+            m_oBall.updateStep(Time.fixedDeltaTime, false, _iMaxBouncesLeft: 10);
 
             if (m_oBall.BallState == eBallState.Pass && m_oBall.isRolling())
                 m_oBall.BallState = eBallState.Free;

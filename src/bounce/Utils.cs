@@ -19,6 +19,7 @@ namespace bounce
         public static Vector3 toVector3xy(this Vector2 _v) { return new Vector3(_v.x, _v.y, 0f); }
         public static Vector2 xz(this Vector3 _v) { return new Vector2(_v.x, _v.z); }
         public static Vector2 posXZ(this Transform _o) { return _o.position.xz(); }
+        public static float posX(this Component _o) { return _o.transform.position.x; }
         public static float posY(Component _o) { return _o.transform.position.y; }
 
         public static void setPositionY(this Transform _o, float _fY)

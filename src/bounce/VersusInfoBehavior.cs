@@ -92,7 +92,7 @@ namespace bounce
 				// Only the right-hand team (Team1) is pushed to the court with its new logo.
 				if (!bLeft)
 				{
-					SceneSingleton<CourtManager>.Instance.setTeam(oTeam, bUpdateLogo: true);
+					SceneSingleton<CourtManager>.Instance.setTeam(oTeam, _bUnLoad: true);
 				}
 			}
 		}

@@ -9,6 +9,8 @@ namespace UnityEngine
     {
         public static bool quitRequested;
         public static bool isPlaying { get { return true; } }
+        /// <summary>Kept only: the stand-in's frames do not wait for the clock.</summary>
+        public static int targetFrameRate = -1;
         public static void Quit() { quitRequested = true; }
 
         public static string persistentDataPath

@@ -1,11 +1,34 @@
-// Stand-in for the engine's audio: an AudioSource keeps whether it plays; nothing is heard.
+// Stand-in for the engine's audio: an AudioSource keeps its clip, volume, pitch, position, loop
+// flag and mixer group, and whether it plays; an AudioClip keeps its name and length. Nothing is
+// heard and the position does not advance by itself.
+using UnityEngine.Audio;
+
 namespace UnityEngine
 {
+    public class AudioClip : Object
+    {
+        public float length { get; private set; }
+
+        /// <summary>How the host and the tests make a clip: lengthSamples / frequency seconds long.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        }
+    }
+
     public class AudioSource : Behaviour
     {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        /// <summary>Playback position in seconds; Stop puts it back at the start.</summary>
+        public float time;
+        public bool loop;
+        public AudioMixerGroup outputAudioMixerGroup;
+
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { isPlaying = false; time = 0f; }
     }
 }

@@ -56,6 +56,14 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator _oRoutine) { EngineLoop.stopCoroutines(this, _oRoutine); }
         public void StopAllCoroutines() { EngineLoop.stopCoroutines(this, null); }
 
+        /// <summary>Calls the named method of this behaviour after _fDelay seconds of scaled time.</summary>
+        public void Invoke(string _sMethod, float _fDelay) { StartCoroutine(invokeLater(_sMethod, _fDelay)); }
+        IEnumerator invokeLater(string _sMethod, float _fDelay)
+        {
+            yield return new WaitForSeconds(_fDelay);
+            GetType().GetMethod(_sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
+        }
+
         public static void print(object _oMessage) { Debug.Log(_oMessage); }
     }
 }

@@ -39,6 +39,7 @@ namespace UnityEngine
             foreach (MonoBehaviour o in snapshot()) if (o.m_bOn && o.m_bStarted) send(o, "Update");
             resumeCoroutines(c => !(c.m_oWait is WaitForEndOfFrame) && !(c.m_oWait is WaitForFixedUpdate));
             foreach (MonoBehaviour o in snapshot()) if (o.m_bOn && o.m_bStarted) send(o, "LateUpdate");
+            Camera.renderAll();
             resumeCoroutines(c => c.m_oWait is WaitForEndOfFrame);
             processDestroys();
         }

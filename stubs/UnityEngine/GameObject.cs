@@ -33,7 +33,28 @@ namespace UnityEngine
             EngineLoop.register(this);
         }
 
-        internal static GameObject createDormant(string _sName, bool _bActive) { return new GameObject(_sName, _bActive, true); }
+        // A clone takes the kind of transform of its source (a RectTransform with its values).
+        internal static GameObject createDormant(string _sName, bool _bActive, Transform _oSourceTransform = null)
+        {
+            var oGO = new GameObject(_sName, _bActive, true);
+            if (_oSourceTransform != null && _oSourceTransform.GetType() != typeof(Transform))
+            {
+                oGO.setTransformType(_oSourceTransform.GetType());
+                copySerializedFields(_oSourceTransform, oGO.m_oTransform, new Dictionary<object, object>());
+            }
+            return oGO;
+        }
+
+        // As in the engine, adding a RectTransform replaces the object's Transform.
+        void setTransformType(Type _t)
+        {
+            Transform oNew = (Transform)Activator.CreateInstance(_t, true);
+            fillSerializedDefaults(oNew);
+            oNew.attach(this);
+            m_oTransform.handOver(oNew);
+            componentList[componentList.IndexOf(m_oTransform)] = oNew;
+            m_oTransform = oNew;
+        }
 
         public Transform transform { get { return m_oTransform; } }
         public GameObject gameObject { get { return this; } }
@@ -62,6 +83,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type _t)
         {
+            if (typeof(Transform).IsAssignableFrom(_t))
+            {
+                if (!_t.IsInstanceOfType(m_oTransform)) setTransformType(_t);
+                return m_oTransform;
+            }
             foreach (RequireComponent r in _t.GetCustomAttributes<RequireComponent>(true))
             {
                 foreach (Type tRequired in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })

@@ -100,7 +100,7 @@ namespace UnityEngine
 
         static GameObject cloneHierarchy(GameObject _oSource, Dictionary<object, object> _dClones)
         {
-            GameObject oGO = GameObject.createDormant(_oSource.name, _oSource.activeSelf);
+            GameObject oGO = GameObject.createDormant(_oSource.name, _oSource.activeSelf, _oSource.transform);
             oGO.tag = _oSource.tag;
             oGO.layer = _oSource.layer;
             _dClones[_oSource] = oGO;

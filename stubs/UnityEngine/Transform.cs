@@ -27,6 +27,18 @@ namespace UnityEngine
         public int childCount { get { return m_aoChildren.Count; } }
         public Transform GetChild(int _iIndex) { return m_aoChildren[_iIndex]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(m_aoChildren).GetEnumerator(); }
+        // Gives the place of this transform in the hierarchy, with its local values, to another
+        // transform of the same object (a RectTransform added in its place).
+        internal void handOver(Transform _oNew)
+        {
+            _oNew.setLocal(m_vLocalPosition, m_qLocalRotation, m_vLocalScale);
+            _oNew.m_oParent = m_oParent;
+            if (m_oParent != null) m_oParent.m_aoChildren[m_oParent.m_aoChildren.IndexOf(this)] = _oNew;
+            foreach (Transform t in m_aoChildren) { t.m_oParent = _oNew; _oNew.m_aoChildren.Add(t); }
+            m_aoChildren.Clear();
+            m_oParent = null;
+            m_bDestroyed = true;
+        }
         internal void detachAll() { foreach (Transform t in new List<Transform>(m_aoChildren)) t.m_oParent = null; m_aoChildren.Clear(); }
 
         public void SetParent(Transform _oParent) { SetParent(_oParent, true); }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement: one scene whose name the host sets; scenes are not
-// loaded from files.
+// Stand-in for UnityEngine.SceneManagement: scenes are not written, so loading a scene only makes
+// its name the active scene's name.
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
@@ -11,5 +11,6 @@ namespace UnityEngine.SceneManagement
     {
         static Scene s_oActive = new Scene { name = "main" };
         public static Scene GetActiveScene() { return s_oActive; }
+        public static void LoadScene(string _sSceneName) { s_oActive = new Scene { name = _sSceneName }; }
     }
 }
