@@ -206,9 +206,8 @@ namespace bounce{
 			List<Resource> aoSpecialResources = new List<Resource>();
 			for (int i = 0; i < m_aoResources.Count; i++)
 			{
-				// The platform test does not depend on i, so on a non-matching platform the result
-				// is empty for every resource.
-				if (_ePlatform.checkPlatform() && m_aoResources[i].m_sUnlockable.checkUnlock())
+				// A resource with no platform filter is on every platform.
+				if ((m_aoResources[i].m_ePlatformFilter == ePlatform.NONE || m_aoResources[i].m_ePlatformFilter.contains(_ePlatform)) && m_aoResources[i].m_sUnlockable.checkUnlock())
 				{
 					aoSpecialResources.Add(m_aoResources[i]);
 				}

@@ -88,7 +88,8 @@ namespace bounce
         {
             int iMenuplayer = getAvatarMenuIndex();
             StateMachineSingleton<MenuManager>.Instance.setAvatar(iMenuplayer, m_oSelectAvatarUI.m_iAvatarId);
-
+            getTeam().m_oData.m_aoMembers[getAvatarTeamIndex()].m_iAvatarUniqueId = m_oSelectAvatarUI.m_iAvatarId;
+            SceneSingleton<BasketTeamManager>.Instance.saveTeams();
         }
 
         public void updateUI()

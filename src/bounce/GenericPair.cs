@@ -2,13 +2,14 @@ using System;
 
 namespace bounce
 {
+	/// <summary>
+	/// A value pair: a field of this type holds one without being created.
+	/// </summary>
 	[Serializable]
-	public class Pair<T1, T2>
+	public struct Pair<T1, T2>
 	{
 		public T1 First;
 		public T2 Second;
-
-		public Pair() {}
 
 		public Pair(T1 _oFirst, T2 _oSecond)
 		{

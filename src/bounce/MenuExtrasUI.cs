@@ -91,6 +91,9 @@ namespace bounce
                 }
                 else if (m_oRewiredManager.GetMenuPlayerActionDown("UISubmit"))
                 {
+                    m_oLastDLCButtonSelected = m_aoDLCButtons[m_iSelectedSlot];
+                    setButtons(false);
+                    m_oPopUpDLC.SetActive(true);
                 }
             }
 
@@ -134,8 +137,6 @@ namespace bounce
             m_aoAcceptCancelButtons[1].animator.Play("Normal");
             m_oPopUpDLC.SetActive(false);
             setButtons(true);
-            // Requires a slot to have been highlighted earlier; a null last button makes Select
-            // below throw.
             m_iSelectedSlot = Array.IndexOf(m_aoDLCButtons, m_oLastDLCButtonSelected);
             m_oLastDLCButtonSelected.Select();
             SetCorrectImage();

@@ -20,11 +20,11 @@ namespace bounce
         public int m_iPlayOffsPhaseSimulations;
 
         /// <summary>
-        /// These lists are rebuilt on load and not saved, as only the counters need to persist.
+        /// These lists are shared and not saved, as only the counters need to persist.
         /// </summary>
-        [NonSerialized] private List<eSeasonGamesType> m_aoRegularGames = new List<eSeasonGamesType>() { eSeasonGamesType.RegularSeasonGame, eSeasonGamesType.InSeasonTournamentGame, eSeasonGamesType.InSeasonQuarterfinalsGame, eSeasonGamesType.InSeasonSemifinalsGame, eSeasonGamesType.InSeasonFinalsGame };
-        [NonSerialized] private List<eSeasonGamesType> m_aoPlayInGames = new List<eSeasonGamesType>() { eSeasonGamesType.PlayInTournamentGame, eSeasonGamesType.PlayInTournamentFinalsGame };
-        [NonSerialized] private List<eSeasonGamesType> m_aoPlayOffsGames = new List<eSeasonGamesType>() { eSeasonGamesType.PlayoffsGame, eSeasonGamesType.PlayoffsFinalsGame };
+        private static List<eSeasonGamesType> m_aoRegularGames = new List<eSeasonGamesType>() { eSeasonGamesType.RegularSeasonGame, eSeasonGamesType.InSeasonTournamentGame, eSeasonGamesType.InSeasonQuarterfinalsGame, eSeasonGamesType.InSeasonSemifinalsGame, eSeasonGamesType.InSeasonFinalsGame };
+        private static List<eSeasonGamesType> m_aoPlayInGames = new List<eSeasonGamesType>() { eSeasonGamesType.PlayInTournamentGame, eSeasonGamesType.PlayInTournamentFinalsGame };
+        private static List<eSeasonGamesType> m_aoPlayOffsGames = new List<eSeasonGamesType>() { eSeasonGamesType.PlayoffsGame, eSeasonGamesType.PlayoffsFinalsGame };
 
         /// <summary>
         /// A match type in none of the lists, such as Empty, is not counted.

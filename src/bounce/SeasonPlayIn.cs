@@ -268,11 +268,9 @@ namespace bounce
                         // WE HANDLE NON PLAYER NOW
 
                         mNoPlayerWinnerFirstGame = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(false, 1, default(bool), BasketTeam.eConference.EASTERN)[0].SetRandomWinner().GetWinner();
-                        // Slot 1 of the other conference is drawn at random once to take its loser
-                        // and then drawn again to take its winner. The two reads come from
-                        // different draws.
+                        // The loser and winner of the other conference's slot 1 come from one draw.
                         mNoPlayerLoserFirstGame = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(false, 1, default(bool), BasketTeam.eConference.EASTERN)[1].SetRandomWinner().GetLoser();
-                        int mNoMatchWinner = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(false, 1, default(bool), BasketTeam.eConference.EASTERN)[1].SetRandomWinner().GetWinner();
+                        int mNoMatchWinner = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(false, 1, default(bool), BasketTeam.eConference.EASTERN)[1].GetWinner();
 
                         m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(false, 2, default(bool), BasketTeam.eConference.EASTERN)[0] = new SeasonMatch().SetTeams(
                             mNoPlayerWinnerFirstGame,
@@ -434,8 +432,8 @@ namespace bounce
                         int mNoPlayerWinnerFirstGame = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(true, 1, default(bool), BasketTeam.eConference.EASTERN)[1].SetRandomWinner().GetWinner();
                         int mNoPlayerLoserFirstGame = m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(true, 1, default(bool), BasketTeam.eConference.EASTERN)[1].GetLoser();
 
-                        // Slot 7 is seed 7, yet it receives the loser of the 7-versus-8 game.
-                        iClassifiedPlayerConferenceTeam[7] = mNoPlayerLoserFirstGame;
+                        // The 7-versus-8 winner is seed 7; its loser is the user's second opponent.
+                        iClassifiedPlayerConferenceTeam[7] = mNoPlayerWinnerFirstGame;
 
                         // Team A is the user in both the list entry and the bracket entry. Indices
                         // are renumbered afterwards so the new game can be reached by
@@ -443,13 +441,13 @@ namespace bounce
                         SceneSingleton<SeasonManager>.Instance.PlayingSeasonTournament.m_oSeasonMatches.Add(new SeasonMatch()
                         {
                             m_iTeamAId = m_iPlayingTeamID,
-                            m_iTeamBId = mNoPlayerWinnerFirstGame,
+                            m_iTeamBId = mNoPlayerLoserFirstGame,
                             m_eSeasonGamesType = eSeasonGamesType.PlayInTournamentGame
                         });
 
                         m_oSeasonManager.PlayingSeasonTournament.PlayInBracket(true, 2, default(bool), BasketTeam.eConference.EASTERN)[0] = new SeasonMatch().SetTeams(
                             m_iPlayingTeamID,
-                            mNoPlayerWinnerFirstGame).AsPlayIn();
+                            mNoPlayerLoserFirstGame).AsPlayIn();
 
                         for (int i = 0; i < SceneSingleton<SeasonManager>.Instance.PlayingSeasonTournament.m_oSeasonMatches.Count; i++)
                         {

@@ -41,6 +41,13 @@ namespace bounce
 
         private GameObject m_oObject;
 
+        public override void Awake()
+        {
+            base.Awake();
+            // m_bUnlocked is not saved: it is rebuilt from the save each time it is loaded.
+            SceneSingleton<SaveManager>.Instance.m_onLoadDone.AddListener(loadUnlocks);
+        }
+
         void Start()
         {
             SceneSingleton<CheatManager>.Instance.addCheat("Action4", unlockAll);

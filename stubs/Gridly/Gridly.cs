@@ -22,11 +22,14 @@ namespace Gridly
         public LangSupport targetLanguage = new LangSupport();
         public UnityEvent m_oOnLanguageChanged = new UnityEvent();
 
-        /// <summary>The language of that code becomes the target; an unknown code changes nothing.</summary>
+        /// <summary>The language of that code becomes the target and the listeners are told; an
+        /// unknown code changes nothing.</summary>
         public void SetChosenLanguageCode(string _sCode)
         {
             LangSupport oLanguage = langSupports.Find(o => o.name == _sCode);
-            if (oLanguage != null) targetLanguage = oLanguage;
+            if (oLanguage == null) return;
+            targetLanguage = oLanguage;
+            m_oOnLanguageChanged.Invoke();
         }
     }
 

@@ -109,11 +109,9 @@ namespace UnityEngine
                 s_dMessages[(tType, _sMessage)] = m;
             }
             if (m == null) return;
+            // As in the engine, a message that throws is logged and the others go on.
             try { m.Invoke(_o, null); }
-            catch (TargetInvocationException e)
-            {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-            }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         // ---------------------------------------------------------------- destroy

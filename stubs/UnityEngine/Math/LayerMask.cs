@@ -8,13 +8,13 @@ namespace UnityEngine
 	{
 		private int m_Mask;
 
-		// The stand-in's project settings: the name of each of the 32 layers ("" when unnamed). Holds
-		// Unity's built-in layers; the host or a test may fill in the game's own layers.
+		// The stand-in's project settings: the name of each of the 32 layers ("" when unnamed):
+		// Unity's built-in layers, then the game's own from layer 8.
 		public static string[] layerNames = new string[32]
 		{
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"", "", "", "", "", "", "", "",
-			"", "", "", "", "", "", "", "",
+			"ground", "board", "hoop", "basketNet", "scene", "players", "ball", "team1Zones",
+			"team2Zones", "allTeamsZones", "ignoreGameplayCamera", "", "", "", "", "",
 			"", "", "", "", "", "", "", ""
 		};
 
