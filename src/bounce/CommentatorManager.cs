@@ -173,6 +173,9 @@ namespace bounce
             return (GameplayManager.TimersTime - m_fLastTimeNarrationPerformed >= m_fLastNarrationDuration);
         }
 
+        // Listens from the scene's start: the menus narrate as well as the matches.
+        void Start() => StartReceivingNarrations();
+
         void OnDestroy()
         {
             // Unsubscribes and releases the active dictionary when the scene object goes away.

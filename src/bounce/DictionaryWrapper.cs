@@ -6,16 +6,16 @@ using UnityEngine.Events;
 namespace bounce
 {
     /// <summary>
-    /// Key can be string or Enum like eTutorialStep
-    /// </summary>
-    /// <typeparam name="Key"></typeparam>
-    /// <summary>
     /// Something whose content a localization pass fills.
     /// </summary>
     public interface ILocatable
     {
     }
 
+    /// <summary>
+    /// Key can be string or Enum like eTutorialStep
+    /// </summary>
+    /// <typeparam name="Key"></typeparam>
     [Serializable]
     public class DictionaryWrapper<Key> : ILocatable
     {
