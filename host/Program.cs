@@ -1,8 +1,7 @@
-// The start: does the engine's part and no more. It builds the game's root GameStateManager,
-// driven by an AutoUpdateMachine as the game drives its machines, and runs the stand-in's frame
-// loop until Application.Quit is called or for the number of frames given (default 600).
+// The start: does the engine's part and no more. It builds the game's boot (Boot), runs the
+// stand-in's frame loop until Application.Quit is called or for the number of frames given
+// (default 600), and prints the name of the state running then.
 using System;
-using bounce;
 using UnityEngine;
 
 static class Program
@@ -11,18 +10,10 @@ static class Program
     {
         int iFrames = _asArgs.Length > 0 ? int.Parse(_asArgs[0]) : 600;
 
-        new GameObject("EventManager", typeof(EventManager));
-
-        // Built inactive so that its fields are set before Awake, as a scene would hand it in.
-        GameObject oRoot = new GameObject("GameStateManager");
-        oRoot.SetActive(false);
-        GameStateManager oManager = oRoot.AddComponent<GameStateManager>();
-        AutoUpdateMachine oDriver = oRoot.AddComponent<AutoUpdateMachine>();
-        oDriver.m_oTarget = new FENVERIXComponentStateMachine { m_oComponent = oManager };
-        oRoot.SetActive(true);
-
-        EngineLoop.Run(iFrames);
-        Console.WriteLine("bounce: " + Time.frameCount + " frames" + (Application.quitRequested ? ", quit" : ""));
+        Boot oBoot = new Boot();
+        oBoot.start();
+        oBoot.run(iFrames);
+        Console.WriteLine("bounce: " + Time.frameCount + " frames" + (Application.quitRequested ? ", quit" : "") + ", state " + oBoot.activeState().name);
         return 0;
     }
 }

@@ -398,9 +398,9 @@ namespace bounce
 			int iPeriod = m_oMatchState.m_iPeriod;
 			if(Utils.isBetween(iPeriod, 1, 3))
 			{
-				// The jump winner throws in periods 1 and 2, and the other team throws in period
-				// 3. For example, with team 0 winning the jump, team 0 throws in period 1 and team
-				// 1 throws in period 3.
+				// The team that lost the jump throws in periods 1 and 2, and the jump winner in
+				// period 3. For example, with team 0 winning the jump, team 1 throws in periods 1
+				// and 2 and team 0 throws in period 3.
 				int iJumpTeam = m_oMatchState.m_bJumpWonTeam0 == (iPeriod == 3) ? 0 : 1;
 				TeamEntity oThrowerTeam = m_aoTeams[iJumpTeam];
 				setPossession(oThrowerTeam);

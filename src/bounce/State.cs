@@ -182,7 +182,7 @@ namespace bounce
             InterruptionData oData = new InterruptionData();
             oData.m_oFrom = oFrom;
             oData.m_oTarget = _oTarget;
-            _oTarget.m_oStateMachine.m_aoInterruptionQueue.Add(oData);
+            _oTarget.m_oStateMachine.queue(oData);
         }
 
         public void changeToMe(bool _bForce = false)
@@ -278,7 +278,7 @@ namespace bounce
             _oChild.activate();
         }
 
-        void popChildren(int _iFrom)
+        protected void popChildren(int _iFrom)
         {
             while (m_aoStack.Count > _iFrom)
             {

@@ -12,20 +12,32 @@ namespace bounce
     {
         [NonSerialized] public List<InterruptionData> m_aoInterruptionQueue = new List<InterruptionData>();
 
+        // Where a change asked while the queue is carried out goes; -1 outside that pass.
+        int m_iInsertAt = -1;
+
         public override void update()
         {
             if (!m_bPaused && m_bActive)
             {
-                // Changes asked while entering states join the queue and are carried out in the
-                // same pass. One whose source state was left meanwhile is dropped.
-                for (int i = 0; i < m_aoInterruptionQueue.Count; i++)
+                // Changes asked while entering a state are carried out next in the same pass,
+                // before the ones that were waiting. One whose source state was left meanwhile is
+                // dropped.
+                while (m_aoInterruptionQueue.Count > 0)
                 {
-                    InterruptionData oData = m_aoInterruptionQueue[i];
+                    InterruptionData oData = m_aoInterruptionQueue[0];
+                    m_aoInterruptionQueue.RemoveAt(0);
+                    m_iInsertAt = 0;
                     if (oData.m_oFrom == null || oData.m_oFrom.m_bActive) oData.m_oTarget.enter();
                 }
-                m_aoInterruptionQueue.Clear();
+                m_iInsertAt = -1;
             }
             base.update();
+        }
+
+        internal void queue(InterruptionData _oData)
+        {
+            if (m_iInsertAt < 0) m_aoInterruptionQueue.Add(_oData);
+            else m_aoInterruptionQueue.Insert(m_iInsertAt++, _oData);
         }
 
         /// <summary>
@@ -34,14 +46,16 @@ namespace bounce
         public void cleanOnTransition()
         {
             m_aoInterruptionQueue.Clear();
+            if (m_iInsertAt > 0) m_iInsertAt = 0;
         }
 
         /// <summary>
-        /// Leaves every running state, the machine's own included, and drops the changes asked.
+        /// Leaves the running states below the machine, which keeps running, and drops the
+        /// changes asked.
         /// </summary>
         public void resetStates()
         {
-            deactivate();
+            popChildren(0);
             cleanOnTransition();
         }
 

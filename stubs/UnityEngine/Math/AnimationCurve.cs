@@ -29,6 +29,7 @@ namespace UnityEngine
 	{
 		private Keyframe[] m_keys;
 
+		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		// A copy of the keys, sorted by time.

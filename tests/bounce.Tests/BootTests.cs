@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Reflection;
+using bounce;
+using Gridly;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+namespace bounce.Tests
+{
+    /// <summary>The game's boot as the host builds it (host/Boot.cs), each new Boot a new run of the program.</summary>
+    public class BootTests : IDisposable
+    {
+        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
+        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_boot_" + Guid.NewGuid().ToString("N"));
+
+        public BootTests()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            ReInput.reset();
+            Project.singleton = null;
+            Cursor.visible = true;
+            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
+            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+        }
+
+        /// <summary>A new run of the program: the boot built, switched on and run for a second.</summary>
+        private static Boot run()
+        {
+            Boot oBoot = new Boot();
+            oBoot.start();
+            oBoot.run(50);
+            return oBoot;
+        }
+
+        /// <summary>Holds the action on the player's pad for one frame, then lets it go for one.</summary>
+        private static void tap(Boot _oBoot, string _sAction)
+        {
+            _oBoot.m_oPad.press(_sAction);
+            _oBoot.run(1);
+            _oBoot.m_oPad.release(_sAction);
+            _oBoot.run(1);
+        }
+
+        // ================================================================ //
+        // JOBS
+        // ================================================================ //
+
+        [Fact]
+        public void FirstRunWritesTheDefaultSaveAndReachesTheRookiePickThenTheSavedFavouriteLeadsToTheMainMenu()
+        {
+            Boot oBoot = run();
+            Assert.True(File.Exists(Path.Combine(m_sData, "save.dat")));
+            Assert.Equal(3, SceneSingleton<AvatarManager>.Instance.getAvatars(eAvatarFilter.BUNDLED).Count);
+            Assert.Equal(32, SceneSingleton<BasketTeamManager>.Instance.getTeams().Count);
+            Assert.Equal("RookiePick", oBoot.activeState().name);
+
+            // The player picks the second team of the grid: it is saved and the rookie practice follows.
+            tap(oBoot, "UIRight");
+            tap(oBoot, "UISubmit");
+            oBoot.run(2);
+            Assert.Equal("Practice", oBoot.activeState().name);
+            Assert.Equal(ePractice.ROOKIE, SceneSingleton<GameCommon>.Instance.m_ePractice);
+
+            oBoot = run();
+            Assert.Equal(-2, SaveManager.saveData.m_iFavoriteTeam);
+            Assert.Equal("MainMenu", oBoot.activeState().name);
+            FieldInfo oCourtTeam = typeof(CourtManager).GetField("m_oCurrentTeam", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal("Team 02", ((BasketTeam)oCourtTeam.GetValue(SceneSingleton<CourtManager>.Instance)).m_sName);
+
+            // "ExitGame" quits: the frames stop.
+            SceneSingleton<EventManager>.Instance.TriggerEvent("ExitGame");
+            int iFrame = Time.frameCount;
+            oBoot.run(10);
+            Assert.True(Application.quitRequested);
+            Assert.Equal(iFrame, Time.frameCount);
+        }
+
+        [Fact]
+        public void CheatRunsOnlyWhileItsCombinationIsHeld()
+        {
+            Boot oBoot = run();
+            CheatManager oCheats = SceneSingleton<CheatManager>.Instance;
+
+            // DebugManager's time-scale cheat: alone, or with half the combination, nothing.
+            tap(oBoot, "UIRight");
+            oBoot.m_oPad.press("UIPageLeft");
+            tap(oBoot, "UIRight");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(oCheats.m_oWindow.activeSelf);
+
+            oBoot.m_oPad.press("UIPageRight");
+            oBoot.run(1);
+            Assert.True(oCheats.m_oWindow.activeSelf);
+            tap(oBoot, "UIRight");
+            Assert.Equal(1.2f, Time.timeScale);
+            Assert.Equal("UIRight", oCheats.m_oText.text);
+
+            oBoot.m_oPad.release("UIPageLeft");
+            oBoot.run(1);
+            Assert.False(oCheats.m_oWindow.activeSelf);
+        }
+    }
+}
