@@ -10,13 +10,6 @@ using UnityEngine.UI;
 namespace bounce.Tests
 {
     /// <summary>
-    /// Stand-in for a pending mend of the lead's StateMachine.resetStates, which leaves the
-    /// machine itself inactive: TeamEntity.initializeTeam activates each player and then resets
-    /// its states, so a player's machine would never run. Played right after InitializeMode, it
-    /// starts the machine of each player left stopped; once resetStates keeps the machine running
-    /// it does nothing.
-    /// </summary>
-    /// <summary>
     /// A match built in code as the match scene and the player prefab would hold it: the court with
     /// its hoops, the ball, the teams "team1" and "team2" with their players (each a state machine
     /// whose action states hold the Player* behaviours its fields point at), GameplayManager with
