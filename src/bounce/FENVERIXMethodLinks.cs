@@ -54,11 +54,14 @@ namespace bounce
 
         /// <summary>
         /// Changes the parent of _oTarget to it; the caller, when given, is the state the change
-        /// comes from.
+        /// comes from, else the nearest running state above _oTarget, as the parents that do not
+        /// run are entered on the way.
         /// </summary>
         public static void changeLonelyState(State _oTarget, State _oCaller = null, bool _bForce = false, bool _bStack = false)
         {
-            changeState(_oCaller != null ? _oCaller : _oTarget.m_oParentState, _oTarget, null, _bForce, _bStack);
+            State oFrom = _oCaller != null ? _oCaller : _oTarget.m_oParentState;
+            while (_oCaller == null && !oFrom.m_bActive && oFrom.m_oParentState != null) oFrom = oFrom.m_oParentState;
+            changeState(oFrom, _oTarget, null, _bForce, _bStack);
         }
 
         /// <summary>

@@ -23,6 +23,9 @@ namespace bounce
         public bool m_bAllowMultiPass;
 
         PracticeFakePause m_oFakePause;
+
+        // The practice running, until it is completed.
+        State m_oPractice;
         
         public bool IsInFakePause => m_bIsInFakePause;
 
@@ -129,8 +132,8 @@ namespace bounce
 
                 if (i == 0)
                 {
-                    // Team 0 uses the saved favourite team; team 1 uses id -2 when there is no
-                    // favourite (-1), otherwise -1.
+                    // Team 0 uses the saved favourite team; team 1 uses id -1, or -2 when the
+                    // favourite is -1 itself.
                     oTeam = SceneSingleton<BasketTeamManager>.Instance.getTeam(SaveManager.saveData.m_iFavoriteTeam);
                 }
                 else
@@ -224,6 +227,17 @@ namespace bounce
         {
             base.update();
 
+            // The practice's last state is its end: reaching it completes the practice.
+            State oStep = m_oPractice?.getActiveChildState();
+            if (oStep != null && oStep == m_oPractice.m_aoChildStates[m_oPractice.m_aoChildStates.Count - 1])
+            {
+                m_oPractice = null;
+                SaveManager.saveData.m_bPracticeCompleted |= SceneSingleton<GameCommon>.Instance.m_ePractice == ePractice.ROOKIE;
+                SaveManager.saveData.m_bPraticeProCompleted |= SceneSingleton<GameCommon>.Instance.m_ePractice == ePractice.PRO;
+                StateMachineSingleton<AchievementsManager>.Instance.checkAchievements(AchievementType.MADE_IT_TO_THE_LEAGUE);
+                SaveManager.save();
+            }
+
             StateMachineSingleton<GameplayManager>.Instance.updateGameplay();
 
             if (SceneSingleton<RewiredManager>.Instance.GetMenuPlayerActionDown("pause"))
@@ -249,7 +263,8 @@ namespace bounce
             // If the practice has no entry, Find returns null and the next line throws.
             PracticeState oPracticeState = m_aoPracticeStates.Find(oPractice => oPractice.m_ePractice == _ePractice);
 
-            oPracticeState.m_oState.changeToMe();
+            m_oPractice = oPracticeState.m_oState;
+            m_oPractice.changeToMe();
         }
 
         public override void deactivate()

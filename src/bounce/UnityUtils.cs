@@ -113,12 +113,13 @@ namespace bounce
             return Mathf.SmoothDampAngle(_fCurrent, _fTarget, ref _fVelocity, _fSmoothTime);
         }
 
-        public static void rotateTowardsXZ(Transform _oTransform, Vector3 _vTarget, float _fMaxDegrees)
+        public static void rotateTowardsXZ(Transform _oTransform, Vector3 _vDirection, float _fDegreesPerSecond)
         {
-            Vector3 vDirection = (_vTarget - _oTransform.position).toYAt(0f);
+            Vector3 vDirection = _vDirection.toYAt(0f);
             if (vDirection.isZero()) return;
             Vector2 vForward = _oTransform.forward.toVector2xz();
-            float fAngle = Mathf.Clamp(-Vector2.SignedAngle(vForward, vDirection.toVector2xz()), -_fMaxDegrees, _fMaxDegrees);
+            float fMaxDegrees = _fDegreesPerSecond * Time.deltaTime;
+            float fAngle = Mathf.Clamp(-Vector2.SignedAngle(vForward, vDirection.toVector2xz()), -fMaxDegrees, fMaxDegrees);
             _oTransform.Rotate(Vector3.up, fAngle, Space.World);
         }
 
