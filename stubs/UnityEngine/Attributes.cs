@@ -30,10 +30,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type _t0) { m_Type0 = _t0; }
-        public RequireComponent(Type _t0, Type _t1) { m_Type0 = _t0; m_Type1 = _t1; }
-        public RequireComponent(Type _t0, Type _t1, Type _t2) { m_Type0 = _t0; m_Type1 = _t1; m_Type2 = _t2; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -13,12 +13,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_oGameObject; } }
         public Transform transform { get { return m_oGameObject.transform; } }
         public override string name { get { return m_oGameObject.name; } set { m_oGameObject.name = value; } }
-        public string tag { get { return m_oGameObject.tag; } set { m_oGameObject.tag = value; } }
         public bool CompareTag(string _sTag) { return m_oGameObject.CompareTag(_sTag); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public T GetComponent<T>() { return m_oGameObject.GetComponent<T>(); }
-        public Component GetComponent(System.Type _t) { return m_oGameObject.GetComponent(_t); }
         public bool TryGetComponent<T>(out T _oComponent) { return m_oGameObject.TryGetComponent(out _oComponent); }
         public T[] GetComponents<T>() { return m_oGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool _bIncludeInactive = false) { return m_oGameObject.GetComponentInChildren<T>(_bIncludeInactive); }
@@ -53,8 +51,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator _oRoutine) { return EngineLoop.startCoroutine(this, _oRoutine); }
         public void StopCoroutine(Coroutine _oCoroutine) { if (_oCoroutine != null) _oCoroutine.stop(); }
-        public void StopCoroutine(IEnumerator _oRoutine) { EngineLoop.stopCoroutines(this, _oRoutine); }
-        public void StopAllCoroutines() { EngineLoop.stopCoroutines(this, null); }
 
         /// <summary>Calls the named method of this behaviour after _fDelay seconds of scaled time.</summary>
         public void Invoke(string _sMethod, float _fDelay) { StartCoroutine(invokeLater(_sMethod, _fDelay)); }
@@ -64,6 +60,5 @@ namespace UnityEngine
             GetType().GetMethod(_sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
         }
 
-        public static void print(object _oMessage) { Debug.Log(_oMessage); }
     }
 }

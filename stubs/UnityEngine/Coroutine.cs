@@ -64,18 +64,4 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float _fSeconds) { m_fEnd = Time.realtimeSinceStartup + _fSeconds; }
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_fEnd; } }
     }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_oPredicate;
-        public WaitUntil(Func<bool> _oPredicate) { m_oPredicate = _oPredicate; }
-        public override bool keepWaiting { get { return !m_oPredicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_oPredicate;
-        public WaitWhile(Func<bool> _oPredicate) { m_oPredicate = _oPredicate; }
-        public override bool keepWaiting { get { return m_oPredicate(); } }
-    }
 }

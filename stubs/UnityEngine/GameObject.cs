@@ -90,7 +90,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in _t.GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type tRequired in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (Type tRequired in new[] { r.m_Type0 })
                 {
                     if (tRequired != null && GetComponent(tRequired) == null) AddComponent(tRequired);
                 }
@@ -149,7 +149,6 @@ namespace UnityEngine
             return EngineLoop.liveObjects().FirstOrDefault(o => o.name == _sName && o.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string _sTag) { return FindGameObjectWithTag(_sTag); }
         public static GameObject FindGameObjectWithTag(string _sTag) { return FindGameObjectsWithTag(_sTag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string _sTag)
         {

@@ -35,9 +35,7 @@ namespace UnityEngine
         /// <summary>Stand-in only: lets the key go from the next frame on.</summary>
         public static void release(KeyCode _eKey) { s_oKeys.release(_eKey); }
         /// <summary>Stand-in only: holds the virtual button of the input settings down from the next frame on.</summary>
-        public static void press(string _sButton) { s_oButtons.press(_sButton); }
         /// <summary>Stand-in only: lets the virtual button go from the next frame on.</summary>
-        public static void release(string _sButton) { s_oButtons.release(_sButton); }
         /// <summary>Stand-in only: nothing pressed, as after the engine starts.</summary>
         public static void reset() { s_oKeys = new Presses<KeyCode>(); s_oButtons = new Presses<string>(); mousePosition = Vector3.zero; }
     }

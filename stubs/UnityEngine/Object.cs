@@ -8,8 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
-    public enum FindObjectsInactive { Exclude, Include }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -19,7 +18,6 @@ namespace UnityEngine
         internal bool m_bDestroyed;
 
         public virtual string name { get { return m_sName; } set { m_sName = value ?? ""; } }
-        public int GetInstanceID() { return m_iId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object _o) { return _o is Object o ? this == o : _o == null && m_bDestroyed; }
         public override int GetHashCode() { return m_iId; }
@@ -39,17 +37,12 @@ namespace UnityEngine
 
         public static void Destroy(Object _o, float _fDelay = 0f) { if (!ReferenceEquals(_o, null)) EngineLoop.queueDestroy(_o, _fDelay); }
         public static void DestroyImmediate(Object _o) { if (!ReferenceEquals(_o, null)) EngineLoop.destroyNow(_o); }
-        public static void DontDestroyOnLoad(Object _o) { }
 
         // ---------------------------------------------------------------- searches
 
         public static T FindFirstObjectByType<T>() where T : Object { return EngineLoop.findObjects(typeof(T), false).OfType<T>().FirstOrDefault(); }
         public static T FindAnyObjectByType<T>() where T : Object { return FindFirstObjectByType<T>(); }
         public static T[] FindObjectsByType<T>(FindObjectsSortMode _eSort) where T : Object { return EngineLoop.findObjects(typeof(T), false).OfType<T>().ToArray(); }
-        public static T[] FindObjectsByType<T>(FindObjectsInactive _eInactive, FindObjectsSortMode _eSort) where T : Object
-        {
-            return EngineLoop.findObjects(typeof(T), _eInactive == FindObjectsInactive.Include).OfType<T>().ToArray();
-        }
 
         // ---------------------------------------------------------------- instantiate
 

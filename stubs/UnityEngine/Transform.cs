@@ -23,7 +23,6 @@ namespace UnityEngine
         // ---------------------------------------------------------------- hierarchy
 
         public Transform parent { get { return m_oParent; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while (t.m_oParent != null) t = t.m_oParent; return t; } }
         public int childCount { get { return m_aoChildren.Count; } }
         public Transform GetChild(int _iIndex) { return m_aoChildren[_iIndex]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(m_aoChildren).GetEnumerator(); }
@@ -39,7 +38,6 @@ namespace UnityEngine
             m_oParent = null;
             m_bDestroyed = true;
         }
-        internal void detachAll() { foreach (Transform t in new List<Transform>(m_aoChildren)) t.m_oParent = null; m_aoChildren.Clear(); }
 
         public void SetParent(Transform _oParent) { SetParent(_oParent, true); }
         public void SetParent(Transform _oParent, bool _bWorldPositionStays)
@@ -67,8 +65,6 @@ namespace UnityEngine
             m_oParent.m_aoChildren.Remove(this);
             m_oParent.m_aoChildren.Insert(Mathf.Clamp(_iIndex, 0, m_oParent.m_aoChildren.Count), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public bool IsChildOf(Transform _oParent)
         {
@@ -130,9 +126,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 _v) { return localToWorldMatrix.MultiplyPoint3x4(_v); }
         public Vector3 InverseTransformPoint(Vector3 _v) { return worldToLocalMatrix.MultiplyPoint3x4(_v); }
         public Vector3 TransformDirection(Vector3 _v) { return rotation * _v; }
-        public Vector3 InverseTransformDirection(Vector3 _v) { return Quaternion.Inverse(rotation) * _v; }
-        public Vector3 TransformVector(Vector3 _v) { return localToWorldMatrix.MultiplyVector(_v); }
-        public Vector3 InverseTransformVector(Vector3 _v) { return worldToLocalMatrix.MultiplyVector(_v); }
 
         // ---------------------------------------------------------------- motion
 
@@ -140,7 +133,6 @@ namespace UnityEngine
         {
             position += _eSpace == Space.Self ? TransformDirection(_vTranslation) : _vTranslation;
         }
-        public void Translate(float _x, float _y, float _z, Space _eSpace = Space.Self) { Translate(new Vector3(_x, _y, _z), _eSpace); }
 
         public void Rotate(Vector3 _vEulers, Space _eSpace = Space.Self)
         {
@@ -154,16 +146,9 @@ namespace UnityEngine
             if (_eSpace == Space.Self) m_qLocalRotation = m_qLocalRotation * Quaternion.AngleAxis(_fAngle, _vAxis);
             else rotation = Quaternion.AngleAxis(_fAngle, _vAxis) * rotation;
         }
-        public void RotateAround(Vector3 _vPoint, Vector3 _vAxis, float _fAngle)
-        {
-            Quaternion q = Quaternion.AngleAxis(_fAngle, _vAxis);
-            position = _vPoint + q * (position - _vPoint);
-            rotation = q * rotation;
-        }
 
         public void LookAt(Transform _oTarget) { LookAt(_oTarget.position, Vector3.up); }
         public void LookAt(Transform _oTarget, Vector3 _vWorldUp) { LookAt(_oTarget.position, _vWorldUp); }
-        public void LookAt(Vector3 _vWorldPosition) { LookAt(_vWorldPosition, Vector3.up); }
         public void LookAt(Vector3 _vWorldPosition, Vector3 _vWorldUp)
         {
             Vector3 vForward = _vWorldPosition - position;

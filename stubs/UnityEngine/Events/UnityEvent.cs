@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 _arg0);
-    public delegate void UnityAction<T0, T1>(T0 _arg0, T1 _arg1);
 
     public abstract class UnityEventBase
     {

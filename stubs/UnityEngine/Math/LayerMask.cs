@@ -18,10 +18,8 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", ""
 		};
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
 		// Index of the named layer, -1 when no layer has that name.
 		public static int NameToLayer(string layerName)

@@ -16,8 +16,6 @@ namespace UnityEngine
 			m_distance = -Vector3.Dot(m_normal, inPoint);
 		}
 
-		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
-		public float distance { get { return m_distance; } set { m_distance = value; } }
 
 		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_normal, point) + m_distance; }
 

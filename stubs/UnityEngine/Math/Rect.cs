@@ -19,13 +19,7 @@ namespace UnityEngine
 		public float width { get { return m_width; } set { m_width = value; } }
 		public float height { get { return m_height; } set { m_height = value; } }
 
-		public Vector2 position { get { return new Vector2(m_x, m_y); } set { m_x = value.x; m_y = value.y; } }
 		public Vector2 size { get { return new Vector2(m_width, m_height); } set { m_width = value.x; m_height = value.y; } }
-		public Vector2 center
-		{
-			get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); }
-			set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; }
-		}
 
 		// Setting a minimum edge keeps the opposite edge where it is.
 		public float xMin { get { return m_x; } set { float xMax = this.xMax; m_x = value; m_width = xMax - m_x; } }

@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float SqrMagnitude(Vector2 v) { return v.x * v.x + v.y * v.y; }
 		public float SqrMagnitude() { return x * x + y * y; }
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)

@@ -17,14 +17,6 @@ namespace UnityEngine
 
 		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
-		// Approximate: equal when closer than 1e-5.
-		public static bool operator ==(Vector4 a, Vector4 b)
-		{
-			float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z, dw = a.w - b.w;
-			return dx * dx + dy * dy + dz * dz + dw * dw < 9.99999944E-11f;
-		}
-		public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
-
 		public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
 
 		public bool Equals(Vector4 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
