@@ -58,7 +58,7 @@ namespace bounce.Tests
             });
         }
 
-        static AIRuleAction current(AIRulesAgent _oAgent) { return MatchScene.get<AIRuleAction>(_oAgent, "m_oCurrentAction"); }
+        static AIRuleAction current(AIRulesAgent _oAgent) { return Scene.get<AIRuleAction>(_oAgent, "m_oCurrentAction"); }
 
         /// <summary>
         /// A match whose team 1 is the computer's (no inputs), at the hard tier (the last of
@@ -116,7 +116,7 @@ namespace bounce.Tests
             Assert.False(oMatch.runUntil(() => oHolder.isInShoot(), 0.45f));
             Assert.True(oMatch.runUntil(() => oHolder.isInShoot(), 0.1f));
             Assert.IsType<Action_Shot>(current(oHolder.GetComponent<AIRulesAgent>()));
-            Assert.InRange(MatchScene.get<float>(oHolder.m_oPlayerShoot, "m_fAICharge"), 0.5f, 1f);
+            Assert.InRange(Scene.get<float>(oHolder.m_oPlayerShoot, "m_fAICharge"), 0.5f, 1f);
 
             foreach (PlayerEntity oPlayer in oCpu.m_aoPlayers)
             {
@@ -149,7 +149,7 @@ namespace bounce.Tests
         {
             // The rule fires when the player's pass cooldown has run out, and restarts it.
             var oAction = asset<CountingAction>();
-            var oCooldown = asset<Statement_Cooldown>(o => MatchScene.set(o, "m_eAction", eAIAction.PASS));
+            var oCooldown = asset<Statement_Cooldown>(o => Scene.set(o, "m_eAction", eAIAction.PASS));
             AIRule oRule = rule(oAction, 1f, oCooldown);
             oRule.m_aoStatements.Add(new AIRule.Statement { m_oStatement = oCooldown, m_eOperation = AIRule.Statement.eOperation.Compute });
             using MatchScene oMatch = cpuMatch(ruleset(0f, null, oRule), 3);

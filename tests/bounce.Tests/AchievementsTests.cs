@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using bounce;
 using RTLTMPro;
 using UnityEngine;
@@ -14,19 +12,17 @@ namespace bounce.Tests
 {
     public class AchievementsTests : IDisposable
     {
-        readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce-achievements-" + Guid.NewGuid().ToString("N"));
+        readonly DataFolder m_oFolder = new DataFolder();
 
         public AchievementsTests()
         {
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
             platformUnlocks().Clear();
         }
 
         public void Dispose()
         {
             EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", null);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         // ================================================================ //
@@ -162,21 +158,21 @@ namespace bounce.Tests
             Scene.add<ActivateObject>(oMuseum.gameObject, o => o.m_oObject = oCanvas);
             MenuCanvas oMenuCanvas = Scene.add<MenuCanvas>(oCanvas, o => o.m_playSounds = false);
             GridLayoutGroup oGrid = Scene.add<GridLayoutGroup>(Scene.child(oCanvas, "grid"), o => o.constraintCount = 2);
-            MuseumButton oTemplate = Scene.add<MuseumButton>(Scene.child(oGrid.gameObject, "button"), wire);
+            MuseumButton oTemplate = Scene.add<MuseumButton>(Scene.child(oGrid.gameObject, "button"), Scene.fill);
             Scene.add<Button>(oTemplate.gameObject);
             List<MuseumCategoryButton> aoCategories = new[] { eUnlockedItem.MASCOT, eUnlockedItem.BALL }.Select(e =>
-                Scene.add<MuseumCategoryButton>(Scene.child(oCanvas, e.ToString()), o => { o.m_oCategory = e; wire(o); })).ToList();
+                Scene.add<MuseumCategoryButton>(Scene.child(oCanvas, e.ToString()), o => { o.m_oCategory = e; Scene.fill(o); })).ToList();
             GameObject oAvatar = Scene.child(oCanvas, "avatar");
             oAvatar.SetActive(false);
             Scene.add<MuseumBehavior>(oMuseum.gameObject, o => {
-                set(o, "m_aoCategories", aoCategories);
-                set(o, "m_menuCanvas", oMenuCanvas);
-                set(o, "m_source", oTemplate);
-                set(o, "m_oGrid", oGrid);
-                set(o, "m_iRows", 1);
-                set(o, "m_oAvatar", Scene.add<SuperAvatar>(oAvatar));
-                set(o, "m_oPageMarker", Scene.add<PageMarker>(Scene.child(oCanvas, "pages"), wire));
-                wire(o);
+                Scene.set(o, "m_aoCategories", aoCategories);
+                Scene.set(o, "m_menuCanvas", oMenuCanvas);
+                Scene.set(o, "m_source", oTemplate);
+                Scene.set(o, "m_oGrid", oGrid);
+                Scene.set(o, "m_iRows", 1);
+                Scene.set(o, "m_oAvatar", Scene.add<SuperAvatar>(oAvatar));
+                Scene.set(o, "m_oPageMarker", Scene.add<PageMarker>(Scene.child(oCanvas, "pages"), Scene.fill));
+                Scene.fill(o);
             });
             start(w);
             SaveManager.saveData.m_aoUnlockedUnlockables.AddRange(new[] { "ball_01", "ball_02" });
@@ -318,7 +314,7 @@ namespace bounce.Tests
             GameStateManager oStates = Scene.gameStateManager(oMenu);
             Scene.state(oMenu, "avatar editor");
             State oMain = Scene.state(oMenu, "main"), oRewards = Scene.state(oMenu, "rewards");
-            CheckUnlockables oCheck = Scene.add<CheckUnlockables>(oMain.gameObject, o => { o.m_oCheck = oRewards; wire(o); });
+            CheckUnlockables oCheck = Scene.add<CheckUnlockables>(oMain.gameObject, o => { o.m_oCheck = oRewards; Scene.fill(o); });
             start(w);
 
             // The avatar editor and its preview complete these.
@@ -340,7 +336,7 @@ namespace bounce.Tests
             oMain.changeToMe();
             EngineLoop.Run(2);
             Assert.Same(oMain, oStates.getActiveChildState());
-            Assert.True(((GameObject)get(oCheck, "m_oStartNotification")).activeSelf);
+            Assert.True((Scene.get<GameObject>(oCheck, "m_oStartNotification")).activeSelf);
         }
 
         // ================================================================ //
@@ -363,8 +359,8 @@ namespace bounce.Tests
         {
             var w = new World { m_oRoot = Scene.root("game") };
             Scene.add<SaveManager>(Scene.child(w.m_oRoot, "save"));
-            Scene.add<CheatManager>(Scene.child(w.m_oRoot, "cheats"), wire);
-            Scene.add<BasketTeamManager>(Scene.child(w.m_oRoot, "teams"), o => set(o, "m_aoBundledTeams", new List<BasketTeamContainer> {
+            Scene.add<CheatManager>(Scene.child(w.m_oRoot, "cheats"), Scene.fill);
+            Scene.add<BasketTeamManager>(Scene.child(w.m_oRoot, "teams"), o => Scene.set(o, "m_aoBundledTeams", new List<BasketTeamContainer> {
                 team(-1, BasketTeam.eConference.WESTERN, eDivision.Pacific), team(-2, BasketTeam.eConference.EASTERN, eDivision.Atlantic) }));
             w.m_oProgress = Scene.add<ProgressManager>(Scene.child(w.m_oRoot, "progress"), o => {
                 o.m_aoStats = _aoStats ?? new List<ProgressStat>();
@@ -375,23 +371,23 @@ namespace bounce.Tests
             w.m_oAchievements = machine<AchievementsManager>(w.m_oRoot, "achievements", o => o.m_achievements = _aoAchievements);
             State oIdle = Scene.state(w.m_oAchievements.gameObject, "idle"), oShow = Scene.state(w.m_oAchievements.gameObject, "show");
             Scene.add<TransitionTimed>(oShow.gameObject, o => { o.m_fTime = 1f; o.m_oTargetState = oIdle; });
-            set(w.m_oAchievements, "m_oIdle", oIdle);
-            set(w.m_oAchievements, "m_oShow", oShow);
-            wire(w.m_oAchievements);
-            w.m_oNotice = (RTLTextMeshPro)get(w.m_oAchievements, "m_oText");
+            Scene.set(w.m_oAchievements, "m_oIdle", oIdle);
+            Scene.set(w.m_oAchievements, "m_oShow", oShow);
+            Scene.fill(w.m_oAchievements);
+            w.m_oNotice = Scene.get<RTLTextMeshPro>(w.m_oAchievements, "m_oText");
 
             // Rewards show after a half-second intro, a second each.
-            w.m_oUnlockables = machine<UnlockablesManager>(w.m_oRoot, "unlockables", o => set(o, "m_aoUnlockables", _aoUnlockables));
+            w.m_oUnlockables = machine<UnlockablesManager>(w.m_oRoot, "unlockables", o => Scene.set(o, "m_aoUnlockables", _aoUnlockables));
             GameObject oUnlockables = w.m_oUnlockables.gameObject;
             State oRewardIdle = Scene.state(oUnlockables, "idle"), oNew = Scene.state(oUnlockables, "new"), oReward = Scene.state(oUnlockables, "show");
             Scene.add<TransitionTimed>(oNew.gameObject, o => { o.m_fTime = 0.5f; o.m_oTargetState = oReward; });
             Scene.add<TimedUnityEvent>(oReward.gameObject, o => o.m_oEvent.AddListener(w.m_oUnlockables.showNext));
             Scene.add<TransitionTimed>(oReward.gameObject, o => { o.m_fTime = 1f; o.m_oTargetState = oRewardIdle; });
-            set(w.m_oUnlockables, "m_oIdle", oRewardIdle);
-            set(w.m_oUnlockables, "m_oNew", oNew);
-            set(w.m_oUnlockables, "m_oShow", oReward);
-            wire(w.m_oUnlockables);
-            w.m_oRewardName = (RTLTextMeshPro)get(w.m_oUnlockables, "m_oTextBottom");
+            Scene.set(w.m_oUnlockables, "m_oIdle", oRewardIdle);
+            Scene.set(w.m_oUnlockables, "m_oNew", oNew);
+            Scene.set(w.m_oUnlockables, "m_oShow", oReward);
+            Scene.fill(w.m_oUnlockables);
+            w.m_oRewardName = Scene.get<RTLTextMeshPro>(w.m_oUnlockables, "m_oTextBottom");
             return w;
         }
 
@@ -425,7 +421,7 @@ namespace bounce.Tests
         static Unlockable unlockable(string _sID, eUnlockType _eType, eUnlockedItem _eItem, Action<Unlockable> _oSetup = null)
         {
             var o = new Unlockable { m_bEnabled = true, m_sID = _sID, m_eUnlockType = _eType, m_eItem = _eItem };
-            set(o, "m_sName", _sID);
+            Scene.set(o, "m_sName", _sID);
             _oSetup?.Invoke(o);
             return o;
         }
@@ -483,58 +479,13 @@ namespace bounce.Tests
             EngineLoop.Run(2);
         }
 
-        static string text(Component _o, string _sField) { return ((RTLTextMeshPro)get(_o.GetComponent<MuseumBehavior>(), _sField)).text; }
+        static string text(Component _o, string _sField) { return Scene.get<RTLTextMeshPro>(_o.GetComponent<MuseumBehavior>(), _sField).text; }
 
         static string pageText(GameObject _oCanvas) { return _oCanvas.GetComponentInChildren<PageMarker>(true).pageText.text; }
 
         static HashSet<int> platformUnlocks()
         {
-            return (HashSet<int>)typeof(PlatformManager).GetField("m_aiUnlockedChallenges", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(PlatformManager.Current);
-        }
-
-        // ================================================================ //
-        // SERIALIZED FIELDS
-        // ================================================================ //
-
-        static FieldInfo field(Type _t, string _sField)
-        {
-            for (; _t != null; _t = _t.BaseType)
-            {
-                FieldInfo oField = _t.GetField(_sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (oField != null) return oField;
-            }
-            throw new MissingFieldException(_sField);
-        }
-
-        /// <summary>Sets a serialized field as the scene would.</summary>
-        static void set(object _o, string _sField, object _oValue) { field(_o.GetType(), _sField).SetValue(_o, _oValue); }
-
-        static object get(object _o, string _sField) { return field(_o.GetType(), _sField).GetValue(_o); }
-
-        /// <summary>
-        /// Gives each serialized GameObject, Transform or engine component field still unset its
-        /// own plain child object (UI ones on a RectTransform), as a scene would hold them.
-        /// </summary>
-        static void wire(Component _o)
-        {
-            for (Type t = _o.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (FieldInfo oField in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    bool bSerialized = (oField.IsPublic || oField.IsDefined(typeof(SerializeField))) && !oField.IsNotSerialized;
-                    if (!bSerialized || (oField.GetValue(_o) as UnityEngine.Object) != null) continue;
-                    if (oField.FieldType == typeof(GameObject))
-                    {
-                        oField.SetValue(_o, Scene.child(_o.gameObject, oField.Name));
-                    }
-                    else if (typeof(Component).IsAssignableFrom(oField.FieldType) && oField.FieldType.Assembly == typeof(GameObject).Assembly)
-                    {
-                        GameObject oChild = Scene.child(_o.gameObject, oField.Name);
-                        if (typeof(UIBehaviour).IsAssignableFrom(oField.FieldType)) oChild.AddComponent<RectTransform>();
-                        oField.SetValue(_o, oField.FieldType == typeof(Transform) ? oChild.transform : oChild.AddComponent(oField.FieldType));
-                    }
-                }
-            }
+            return Scene.get<HashSet<int>>(PlatformManager.Current, "m_aiUnlockedChallenges");
         }
     }
 }

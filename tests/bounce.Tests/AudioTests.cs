@@ -47,7 +47,7 @@ namespace bounce.Tests
         {
             AudioClip oFirst = clip("stolen 1", 2f), oSecond = clip("stolen 2", 2f);
             Commentator o = commentator(new[] { steal(oFirst, oSecond) }, new[] { "enUS" });
-            Fields.set(o.m_oManager, "_addedTimeBeteweenNarrations", 1f);
+            Scene.set(o.m_oManager, "_addedTimeBeteweenNarrations", 1f);
 
             SignalBus.AbstractFire(new BallStoleEvent(true), true);
             AudioSource oLine = narration(o.m_oNarrator);
@@ -95,7 +95,7 @@ namespace bounce.Tests
             AudioClip oStolen = clip("stolen", 2f), oEnd = clip("end", 2f);
             StealNarratorBehaviour oSteal = steal(oStolen);
             var oMatchEnded = ScriptableObject.CreateInstance<MatchEndedNarratorBehaviour>();
-            Fields.set(oMatchEnded, "_matchEndedNarrationSounds", lines(NarrationPriority.High, oEnd));
+            Scene.set(oMatchEnded, "_matchEndedNarrationSounds", lines(NarrationPriority.High, oEnd));
             Commentator o = commentator(new NarratorBehaviourBase[] { oSteal, oMatchEnded }, new[] { "enUS" }, oMatchEnded);
 
             SignalBus.AbstractFire(new BallStoleEvent(true), true);
@@ -136,10 +136,10 @@ namespace bounce.Tests
             oWhistle.m_fVolume = 0.8f;
             AudioManager oAudio = Scene.add<AudioManager>(Scene.child(oRoot, "audio"), o =>
             {
-                Fields.set(o, "m_oMixer", oMixer);
-                Fields.set(o, "m_oMusicGroup", oMusic);
-                Fields.set(o, "m_oSoundGroup", oSound);
-                Fields.set(o, "m_aoSoundUnits", new List<SoundUnit> { oWhistle });
+                Scene.set(o, "m_oMixer", oMixer);
+                Scene.set(o, "m_oMusicGroup", oMusic);
+                Scene.set(o, "m_oSoundGroup", oSound);
+                Scene.set(o, "m_aoSoundUnits", new List<SoundUnit> { oWhistle });
             });
             State oMenu = Scene.state(oRoot, "menu"), oMatch = Scene.state(oRoot, "match");
             PlaySong oMenuSong = Scene.add<PlaySong>(oMenu.gameObject, o => o.m_oClip = clip("menu theme", 60f));
@@ -186,15 +186,15 @@ namespace bounce.Tests
             AudioClip oMenuTheme = clip("menu theme", 60f), oEditorTheme = clip("editor theme", 60f);
             Scene.add<ThemesTransitionMixer>(oMusic, o =>
             {
-                Fields.set(o, "m_oTargetAudioSource", new[] { oA, oB });
-                Fields.set(o, "m_fVolumenMultiplier", 1f);
-                Fields.set(o, "m_oThemesRuning", true);
+                Scene.set(o, "m_oTargetAudioSource", new[] { oA, oB });
+                Scene.set(o, "m_fVolumenMultiplier", 1f);
+                Scene.set(o, "m_oThemesRuning", true);
                 addTheme(o, eMusicThemesType.MenuTheme, oMenuTheme);
                 addTheme(o, eMusicThemesType.AvatarEditorTheme, oEditorTheme);
             });
             State oMenu = Scene.state(oRoot, "menu"), oEditor = Scene.state(oRoot, "editor");
-            Scene.add<TransitionBetweenThemes>(oMenu.gameObject, o => Fields.set(o, "m_oThemeOnEnter", eMusicThemesType.MenuTheme));
-            Scene.add<TransitionBetweenThemes>(oEditor.gameObject, o => Fields.set(o, "m_oThemeOnEnter", eMusicThemesType.AvatarEditorTheme));
+            Scene.add<TransitionBetweenThemes>(oMenu.gameObject, o => Scene.set(o, "m_oThemeOnEnter", eMusicThemesType.MenuTheme));
+            Scene.add<TransitionBetweenThemes>(oEditor.gameObject, o => Scene.set(o, "m_oThemeOnEnter", eMusicThemesType.AvatarEditorTheme));
             oRoot.SetActive(true);
 
             // Each ramp takes 2 s: the menu theme fades in.
@@ -251,17 +251,17 @@ namespace bounce.Tests
             CrowdClips oLocal = fan(oStands, "local fan"), oVisitor = fan(oStands, "visitor fan");
             CrowdManager oCrowd = Scene.add<CrowdManager>(Scene.child(oRoot, "crowd"), o =>
             {
-                Fields.set(o, "m_oCrowdsParent", oStands.transform);
+                Scene.set(o, "m_oCrowdsParent", oStands.transform);
                 o.m_aoCrowdsLocal.Add(oLocal.gameObject);
                 o.m_aoCrowdsVisitor.Add(oVisitor.gameObject);
                 standsLook(o);
                 // Two animations of ten frames, changing straight from one to the other.
                 o.m_aoCrowdAnimationClips.Add(new CrowdManager.VertexClips { m_sAnimationName = "idle", m_iAnimationIndex = 0, m_fStartAnimation = 0f, m_fEndAnimation = 10f });
                 o.m_aoCrowdAnimationClips.Add(new CrowdManager.VertexClips { m_sAnimationName = "celebrate", m_iAnimationIndex = 1, m_fStartAnimation = 10f, m_fEndAnimation = 20f, m_bCelebratingOrIdle = true });
-                Fields.set(o, "m_aoTransitions", new List<CrowdManager.ListInt> { next(-1, -1), next(-1, -1) });
-                Fields.set(o, "m_aoTransitionsIdleToIdle", new List<CrowdManager.ListInt> { next(), next() });
-                Fields.set(o, "m_aoTransitionsIdleToCelebrate", new List<CrowdManager.ListInt> { next(1), next() });
-                Fields.set(o, "m_aoTransitionsCelebrateToIdle", new List<CrowdManager.ListInt> { next(), next(0) });
+                Scene.set(o, "m_aoTransitions", new List<CrowdManager.ListInt> { next(-1, -1), next(-1, -1) });
+                Scene.set(o, "m_aoTransitionsIdleToIdle", new List<CrowdManager.ListInt> { next(), next() });
+                Scene.set(o, "m_aoTransitionsIdleToCelebrate", new List<CrowdManager.ListInt> { next(1), next() });
+                Scene.set(o, "m_aoTransitionsCelebrateToIdle", new List<CrowdManager.ListInt> { next(), next(0) });
 
                 o.m_aoExcitementClips = new[] { clip("crowd murmur", 30f) };
                 o.m_aoExcitementGroups = new[] { new AudioMixerGroup() };
@@ -344,20 +344,20 @@ namespace bounce.Tests
             o.m_oCommon = Scene.add<GameCommon>(Scene.child(oRoot, "common"));
             o.m_oMatch = Scene.add<GameplayManager>(Scene.child(oRoot, "match"));
             o.m_oNarrator = new AudioMixerGroup();
-            o.m_oAudio = Scene.add<AudioManager>(Scene.child(oRoot, "audio"), a => Fields.set(a, "m_oNarratorGroup", o.m_oNarrator));
+            o.m_oAudio = Scene.add<AudioManager>(Scene.child(oRoot, "audio"), a => Scene.set(a, "m_oNarratorGroup", o.m_oNarrator));
 
             var aoLanguages = new List<Pair<string, NarrationDicctionary>>();
             for (int i = 0; i < _asLanguages.Length; i++)
             {
                 var oDictionary = ScriptableObject.CreateInstance<NarrationDicctionary>();
                 List<NarratorBehaviourBase> aoBehaviours = _asLanguages.Length == 1 ? _aoBehaviours.ToList() : new List<NarratorBehaviourBase> { _aoBehaviours[i] };
-                Fields.set(oDictionary, "m_oNarrationBehaviours", aoBehaviours);
-                Fields.set(oDictionary, "m_oPriorityNarrationBehaviours", _aoPriority.ToList());
+                Scene.set(oDictionary, "m_oNarrationBehaviours", aoBehaviours);
+                Scene.set(oDictionary, "m_oPriorityNarrationBehaviours", _aoPriority.ToList());
                 aoLanguages.Add(new Pair<string, NarrationDicctionary>(_asLanguages[i], oDictionary));
             }
             var oSelector = ScriptableObject.CreateInstance<NarratorLanguageSelector>();
-            Fields.set(oSelector, "oNarrationDictionary", aoLanguages);
-            o.m_oManager = Scene.add<CommentatorManager>(Scene.child(oRoot, "commentator"), c => Fields.set(c, "oNarratorLanguageSelector", oSelector));
+            Scene.set(oSelector, "oNarrationDictionary", aoLanguages);
+            o.m_oManager = Scene.add<CommentatorManager>(Scene.child(oRoot, "commentator"), c => Scene.set(c, "oNarratorLanguageSelector", oSelector));
 
             oRoot.SetActive(true);
             o.m_oManager.SwitchAndSetLanguage(_asLanguages[0]);
@@ -369,8 +369,8 @@ namespace bounce.Tests
         {
             Type tRegister = typeof(ThemesTransitionMixer).GetNestedType("ThemeRegister", BindingFlags.NonPublic);
             object oRegister = Activator.CreateInstance(tRegister, true);
-            Fields.set(oRegister, "m_aoThemes", _aoClips.ToList());
-            ((IList)Fields.get(_oMixer, "m_oThemes")).Add(Activator.CreateInstance(typeof(Pair<,>).MakeGenericType(typeof(eMusicThemesType), tRegister), _eType, oRegister));
+            Scene.set(oRegister, "m_aoThemes", _aoClips.ToList());
+            Scene.get<IList>(_oMixer, "m_oThemes").Add(Activator.CreateInstance(typeof(Pair<,>).MakeGenericType(typeof(eMusicThemesType), tRegister), _eType, oRegister));
         }
 
         /// <summary>A fan with its body and hair renderers.</summary>
@@ -379,7 +379,7 @@ namespace bounce.Tests
             GameObject oFan = Scene.child(_oStands, _sName);
             Scene.add<MeshRenderer>(oFan);
             MeshRenderer oHair = Scene.add<MeshRenderer>(Scene.child(oFan, "hair"));
-            return Scene.add<CrowdClips>(oFan, o => { o.m_oHair = oHair; Fields.set(o, "m_oAnchor", oFan.transform); });
+            return Scene.add<CrowdClips>(oFan, o => { o.m_oHair = oHair; Scene.set(o, "m_oAnchor", oFan.transform); });
         }
 
         /// <summary>One hair, one colour of each kind and sprite sheets of 32 frames.</summary>
@@ -420,7 +420,7 @@ namespace bounce.Tests
         static AudioList lines(NarrationPriority _ePriority, params AudioClip[] _aoClips)
         {
             var o = ScriptableObject.CreateInstance<AudioList>();
-            Fields.set(o, "m_eNarrationPriority", _ePriority);
+            Scene.set(o, "m_eNarrationPriority", _ePriority);
             foreach (AudioClip oClip in _aoClips) o.Add(oClip, oClip.name);
             return o;
         }
@@ -431,7 +431,7 @@ namespace bounce.Tests
         /// </summary>
         static void addLines(object _oBehaviour, string _sField, int _iKey, AudioList _oLines)
         {
-            object oWrapper = Fields.get(_oBehaviour, _sField);
+            object oWrapper = Scene.get<object>(_oBehaviour, _sField);
             Type tKey = oWrapper.GetType().GetGenericArguments()[0];
             oWrapper.GetType().GetMethod("AddWithKey").Invoke(oWrapper, new[] { Enum.ToObject(tKey, _iKey), _oLines });
         }
@@ -450,26 +450,7 @@ namespace bounce.Tests
         /// <summary>The match clock the commentator measures its lines by.</summary>
         static void matchTime(GameplayManager _oMatch, float _fSeconds)
         {
-            Fields.set(_oMatch, "m_fTimersTime", _fSeconds);
-        }
-
-        /// <summary>
-        /// Sets and reads fields as a scene holds them, private [SerializeField] ones included.
-        /// </summary>
-        static class Fields
-        {
-            public static void set(object _o, string _sField, object _oValue) { find(_o.GetType(), _sField).SetValue(_o, _oValue); }
-            public static object get(object _o, string _sField) { return find(_o.GetType(), _sField).GetValue(_o); }
-
-            static FieldInfo find(Type _t, string _sField)
-            {
-                for (Type t = _t; t != null; t = t.BaseType)
-                {
-                    FieldInfo f = t.GetField(_sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                    if (f != null) return f;
-                }
-                throw new MissingFieldException(_t.Name, _sField);
-            }
+            Scene.set(_oMatch, "m_fTimersTime", _fSeconds);
         }
     }
 }

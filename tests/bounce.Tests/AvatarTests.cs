@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using bounce;
@@ -14,6 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Record = Gridly.Internal.Record;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
@@ -358,43 +358,15 @@ namespace bounce.Tests
                 p.m_pageDown = Scene.child(o, "Down");
             });
         }
-
-        public static void setAll(object _o, params (string, object)[] _aoFields)
-        {
-            foreach ((string sName, object oValue) in _aoFields) set(_o, sName, oValue);
-        }
-
-        /// <summary>Sets a serialized field, private ones of base classes too, as the scene hands it in.</summary>
-        public static void set(object _o, string _sField, object _oValue)
-        {
-            field(_o, _sField).SetValue(_o, _oValue);
-        }
-
-        public static T get<T>(object _o, string _sField)
-        {
-            return (T)field(_o, _sField).GetValue(_o);
-        }
-
-        static FieldInfo field(object _o, string _sField)
-        {
-            for (Type t = _o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(_sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(_o.GetType().Name, _sField);
-        }
     }
 
     public class AvatarTests : IDisposable
     {
-        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_avatars_" + Guid.NewGuid().ToString("N"));
+        private readonly DataFolder m_oFolder = new DataFolder();
 
         public AvatarTests()
         {
             EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
         }
 
         public void Dispose()
@@ -403,8 +375,7 @@ namespace bounce.Tests
             ReInput.reset();
             Project.singleton = null;
             Cursor.visible = true;
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         // ================================================================ //
@@ -445,7 +416,7 @@ namespace bounce.Tests
             oWorld.tap("UICancel");
 
             // The nickname and the number through their pop-ups: the next one of each.
-            RTLTextMeshPro oNickname = AvatarWorld.get<RTLTextMeshPro>(oEditor, "m_oNickname");
+            RTLTextMeshPro oNickname = Scene.get<RTLTextMeshPro>(oEditor, "m_oNickname");
             string sNickname = oNickname.text;
             oEditor.onNicknamePressed();
             oWorld.tap("UIDown");
@@ -544,7 +515,7 @@ namespace bounce.Tests
             FormationPosition oMarker = oEditor.m_oPlayersParent.GetChild(0).GetComponent<FormationPosition>();
             typeof(FormationPosition).GetMethod("OnMouseDrag", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(oMarker, null);
             near(new[] { vTarget }, new[] { oMarker.transform.localPosition });
-            oData = AvatarWorld.get<FormationData>(oEditor, "m_oData");
+            oData = Scene.get<FormationData>(oEditor, "m_oData");
             oData.interpolatePositions(Vector3.zero, (int)FormationData.AttackMovement.ALL, avSpots, FormationData.Mirror.None);
             near(new[] { new Vector3(1f / 15f, 0f, 1f / 15f) }, avSpots.Take(1));
         }

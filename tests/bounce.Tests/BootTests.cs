@@ -12,13 +12,11 @@ namespace bounce.Tests
     /// <summary>The game's boot as the host builds it (host/Boot.cs), each new Boot a new run of the program.</summary>
     public class BootTests : IDisposable
     {
-        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_boot_" + Guid.NewGuid().ToString("N"));
+        private readonly DataFolder m_oFolder = new DataFolder();
 
         public BootTests()
         {
             EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
         }
 
         public void Dispose()
@@ -27,8 +25,7 @@ namespace bounce.Tests
             ReInput.reset();
             Project.singleton = null;
             Cursor.visible = true;
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         /// <summary>A new run of the program: the boot built, switched on and run for a second.</summary>
@@ -57,7 +54,7 @@ namespace bounce.Tests
         public void FirstRunWritesTheDefaultSaveAndReachesTheRookiePickThenTheSavedFavouriteLeadsToTheMainMenu()
         {
             Boot oBoot = run();
-            Assert.True(File.Exists(Path.Combine(m_sData, "save.dat")));
+            Assert.True(File.Exists(Path.Combine(m_oFolder.m_sPath, "save.dat")));
             Assert.Equal(3, SceneSingleton<AvatarManager>.Instance.getAvatars(eAvatarFilter.BUNDLED).Count);
             Assert.Equal(32, SceneSingleton<BasketTeamManager>.Instance.getTeams().Count);
             Assert.Equal("RookiePick", oBoot.activeState().name);

@@ -1,11 +1,11 @@
 using System.Linq;
-using System.Reflection;
 using bounce;
 using Rewired;
 using RTLTMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
@@ -50,11 +50,6 @@ namespace bounce.Tests
             tap("UISubmit", aoPads);
             _oInput.AllowPlayerJoining(false);
             return aoPads;
-        }
-
-        static void set(object _o, string _sField, object _oValue)
-        {
-            _o.GetType().GetField(_sField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_o, _oValue);
         }
 
         /// <summary>The remap screen as the scene holds it: one label per control, the "press a key" panel and its text, the remap button.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using bounce;
 using Gridly;
 using Gridly.Internal;
@@ -10,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 using Record = Gridly.Internal.Record;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
@@ -28,27 +28,6 @@ namespace bounce.Tests
         // ================================================================ //
         // SCENE
         // ================================================================ //
-
-        /// <summary>Sets a serialized field, private ones of base classes too, as the scene would.</summary>
-        private static void set(object _o, string _sField, object _oValue)
-        {
-            field(_o, _sField).SetValue(_o, _oValue);
-        }
-
-        private static T get<T>(object _o, string _sField)
-        {
-            return (T)field(_o, _sField).GetValue(_o);
-        }
-
-        private static FieldInfo field(object _o, string _sField)
-        {
-            for (Type t = _o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(_sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(_o.GetType().Name, _sField);
-        }
 
         private static T asset<T>(string _sName) where T : ScriptableObject
         {

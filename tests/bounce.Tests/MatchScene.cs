@@ -6,6 +6,7 @@ using System.Reflection;
 using bounce;
 using UnityEngine;
 using UnityEngine.UI;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
@@ -40,8 +41,7 @@ namespace bounce.Tests
         /// <summary>The pad of player 0 (team 0's human in the default settings), attached by start().</summary>
         public Rewired.Joystick m_oPad;
 
-        readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_match_" + Guid.NewGuid().ToString("N"));
+        readonly DataFolder m_oFolder = new DataFolder();
         readonly TextWriter m_oOldError = Console.Error;
         readonly StringWriter m_oErrors = new StringWriter();
 
@@ -56,7 +56,6 @@ namespace bounce.Tests
         {
             Rewired.ReInput.reset();
             UnityEngine.Random.InitState(_iSeed);
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
             Console.SetError(m_oErrors);
 
             m_oScene = Scene.root("scene");
@@ -145,8 +144,7 @@ namespace bounce.Tests
             foreach (string s in new[] { "TEAM_1_NAME", "TEAM_2_NAME", "TEAM_1_CUT_NAME", "TEAM_2_CUT_NAME" }) Localization.removeGlobaVariable(s);
             EngineLoop.Reset();
             Rewired.ReInput.reset();
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         static T SceneSingletonOf<T>() where T : MonoBehaviour { return SceneSingleton<T>.Instance; }
@@ -184,7 +182,7 @@ namespace bounce.Tests
             manager<ThemesTransitionMixer>(o =>
             {
                 // The match theme, with one clip, played on two sources.
-                Type tRegister = typeof(ThemesTransitionMixer).GetNestedType("ThemeRegister", FLAGS);
+                Type tRegister = typeof(ThemesTransitionMixer).GetNestedType("ThemeRegister", BindingFlags.NonPublic);
                 object oRegister = Activator.CreateInstance(tRegister, true);
                 set(oRegister, "m_aoThemes", new List<AudioClip> { new AudioClip { name = "Match theme" } });
                 object oPair = Activator.CreateInstance(typeof(Pair<,>).MakeGenericType(typeof(eMusicThemesType), tRegister), eMusicThemesType.MatchTheme, oRegister);
@@ -728,69 +726,6 @@ namespace bounce.Tests
                 Scene.add<ActivateObject>(m_dStates[s].gameObject, o => o.m_oObject = oEnd);
                 Scene.add<ActivateObject>(m_dStates[s].gameObject, o => { o.m_oObject = oEnd; o.m_bActive = false; o.m_bStartOrEnd = false; });
             }
-        }
-
-        // ================================================================ //
-        // HELPERS
-        // ================================================================ //
-
-        const BindingFlags FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        /// <summary>Sets a field, private or not, as the scene would have serialized it.</summary>
-        public static void set(object _o, string _sField, object _oValue)
-        {
-            for (Type t = _o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(_sField, FLAGS | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(_o, _oValue); return; }
-            }
-            throw new MissingFieldException(_o.GetType().Name, _sField);
-        }
-
-        public static T get<T>(object _o, string _sField)
-        {
-            for (Type t = _o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(_sField, FLAGS | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(_o);
-            }
-            throw new MissingFieldException(_o.GetType().Name, _sField);
-        }
-
-        /// <summary>
-        /// Gives every serialized reference of _o to a plain engine object that is still empty (a
-        /// GameObject, a Transform, an engine or text component) an object of its own below _o,
-        /// named after the field, as the scene's plain pieces would be.
-        /// </summary>
-        public static void fill(Component _o) { fill(_o, new string[0]); }
-
-        public static void fill(Component _o, params string[] _asSkip)
-        {
-            for (Type t = _o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(FLAGS | BindingFlags.DeclaredOnly))
-                {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || _asSkip.Contains(f.Name)) continue;
-                    Type tField = f.FieldType;
-                    if (!isPlain(tField) || (f.GetValue(_o) is UnityEngine.Object oValue && oValue != null)) continue;
-                    GameObject oChild = tField == typeof(RectTransform) || typeof(Graphic).IsAssignableFrom(tField) || typeof(Selectable).IsAssignableFrom(tField)
-                        ? new GameObject(f.Name, typeof(RectTransform)) : new GameObject(f.Name);
-                    oChild.transform.SetParent(_o.transform, false);
-                    f.SetValue(_o, tField == typeof(GameObject) ? oChild : tField == typeof(Transform) || tField == typeof(RectTransform) ? oChild.transform : (object)oChild.AddComponent(tField));
-                }
-            }
-        }
-
-        /// <summary>
-        /// Stand-in gap, pending the lead: a serialized AnimationCurve the stand-in's serializer
-        /// made holds no key array, where the engine's holds an empty one. They get an empty curve.
-        /// </summary>
-        static bool isPlain(Type _t)
-        {
-            if (_t == typeof(GameObject) || _t == typeof(Transform) || _t == typeof(RectTransform)) return true;
-            if (!typeof(Component).IsAssignableFrom(_t) || _t.IsAbstract) return false;
-            string sNamespace = _t.Namespace ?? "";
-            return sNamespace.StartsWith("UnityEngine") || sNamespace == "TMPro" || sNamespace == "RTLTMPro";
         }
     }
 }

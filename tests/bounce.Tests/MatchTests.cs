@@ -63,7 +63,7 @@ namespace bounce.Tests
             Assert.True(play(oMatch, () => oMatch.isIn("secondHalfEnded"), 60f));
             Assert.Equal(4, oMatch.state.m_iPeriod);
             Assert.False(oMatch.state.m_bMatchFinished);
-            Assert.True(MatchScene.get<GameObject>(oMatch.m_oEndMatchUI, "m_oTitleOvertime").activeSelf);
+            Assert.True(Scene.get<GameObject>(oMatch.m_oEndMatchUI, "m_oTitleOvertime").activeSelf);
             Assert.True(play(oMatch, () => oMatch.isIn("jumpBall"), 10f));
 
             // In overtime player 0 shoots as soon as he holds the ball: his team scores 2.
@@ -80,9 +80,9 @@ namespace bounce.Tests
             Assert.True(oMatch.state.m_bMatchFinished);
             Assert.Equal(-1, oMatch.state.getWinner());
             Assert.True(oMatch.m_oEndMatchUI.isActiveAndEnabled);
-            Assert.Equal("2", MatchScene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreLeft").text);
-            Assert.Equal("0", MatchScene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreRight").text);
-            Assert.True(MatchScene.get<GameObject>(oMatch.m_oEndMatchUI, "m_oTitleEndMatch").activeSelf);
+            Assert.Equal("2", Scene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreLeft").text);
+            Assert.Equal("0", Scene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreRight").text);
+            Assert.True(Scene.get<GameObject>(oMatch.m_oEndMatchUI, "m_oTitleEndMatch").activeSelf);
             Assert.Equal("", oMatch.errors);
         }
 
@@ -122,7 +122,7 @@ namespace bounce.Tests
             Assert.True(oMatch.state.m_bMatchFinished);
             Assert.False(oGameplay.BallInPlay);
             Assert.True(oMatch.m_oEndMatchUI.isActiveAndEnabled);
-            Assert.Equal("2", MatchScene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreLeft").text);
+            Assert.Equal("2", Scene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oEndMatchUI, "m_oScoreLeft").text);
 
             // The rematch button: the match starts again from its intro, with no score, in the
             // first period, and is played again.
@@ -197,7 +197,7 @@ namespace bounce.Tests
             Assert.False(oState.isPossessionEnded());
 
             // The period's end comes first: its time shows, with tenths below 5 s.
-            MatchScene.set(oState, "m_fPeriodElapsedTime", 16.5f);
+            Scene.set(oState, "m_fPeriodElapsedTime", 16.5f);
             Assert.Equal(3.5f, oState.getPossessionTimeLeft());
             Assert.Equal("3.5", oState.getPossessionTimeLeftFormatted());
 
@@ -206,7 +206,7 @@ namespace bounce.Tests
             Assert.True(oState.isPossessionEnded());
             Assert.Equal("0.0", oState.getPossessionTimeLeftFormatted());
             Assert.False(oState.isPeriodTimeEnded());
-            MatchScene.set(oState, "m_fPeriodElapsedTime", 20f);
+            Scene.set(oState, "m_fPeriodElapsedTime", 20f);
             Assert.True(oState.isPeriodTimeEnded());
         }
 
@@ -298,8 +298,8 @@ namespace bounce.Tests
             // The computer's charge: a chunk drawn by weight, then a place in it. Weights 1, 2, 1
             // and a draw of half the total pick the second chunk.
             var oPercentages = new HitsManager.ChargingBarPercentages();
-            MatchScene.set(oPercentages, "m_fTotalProvabilityPercent", 0.5f);
-            MatchScene.set(oPercentages, "m_fChunkPercent", 0.5f);
+            Scene.set(oPercentages, "m_fTotalProvabilityPercent", 0.5f);
+            Scene.set(oPercentages, "m_fChunkPercent", 0.5f);
             var aoWeights = new List<AIDifficulty.ChargingBarChunkProbabilities.ChunkProbability>();
             foreach (float f in new[] { 1f, 2f, 1f }) aoWeights.Add(new AIDifficulty.ChargingBarChunkProbabilities.ChunkProbability(f));
             Assert.Equal(0.35f, HitsManager.getRandomChargeLevel(oBar, aoWeights, oPercentages), 4);

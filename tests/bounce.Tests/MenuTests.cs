@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using bounce;
 using Rewired;
 using TMPro;
@@ -10,44 +8,29 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
     public class MenuTests : IDisposable
     {
-        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_menus_" + Guid.NewGuid().ToString("N"));
+        private readonly DataFolder m_oFolder = new DataFolder();
         private readonly string m_sOldScene = SceneManager.GetActiveScene().name;
 
         public MenuTests()
         {
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
             ReInput.reset();
         }
 
         public void Dispose()
         {
             SceneManager.LoadScene(m_sOldScene);
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         // ================================================================ //
         // SCENE
         // ================================================================ //
-
-        /// <summary>Sets a serialized field, private ones included, as the scene hands it in.</summary>
-        private static void set(object _o, string _sField, object _oValue)
-        {
-            for (Type t = _o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo oField = t.GetField(_sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (oField == null) continue;
-                oField.SetValue(_o, _oValue);
-                return;
-            }
-            throw new MissingFieldException(_o.GetType().Name, _sField);
-        }
 
         private static T add<T>(GameObject _oParent, string _sName, Action<T> _oSetup = null) where T : Component
         {

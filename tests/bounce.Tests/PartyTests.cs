@@ -27,23 +27,23 @@ namespace bounce.Tests
         static PartyManager party(MatchScene _oMatch, ePartyModifier[] _aeModifiers, ePartyModifier _eLocked = ePartyModifier.None)
         {
             PartyManager oParty = _oMatch.m_oScene.GetComponentInChildren<PartyManager>(true);
-            GameObject oMachine = MatchScene.get<State>(oParty, "m_oStateIdle").transform.parent.gameObject;
-            MatchScene.set(oParty, "m_aoPartyElementsAll", _aeModifiers.Select(e =>
+            GameObject oMachine = Scene.get<State>(oParty, "m_oStateIdle").transform.parent.gameObject;
+            Scene.set(oParty, "m_aoPartyElementsAll", _aeModifiers.Select(e =>
             {
                 State oState = Scene.state(oMachine, e.ToString());
                 oState.gameObject.AddComponent(typeof(PartyModifier).Assembly.GetType("bounce." + e));
                 return new PartyElement { m_ePartyModifier = e, m_oState = oState, m_bUnlocked = e != _eLocked, m_oIcon = new Sprite(), m_oTutorial = Scene.child(oState.gameObject, "tutorial") };
             }).ToList());
-            foreach (string s in new[] { "m_oCanvas", "m_oTutorialRoot" }) MatchScene.get<GameObject>(oParty, s).SetActive(false);
-            MatchScene.set(oParty, "m_aoElementsUI", new List<PartyElementUI> { Scene.add<PartyElementUI>(Scene.child(oParty.gameObject, "tile"), o =>
+            foreach (string s in new[] { "m_oCanvas", "m_oTutorialRoot" }) Scene.get<GameObject>(oParty, s).SetActive(false);
+            Scene.set(oParty, "m_aoElementsUI", new List<PartyElementUI> { Scene.add<PartyElementUI>(Scene.child(oParty.gameObject, "tile"), o =>
             {
-                MatchScene.fill(o);
+                Scene.fill(o);
                 Scene.add<CountingEvent>(o.m_oSelectEvents);
             }) });
 
             State oTutorial = Scene.state(_oMatch.m_oGameplay.gameObject, "partyTutorial");
             Scene.add<UpdatePartyModeTutorial>(oTutorial.gameObject);
-            MatchScene.set(_oMatch.m_dStates["startPeriod"].GetComponent<UpdatePartyMode>(), "m_oTutorial", oTutorial);
+            Scene.set(_oMatch.m_dStates["startPeriod"].GetComponent<UpdatePartyMode>(), "m_oTutorial", oTutorial);
             _oMatch.m_dStates["partyTutorial"] = oTutorial;
 
             CourtManager oCourt = _oMatch.m_oCourt;
@@ -56,25 +56,25 @@ namespace bounce.Tests
             oCourt.m_aoLidDisable = objects(o, "lidDisable", 2);
             oCourt.m_aoLineShrinkEvent = objects(o, "lineShrink", 2, true).ToArray();
             oCourt.m_aoLineGrowEvent = objects(o, "lineGrow", 2, true).ToArray();
-            MatchScene.set(oCourt, "m_ao3PointerAnimators", objects(o, "3pointer", 2).Select(g => g.AddComponent<Animator>()).ToList());
+            Scene.set(oCourt, "m_ao3PointerAnimators", objects(o, "3pointer", 2).Select(g => g.AddComponent<Animator>()).ToList());
             var aeSizes = (CourtManager.eSize3Pointer[])Enum.GetValues(typeof(CourtManager.eSize3Pointer));
-            MatchScene.set(oCourt, "m_ao3PointerAnims", aeSizes.SelectMany(a => aeSizes.Select(b => new CourtManager.Animation3Pointer { m_oFrom = a, m_oTo = b, m_sAnim = a + "To" + b })).ToList());
+            Scene.set(oCourt, "m_ao3PointerAnims", aeSizes.SelectMany(a => aeSizes.Select(b => new CourtManager.Animation3Pointer { m_oFrom = a, m_oTo = b, m_sAnim = a + "To" + b })).ToList());
 
             InGameUI oHud = _oMatch.m_oScene.GetComponentInChildren<InGameUI>(true);
             o = oHud.gameObject;
-            MatchScene.set(oHud, "m_aoBoost", objects(o, "boost", 2));
-            MatchScene.set(oHud, "m_aoBoost_text", objects(o, "boostText", 2).Select(g => g.AddComponent<RTLTextMeshPro>()).ToList());
-            MatchScene.set(oHud, "m_aoBoost_scale", objects(o, "boostScale", 2).Select(g => g.transform).ToList());
+            Scene.set(oHud, "m_aoBoost", objects(o, "boost", 2));
+            Scene.set(oHud, "m_aoBoost_text", objects(o, "boostText", 2).Select(g => g.AddComponent<RTLTextMeshPro>()).ToList());
+            Scene.set(oHud, "m_aoBoost_scale", objects(o, "boostScale", 2).Select(g => g.transform).ToList());
             List<GameObject> aoStars = objects(o, "star", 4);
             aoStars.ForEach(g => g.SetActive(false));
-            MatchScene.set(oHud, "m_aoBoost_stars", aoStars);
-            MatchScene.set(oHud, "m_aoBoost_starsHide", objects(o, "starHide", 4));
-            MatchScene.set(oHud, "m_aoExtraScoreZones", objects(o, "zone", 2).Select(g => { g.SetActive(false); return Scene.add<ExtraScoreZoneUI>(g, MatchScene.fill); }).ToList());
+            Scene.set(oHud, "m_aoBoost_stars", aoStars);
+            Scene.set(oHud, "m_aoBoost_starsHide", objects(o, "starHide", 4));
+            Scene.set(oHud, "m_aoExtraScoreZones", objects(o, "zone", 2).Select(g => { g.SetActive(false); return Scene.add<ExtraScoreZoneUI>(g, Scene.fill); }).ToList());
 
             foreach (PlayerEntity oPlayer in _oMatch.m_aoPlayers)
             {
-                MatchScene.set(oPlayer, "m_oPlayerMoveBallAIRulesetAppendix", Scene.add<AIRulesAgentAppendix>(MatchScene.get<PlayerMoveBallAI>(oPlayer, "m_oPlayerMoveBallAI").gameObject));
-                MatchScene.set(oPlayer, "m_oPlayerMoveWithoutBallAIRulesetAppendix", Scene.add<AIRulesAgentAppendix>(MatchScene.get<PlayerFollowFormation>(oPlayer, "m_oPlayerFollowFormation").gameObject));
+                Scene.set(oPlayer, "m_oPlayerMoveBallAIRulesetAppendix", Scene.add<AIRulesAgentAppendix>(Scene.get<PlayerMoveBallAI>(oPlayer, "m_oPlayerMoveBallAI").gameObject));
+                Scene.set(oPlayer, "m_oPlayerMoveWithoutBallAIRulesetAppendix", Scene.add<AIRulesAgentAppendix>(Scene.get<PlayerFollowFormation>(oPlayer, "m_oPlayerFollowFormation").gameObject));
                 oPlayer.m_oPlayerStunned.m_asFalls = new[] { "live", "boom", "electro" }.Select(s => new PlayerStunned.sFallData { m_sAnimation = s, m_fDuration = 1f, m_oTimeNToSpeedN = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)) }).ToArray();
             }
             _oMatch.m_oCommon.activatePartyMode();
@@ -132,7 +132,7 @@ namespace bounce.Tests
             oMatch.start();
             SaveManager.saveData.m_aePartyModifiersBanned.Add(ePartyModifier.HurryUp);
             InGameUI oHud = oMatch.m_oScene.GetComponentInChildren<InGameUI>();
-            GameObject oIcon = MatchScene.get<GameObject>(oHud, "m_oPartyIconCanvas");
+            GameObject oIcon = Scene.get<GameObject>(oHud, "m_oPartyIconCanvas");
 
             // After the intro the draw shows a tile for each unlocked modifier, the banned one
             // marked, and has drawn the only one allowed; nothing plays yet.
@@ -152,11 +152,11 @@ namespace bounce.Tests
             Assert.Equal(1, plays(oParty.GetPartyElementUI(0).m_oSelectEvents));
             Assert.IsType<GoldStreak>(oParty.EnabledPartyModifier);
             Assert.True(oIcon.activeSelf);
-            Assert.Same(oParty.GetPartyElement().m_oIcon, MatchScene.get<UnityEngine.UI.Image>(oHud, "m_oPartyIcon").sprite);
-            Assert.True(MatchScene.get<GameObject>(oParty, "m_oTutorialRoot").activeSelf && oParty.GetPartyElement().m_oTutorial.activeSelf);
+            Assert.Same(oParty.GetPartyElement().m_oIcon, Scene.get<UnityEngine.UI.Image>(oHud, "m_oPartyIcon").sprite);
+            Assert.True(Scene.get<GameObject>(oParty, "m_oTutorialRoot").activeSelf && oParty.GetPartyElement().m_oTutorial.activeSelf);
             oMatch.tap("UISubmit");
             Assert.True(oMatch.isIn("jumpBall"));
-            Assert.False(oParty.isVisible() || MatchScene.get<GameObject>(oParty, "m_oTutorialRoot").activeSelf);
+            Assert.False(oParty.isVisible() || Scene.get<GameObject>(oParty, "m_oTutorialRoot").activeSelf);
 
             // Gold streak: team 0's first basket scores 2, its second in a row 3, and the HUD
             // shows the streak.
@@ -164,13 +164,13 @@ namespace bounce.Tests
             Assert.Equal(2, oMatch.state.m_aiScore[0]);
             Assert.True(play(oMatch, () => oMatch.state.m_aiScore[0] > 2, 60f));
             Assert.Equal(new[] { 5, 0 }, oMatch.state.m_aiScore);
-            Assert.Equal("+2", MatchScene.get<RTLTextMeshPro>(oHud, "m_oGoldenText_Left").text);
+            Assert.Equal("+2", Scene.get<RTLTextMeshPro>(oHud, "m_oGoldenText_Left").text);
 
             // The period's end switches the modifier off; the next period draws again.
             Assert.True(play(oMatch, () => oMatch.isIn("periodEnded"), 90f));
             EngineLoop.Frame();
             Assert.Null(oParty.EnabledPartyModifier);
-            Assert.False(oIcon.activeSelf || MatchScene.get<GameObject>(oHud, "m_oGolden_Left").activeSelf);
+            Assert.False(oIcon.activeSelf || Scene.get<GameObject>(oHud, "m_oGolden_Left").activeSelf);
             Assert.True(oMatch.runUntil(() => oMatch.isIn("partyTutorial"), 10f));
             Assert.Equal(2, plays(oParty.GetPartyElementUI(0).m_oSelectEvents));
             Assert.Equal("", oMatch.errors);
@@ -290,7 +290,7 @@ namespace bounce.Tests
             enable(oParty, ePartyModifier.BoostTheShot);
             Assert.Equal(8f, oState.m_fMaxPossessionTime);
             foreach (PlayerEntity o in oMatch.m_aoPlayers) o.transform.position = new Vector3(0f, 0f, 30f);
-            List<GameObject> aoStars = MatchScene.get<List<GameObject>>(oHud, "m_aoBoost_stars");
+            List<GameObject> aoStars = Scene.get<List<GameObject>>(oHud, "m_aoBoost_stars");
             Assert.True(oMatch.runUntil(() => aoStars.All(o => o.activeSelf), 9f));
             foreach (GameObject o in aoStars)
             {
@@ -299,7 +299,7 @@ namespace bounce.Tests
             }
             oPlayer.transform.position = new Vector3(0f, 0f, 30f);
             Assert.Equal(new[] { 5, 2 }, new[] { oParty.calculatePoints(2, oPlayer), oParty.calculatePoints(2, oRival) });
-            RTLTextMeshPro oBoost = MatchScene.get<List<RTLTextMeshPro>>(oHud, "m_aoBoost_text")[0];
+            RTLTextMeshPro oBoost = Scene.get<List<RTLTextMeshPro>>(oHud, "m_aoBoost_text")[0];
             Assert.Equal("+3", oBoost.text);
             EngineLoop.Run((int)(1.1f / EngineLoop.frameTime));
             Assert.Equal(4, oParty.calculatePoints(2, oPlayer));
@@ -307,14 +307,14 @@ namespace bounce.Tests
             oParty.scored(oPlayer);
             EngineLoop.Frame();
             Assert.Equal(2, oParty.calculatePoints(2, oPlayer));
-            Assert.False(MatchScene.get<List<GameObject>>(oHud, "m_aoBoost")[0].activeSelf);
+            Assert.False(Scene.get<List<GameObject>>(oHud, "m_aoBoost")[0].activeSelf);
 
             // Extra score zones: a zone with a bonus of 1 to 3 appears; a shot from inside it
             // carries the bonus, which the basket adds; from outside none.
             enable(oParty, ePartyModifier.ExtraScoreZones);
-            ExtraScoreZoneUI oZone = MatchScene.get<List<ExtraScoreZoneUI>>(oHud, "m_aoExtraScoreZones")[0];
+            ExtraScoreZoneUI oZone = Scene.get<List<ExtraScoreZoneUI>>(oHud, "m_aoExtraScoreZones")[0];
             Assert.True(oMatch.runUntil(() => oZone.gameObject.activeSelf, 2.6f));
-            int iBonus = int.Parse(MatchScene.get<TMPro.TMP_Text>(oZone, "m_oBonus").text);
+            int iBonus = int.Parse(Scene.get<TMPro.TMP_Text>(oZone, "m_oBonus").text);
             Assert.InRange(iBonus, 1, 3);
             oPlayer.transform.position = ((Vector2)oZone.transform.localPosition).toVector3xz();
             oPlayer.markShotPosition();
@@ -331,12 +331,12 @@ namespace bounce.Tests
             using var oMatch = new MatchScene();
             PartyManager oParty = party(oMatch, new[] { ePartyModifier.Dynamic3PointSize, ePartyModifier.FoldingRim, ePartyModifier.BoomBall, ePartyModifier.LiveBall });
             T modifier<T>() where T : PartyModifier { return oMatch.m_oScene.GetComponentInChildren<T>(true); }
-            MatchScene.set(modifier<Dynamic3PointSize>(), "m_afTimeToChange", new Vector2(0.5f, 0.5f));
-            MatchScene.set(modifier<FoldingRim>(), "m_vMinMaxTimeUnfolded", new Vector2(0.2f, 1.5f));
-            MatchScene.set(modifier<BoomBall>(), "m_vMinMaxTimeStart", new Vector2(1f, 1f));
-            MatchScene.set(modifier<BoomBall>(), "m_vMinMaxTimeExplode", new Vector2(0.5f, 0.5f));
-            MatchScene.set(modifier<LiveBall>(), "m_vMinMaxTimeStart", new Vector2(1.5f, 1.5f));
-            MatchScene.set(modifier<LiveBall>(), "m_vWarningTime", new Vector2(0.5f, 0.5f));
+            Scene.set(modifier<Dynamic3PointSize>(), "m_afTimeToChange", new Vector2(0.5f, 0.5f));
+            Scene.set(modifier<FoldingRim>(), "m_vMinMaxTimeUnfolded", new Vector2(0.2f, 1.5f));
+            Scene.set(modifier<BoomBall>(), "m_vMinMaxTimeStart", new Vector2(1f, 1f));
+            Scene.set(modifier<BoomBall>(), "m_vMinMaxTimeExplode", new Vector2(0.5f, 0.5f));
+            Scene.set(modifier<LiveBall>(), "m_vMinMaxTimeStart", new Vector2(1.5f, 1.5f));
+            Scene.set(modifier<LiveBall>(), "m_vWarningTime", new Vector2(0.5f, 0.5f));
             BallEntity oBall = oMatch.m_oBall;
             foreach (GameObject o in new[] { oBall.m_oBoomBallPrepare, oBall.m_oBoomBallActivate, oBall.m_oLiveBallPrepare, oBall.m_oLiveBallActivate }) Scene.add<CountingEvent>(o);
             oMatch.start();
@@ -346,7 +346,7 @@ namespace bounce.Tests
             // The three-point line of each half grows or shrinks on its own clock.
             enable(oParty, ePartyModifier.Dynamic3PointSize);
             Assert.True(oMatch.runUntil(() => Enumerable.Range(0, 2).All(i => plays(oCourt.m_aoLineShrinkEvent[i]) + plays(oCourt.m_aoLineGrowEvent[i]) > 0), 0.6f));
-            List<Animator> aoLines = MatchScene.get<List<Animator>>(oCourt, "m_ao3PointerAnimators");
+            List<Animator> aoLines = Scene.get<List<Animator>>(oCourt, "m_ao3PointerAnimators");
 
             // The rims fold and open each on its own clock; a dunk into a folded rim does not count.
             enable(oParty, ePartyModifier.FoldingRim);

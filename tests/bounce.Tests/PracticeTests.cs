@@ -37,7 +37,7 @@ namespace bounce.Tests
             {
                 // Practice's default settings play "Team 03" against "Team 22".
                 BasketTeamManager oTeams = m_oMatch.m_oScene.GetComponentInChildren<BasketTeamManager>(true);
-                List<BasketTeamContainer> aoTeams = MatchScene.get<List<BasketTeamContainer>>(oTeams, "m_aoBundledTeams");
+                List<BasketTeamContainer> aoTeams = Scene.get<List<BasketTeamContainer>>(oTeams, "m_aoBundledTeams");
                 foreach (int i in new[] { -3, -22 })
                 {
                     BasketTeamContainer o = UnityEngine.Object.Instantiate(aoTeams[0]);
@@ -53,36 +53,36 @@ namespace bounce.Tests
                 PlayerEntity oUser = m_oMatch.m_aoPlayers[0];
                 foreach (string s in new[] { "m_oPlayerJumpBlockShot", "m_oPlayerJumpBlockDunk", "m_oPlayerRebound" })
                 {
-                    PlayerMechanic o = MatchScene.get<PlayerMechanic>(oUser, s);
+                    PlayerMechanic o = Scene.get<PlayerMechanic>(oUser, s);
                     Scene.add<TransitionOnMethod>(o.gameObject, t =>
                     {
                         t.m_oFENVERIXComponent = new FENVERIXComponentGeneric { m_oComponent = o };
                         t.m_sMethod = "isLand";
                         t.m_bResult = true;
-                        t.m_oTargetState = MatchScene.get<PlayerMove>(oUser, "m_oPlayerMove").GetComponent<State>();
+                        t.m_oTargetState = Scene.get<PlayerMove>(oUser, "m_oPlayerMove").GetComponent<State>();
                     });
-                    MatchScene.set(o, "m_aoAnims", new List<PlayerMechanic.AnimationData> { new PlayerMechanic.AnimationData { m_sAnimation = "jump", m_fDuration = 0.6f } });
-                    MatchScene.set(o, "m_fDuration", 0.6f);
-                    MatchScene.set(o, "m_fMaxHeightTime", 0.3f);
-                    MatchScene.set(o, "m_oCurveJump", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)));
-                    MatchScene.set(o, "m_oCurveLateral", LINEAR);
+                    Scene.set(o, "m_aoAnims", new List<PlayerMechanic.AnimationData> { new PlayerMechanic.AnimationData { m_sAnimation = "jump", m_fDuration = 0.6f } });
+                    Scene.set(o, "m_fDuration", 0.6f);
+                    Scene.set(o, "m_fMaxHeightTime", 0.3f);
+                    Scene.set(o, "m_oCurveJump", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)));
+                    Scene.set(o, "m_oCurveLateral", LINEAR);
                 }
                 // With the ball he faces the way he goes.
-                Scene.add<OrientPlayer>(MatchScene.get<PlayerMoveBall>(oUser, "m_oPlayerMoveBall").gameObject);
-                MatchScene.get<PlayerJumpBlockShot>(oUser, "m_oPlayerJumpBlockShot").m_aoBallBlock.Add(new PlayerJumpBlockShot.BallBlockData { m_iWeight = 1, m_vMinMaxAngle = new Vector2(10f, 30f) });
+                Scene.add<OrientPlayer>(Scene.get<PlayerMoveBall>(oUser, "m_oPlayerMoveBall").gameObject);
+                Scene.get<PlayerJumpBlockShot>(oUser, "m_oPlayerJumpBlockShot").m_aoBallBlock.Add(new PlayerJumpBlockShot.BallBlockData { m_iWeight = 1, m_vMinMaxAngle = new Vector2(10f, 30f) });
 
                 m_oStates = Scene.child(m_oMatch.m_oScene, "practice");
                 m_oManager = Scene.add<PracticeManager>(m_oStates);
                 Transform tStart = Scene.child(m_oStates, "playerInitialPos").transform;
                 tStart.position = new Vector3(-4f, 0f, 0f);
-                MatchScene.set(m_oManager, "m_trPlayerInitialPos", tStart);
+                Scene.set(m_oManager, "m_trPlayerInitialPos", tStart);
                 Scene.state(m_oStates, "idle");
                 var aoPractices = new List<PracticeManager.PracticeState>();
                 foreach ((ePractice e, string s) in new[] { (ePractice.ROOKIE, "rookie"), (ePractice.PRO, "pro"), (ePractice.FREE, "free") })
                 {
                     aoPractices.Add(new PracticeManager.PracticeState { m_ePractice = e, m_oState = Scene.state(m_oStates, s) });
                 }
-                MatchScene.set(m_oManager, "m_aoPracticeStates", aoPractices);
+                Scene.set(m_oManager, "m_aoPracticeStates", aoPractices);
                 rookie();
                 pro();
                 // The free practice shows the ball and hands it to the user.
@@ -98,14 +98,14 @@ namespace bounce.Tests
                 Scene.add<UpdateMachine>(oGameplay.gameObject, o => o.m_oMachine = new FENVERIXComponentStateMachine { m_oComponent = m_oMatch.m_oGameplay });
                 State oPractice = Scene.state(oMatchState.gameObject, "practice");
                 Scene.add<UpdateMachine>(oPractice.gameObject, o => o.m_oMachine = new FENVERIXComponentStateMachine { m_oComponent = m_oManager });
-                Scene.add<SetBallInPlay>(oPractice.gameObject, o => MatchScene.set(o, "m_bValue", true));
+                Scene.add<SetBallInPlay>(oPractice.gameObject, o => Scene.set(o, "m_bValue", true));
                 State oFakePause = Scene.state(oMatchState.gameObject, "fakePause");
                 Scene.add<UpdateSingletonMethod>(oFakePause.gameObject, o => o.m_oSingletonCall = new FENVERIXSingletonCall { m_sSingleton = "bounce.PracticeManager", m_sMethod = "updatePracticeInPause" });
                 Scene.add<CheckGameplayMode>(oMatchState.gameObject, o =>
                 {
-                    MatchScene.set(o, "m_oStateMatch", oGameplay);
-                    MatchScene.set(o, "m_oStatePractice", oPractice);
-                    MatchScene.set(o, "m_oStatePracticeFakePause", oFakePause);
+                    Scene.set(o, "m_oStateMatch", oGameplay);
+                    Scene.set(o, "m_oStatePractice", oPractice);
+                    Scene.set(o, "m_oStatePracticeFakePause", oFakePause);
                 });
             }
 
@@ -120,7 +120,7 @@ namespace bounce.Tests
 
             static Action<GameObject> with<T>(params (string, object)[] _aoFields) where T : Component
             {
-                return o => Scene.add<T>(o, c => { foreach ((string s, object v) in _aoFields) MatchScene.set(c, s, v); });
+                return o => Scene.add<T>(o, c => { foreach ((string s, object v) in _aoFields) Scene.set(c, s, v); });
             }
 
             static Action<GameObject> giveBall(int _iTeam, int _iPlayer)
@@ -161,7 +161,7 @@ namespace bounce.Tests
                 step("rookie", "intercept", giveBall(1, 0), with<PracticeIntercept>());
                 place(1, 1, 2f, "intercept")(oPlaceReceiver.gameObject);
                 PracticeShootRebound oMiss = ScriptableObject.CreateInstance<PracticeShootRebound>();
-                MatchScene.set(oMiss, "m_oPreset", new PresetPoint.PresetValues { m_v3Target = new Vector3(3f, 3f, 0f) });
+                Scene.set(oMiss, "m_oPreset", new PresetPoint.PresetValues { m_v3Target = new Vector3(3f, 3f, 0f) });
                 step("rookie", "rebound", giveBall(1, 0), with<PracticeJump>(("m_fTimeToShoot", 0.2f), ("m_oShootBehaviour", oMiss)));
                 step("rookie", "reboundPause", with<PracticeFakePause>(("m_fTimeToPause", 0.3f), ("m_sInputToWait", "action4"), ("m_eMachanicToChange", PracticeManager.eFakePauseToState.REBOUND), ("m_bJumpToNextOnPause", false)));
                 step("rookie", "dunk", giveBall(0, 0), with<PracticeDunk>());
@@ -198,21 +198,21 @@ namespace bounce.Tests
                 InGameUI oUI = m_oMatch.m_oScene.GetComponentInChildren<InGameUI>(true);
                 GameObject oTarget = Scene.child(oUI.gameObject, "moveTarget");
                 oTarget.SetActive(false);
-                MatchScene.set(oUI, "m_oPracticeMoveTarget", Scene.add<PracticeTarget>(oTarget, o => MatchScene.set(o, "m_oAnimator", Scene.add<Animator>(oTarget))));
-                GameObject oArea = MatchScene.get<GameObject>(oUI, "m_oPracticeArea");
+                Scene.set(oUI, "m_oPracticeMoveTarget", Scene.add<PracticeTarget>(oTarget, o => Scene.set(o, "m_oAnimator", Scene.add<Animator>(oTarget))));
+                GameObject oArea = Scene.get<GameObject>(oUI, "m_oPracticeArea");
                 oArea.AddComponent<RectTransform>();
                 oArea.AddComponent<SphereCollider>();
                 oArea.AddComponent<Rigidbody>();
-                Scene.add<PracticeAreaCollider>(oArea, o => MatchScene.set(o, "m_oAnimatior", Scene.add<Animator>(oArea)));
+                Scene.add<PracticeAreaCollider>(oArea, o => Scene.set(o, "m_oAnimatior", Scene.add<Animator>(oArea)));
                 GameObject oPause = new GameObject("pauseButton", typeof(RectTransform));
                 oPause.transform.SetParent(oUI.transform, false);
                 oPause.SetActive(false);
                 m_oPauseButton = Scene.add<PracticePauseButton>(oPause, o =>
                 {
-                    MatchScene.set(o, "m_oAnimator", Scene.add<Animator>(oPause));
-                    MatchScene.set(o, "m_oText", Scene.add<TextMeshProUGUI>(Scene.child(oPause, "text")));
+                    Scene.set(o, "m_oAnimator", Scene.add<Animator>(oPause));
+                    Scene.set(o, "m_oText", Scene.add<TextMeshProUGUI>(Scene.child(oPause, "text")));
                 });
-                MatchScene.set(oUI, "m_oPauseButton", m_oPauseButton);
+                Scene.set(oUI, "m_oPauseButton", m_oPauseButton);
             }
 
             /// <summary>A dunk of the player's: jump, dunk, hang and fall, or the missed alley-oop, 0.3 s each, from 1 to 3 away from the hoop.</summary>
@@ -325,7 +325,7 @@ namespace bounce.Tests
             // contact with the ball is the body hit the user's colliders would report.
             oMatch.tap("action4");
             Assert.False(oPractice.m_oManager.IsInFakePause);
-            State oJump = MatchScene.get<PlayerJumpBlockShot>(oUser, "m_oPlayerJumpBlockShot").m_oState;
+            State oJump = Scene.get<PlayerJumpBlockShot>(oUser, "m_oPlayerJumpBlockShot").m_oState;
             Assert.True(oPractice.runUntil(() => oJump.m_fTimer > 0.1f, 0.3f));
             Assert.True(oPractice.isIn("block"));
             oUser.bodyHit();
@@ -386,7 +386,7 @@ namespace bounce.Tests
 
             // Smack: team 1's player dunks again every 2 s; only a palmed block of the dunk
             // counts (the body hit stands for the contact the colliders would report).
-            State oJump = MatchScene.get<PlayerJumpBlockDunk>(oUser, "m_oPlayerJumpBlockDunk").m_oState;
+            State oJump = Scene.get<PlayerJumpBlockDunk>(oUser, "m_oPlayerJumpBlockDunk").m_oState;
             for (int i = 0; i < 4; i++)
             {
                 Assert.True(oPractice.walkTo(new Vector2(-10.5f, 0f), 0.3f));
@@ -399,7 +399,7 @@ namespace bounce.Tests
                 Assert.Equal(i, oPractice.m_oProData.m_iSmackedDunks);
                 Assert.True(oPractice.isIn(i < 3 ? "smackDunk" : "placeLob"));
             }
-            Assert.Equal("3 / 3", MatchScene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oScene.GetComponentInChildren<InGameUI>(), "m_oPracticeCounterCountsText").text);
+            Assert.Equal("3 / 3", Scene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oScene.GetComponentInChildren<InGameUI>(), "m_oPracticeCounterCountsText").text);
 
             // Alley-oop: team-mate 1 takes his place, then runs to the hoop to dunk; each arrival
             // is counted, and the third goes on to the last step.
@@ -445,7 +445,7 @@ namespace bounce.Tests
             Assert.Null(oPractice.m_oManager.getActiveChildState().getActiveChildState());
             Assert.Same(oUser, oMatch.m_oBall.PlayerOwner);
             Assert.True(oMatch.m_oBall.gameObject.activeSelf && oUser.isInMoveBall());
-            Assert.IsNotType<PracticeModePositionGetter>(MatchScene.get<IPositionGetter>(SceneSingleton<CameraManager>.Instance.m_oGameplayCamera, "m_oActualPositionGetter"));
+            Assert.IsNotType<PracticeModePositionGetter>(Scene.get<IPositionGetter>(SceneSingleton<CameraManager>.Instance.m_oGameplayCamera, "m_oActualPositionGetter"));
 
             // His shot scores without counting, and nothing is saved completed.
             int iScored = 0;
@@ -479,7 +479,7 @@ namespace bounce.Tests
             using var oPractice = new Practice();
             // The dunk is chosen from where team 1's player stands: facing away from the hoop,
             // there is none.
-            MatchScene.set(oPractice.m_dSteps["smackDunk"].GetComponent<PracticeIADunk>(), "m_bConcreteDunkIndex", false);
+            Scene.set(oPractice.m_dSteps["smackDunk"].GetComponent<PracticeIADunk>(), "m_bConcreteDunkIndex", false);
             oPractice.start(o => o.setPracticePro());
             Assert.True(oPractice.runUntil(() => oPractice.isIn("smackDunk")));
             Assert.Contains("No se ha podido encontrar un dunk", oPractice.m_oMatch.errors);
@@ -493,9 +493,7 @@ namespace bounce.Tests
         [Fact]
         public void RookiePickFromTheSettingsLeavesOnCancelAndAPickGoesBackThereWithoutPractice()
         {
-            string sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-            string sData = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bounce_rookie_" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", sData);
+            using DataFolder oFolder = new DataFolder();
             try
             {
                 // The boot, a first run: the rookie pick; the favourite saved meanwhile.
@@ -538,8 +536,6 @@ namespace bounce.Tests
                 Rewired.ReInput.reset();
                 Gridly.Project.singleton = null;
                 Cursor.visible = true;
-                Environment.SetEnvironmentVariable("BOUNCE_DATA", sOldData);
-                if (System.IO.Directory.Exists(sData)) System.IO.Directory.Delete(sData, true);
             }
         }
     }

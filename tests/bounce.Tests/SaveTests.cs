@@ -10,23 +10,20 @@ namespace bounce.Tests
 {
     public class SaveTests : IDisposable
     {
-        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_save_" + Guid.NewGuid().ToString("N"));
+        private readonly DataFolder m_oFolder = new DataFolder();
         private int m_iLoadsDone;
 
         public SaveTests()
         {
             EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
-        private string savePath => Path.Combine(m_sData, "save.dat");
+        private string savePath => Path.Combine(m_oFolder.m_sPath, "save.dat");
 
         /// <summary>A new run: the engine's state cleared, a new SaveManager in the scene, and the load InitializeBasic makes.</summary>
         private SaveData newRun()
@@ -99,7 +96,7 @@ namespace bounce.Tests
         [Fact]
         public void LoadOfAnOlderSaveKeepsTheMissingDefaultsAndAnUnreadableSaveIsLeftAlone()
         {
-            Directory.CreateDirectory(m_sData);
+            Directory.CreateDirectory(m_oFolder.m_sPath);
             var oSelector = new SurrogateSelector();
             oSelector.AddSurrogate(typeof(SaveData), new StreamingContext(StreamingContextStates.All), new OlderSave());
             using (FileStream oStream = File.Create(savePath))

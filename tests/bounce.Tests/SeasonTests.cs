@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using bounce;
 using UnityEngine;
 using Xunit;
+using static bounce.Tests.Scene;
 
 namespace bounce.Tests
 {
@@ -19,8 +18,7 @@ namespace bounce.Tests
     {
         public static readonly eDivision[] s_aeDivisions = { eDivision.Northwest, eDivision.Pacific, eDivision.Southwest, eDivision.Atlantic, eDivision.Central, eDivision.Southeast };
 
-        private readonly string m_sOldData = Environment.GetEnvironmentVariable("BOUNCE_DATA");
-        private readonly string m_sData = Path.Combine(Path.GetTempPath(), "bounce_season_" + Guid.NewGuid().ToString("N"));
+        private readonly DataFolder m_oFolder = new DataFolder();
 
         public readonly SeasonManager m_oSeason;
         public readonly PlayOffsManager m_oPlayOffs;
@@ -34,7 +32,6 @@ namespace bounce.Tests
         public League(int _iSeed = 1)
         {
             GameObject oRoot = Scene.root("league");
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sData);
             UnityEngine.Random.InitState(_iSeed);
             Scene.add<SaveManager>(Scene.child(oRoot, "SaveManager"));
             Scene.add<AchievementsManager>(Scene.child(oRoot, "AchievementsManager"));
@@ -66,8 +63,7 @@ namespace bounce.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("BOUNCE_DATA", m_sOldData);
-            if (Directory.Exists(m_sData)) Directory.Delete(m_sData, true);
+            m_oFolder.Dispose();
         }
 
         /// <summary>The save read back from its file, as the next start of the game does.</summary>
@@ -93,15 +89,6 @@ namespace bounce.Tests
             T o = ScriptableObject.CreateInstance<T>();
             setAll(o, _aoFields);
             return o;
-        }
-
-        /// <summary>Serialized fields, as the scene holds them.</summary>
-        static void setAll(object _o, params (string, object)[] _aoFields)
-        {
-            foreach ((string sName, object oValue) in _aoFields)
-            {
-                _o.GetType().GetField(sName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(_o, oValue);
-            }
         }
 
         // ================================================================ //
