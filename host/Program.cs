@@ -1,6 +1,6 @@
 // The start: does the engine's part and no more. It builds the game's boot (Boot), runs the
 // stand-in's frame loop until Application.Quit is called or for the number of frames given
-// (default 600), and prints the name of the state running then.
+// (default 600), and prints the name of the state running then and the language in effect.
 using System;
 using UnityEngine;
 
@@ -13,7 +13,8 @@ static class Program
         Boot oBoot = new Boot();
         oBoot.start();
         oBoot.run(iFrames);
-        Console.WriteLine("bounce: " + Time.frameCount + " frames" + (Application.quitRequested ? ", quit" : "") + ", state " + oBoot.activeState().name);
+        Console.WriteLine("bounce: " + Time.frameCount + " frames" + (Application.quitRequested ? ", quit" : "") + ", state " + oBoot.activeState().name
+            + ", language " + bounce.Localization.getCurrentLanguage());
         return 0;
     }
 }

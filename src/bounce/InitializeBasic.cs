@@ -22,6 +22,15 @@ namespace bounce
             
             SceneSingleton<AvatarResources>.Instance.initialize();
             SceneSingleton<SaveManager>.Instance.Load();
+
+            // The saved language when it is set and supported, else the current one, applied as
+            // LanguageSlider applies it.
+            string sLanguage = SceneSingleton<SaveManager>.Instance.m_oSaveData.m_sLanguage;
+            if (!Localization.getAllLanguages().Contains(sLanguage))
+                sLanguage = Localization.getCurrentLanguage();
+            Localization.setLanguage(sLanguage);
+            SceneSingleton<CommentatorManager>.Instance.SwitchAndSetLanguage(sLanguage);
+
             SceneSingleton<AvatarManager>.Instance.load();
             SceneSingleton<BasketTeamManager>.Instance.load();
 

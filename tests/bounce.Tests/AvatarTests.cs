@@ -58,6 +58,7 @@ namespace bounce.Tests
             add<EventManager>("EventManager");
             add<RewiredManager>("RewiredManager");
             add<AudioManager>("AudioManager");
+            add<CommentatorManager>("CommentatorManager", narrator);
             add<SaveManager>("SaveManager");
             add<AchievementsManager>("AchievementsManager");
             add<EventSystem>("EventSystem");

@@ -81,6 +81,22 @@ namespace bounce.Tests
         }
 
         [Fact]
+        public void SavedLanguageIsAppliedAtStartToTheTextAndTheCommentator()
+        {
+            run();
+            SaveManager.saveData.m_sLanguage = "esES";
+            SaveManager.save();
+
+            run();
+            Gridly.Internal.Record oRecord = new Gridly.Internal.Record { pathTag = "menu", recordID = "play" };
+            oRecord.cells.Add(new Gridly.Internal.Cell { columnID = "enUS", value = "Play" });
+            oRecord.cells.Add(new Gridly.Internal.Cell { columnID = "esES", value = "Jugar" });
+            Project.singleton.grids[0].records.Add(oRecord);
+            Assert.Equal("Jugar", Localization.getTranslation("menu", "play"));
+            Assert.Equal("esES", Scene.get<NarrationDicctionary>(SceneSingleton<CommentatorManager>.Instance, "m_oNarrationDicctionary").name);
+        }
+
+        [Fact]
         public void CheatRunsOnlyWhileItsCombinationIsHeld()
         {
             Boot oBoot = run();

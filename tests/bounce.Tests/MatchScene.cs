@@ -57,6 +57,9 @@ namespace bounce.Tests
             Rewired.ReInput.reset();
             UnityEngine.Random.InitState(_iSeed);
             Console.SetError(m_oErrors);
+            // The localization project, in English.
+            Gridly.Project.singleton = ScriptableObject.CreateInstance<Gridly.Project>();
+            Gridly.Project.singleton.langSupports.Add(Gridly.Project.singleton.targetLanguage = new Gridly.Internal.LangSupport { name = "enUS" });
 
             m_oScene = Scene.root("scene");
             m_oCommon = managers();
@@ -94,15 +97,14 @@ namespace bounce.Tests
         }
 
         /// <summary>
-        /// Switches the scene on (with the narrator's language the options would have set), then
-        /// the game: the boot state plays InitializeBasic (save, avatars, teams), the settings get
+        /// Switches the scene on, then the game: the boot state plays InitializeBasic (save,
+        /// language, avatars, teams), the settings get
         /// the teams "Team 01" and "Team 02", player 0 joins with a pad, and two frames later the
         /// match state has played initializeMode: the match is in its intro.
         /// </summary>
         public void start()
         {
             m_oScene.SetActive(true);
-            SceneSingletonOf<CommentatorManager>().SwitchAndSetLanguage("enUS");
             m_oGame.SetActive(true);
             settings.m_oTeam0 = SceneSingletonOf<BasketTeamManager>().getTeam(-1);
             settings.m_oTeam1 = SceneSingletonOf<BasketTeamManager>().getTeam(-2);
@@ -144,6 +146,7 @@ namespace bounce.Tests
             foreach (string s in new[] { "TEAM_1_NAME", "TEAM_2_NAME", "TEAM_1_CUT_NAME", "TEAM_2_CUT_NAME" }) Localization.removeGlobaVariable(s);
             EngineLoop.Reset();
             Rewired.ReInput.reset();
+            Gridly.Project.singleton = null;
             m_oFolder.Dispose();
         }
 
@@ -173,12 +176,7 @@ namespace bounce.Tests
             manager<CombatManager>();
             manager<MenuCameraFinder>();
             manager<MenuNavigation>();
-            manager<CommentatorManager>(o =>
-            {
-                NarratorLanguageSelector oSelector = ScriptableObject.CreateInstance<NarratorLanguageSelector>();
-                set(oSelector, "oNarrationDictionary", new List<Pair<string, NarrationDicctionary>> { new Pair<string, NarrationDicctionary>("enUS", ScriptableObject.CreateInstance<NarrationDicctionary>()) });
-                set(o, "oNarratorLanguageSelector", oSelector);
-            });
+            manager<CommentatorManager>(narrator);
             manager<ThemesTransitionMixer>(o =>
             {
                 // The match theme, with one clip, played on two sources.

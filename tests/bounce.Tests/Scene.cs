@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -101,6 +102,14 @@ namespace bounce.Tests
                     f.SetValue(_o, tField == typeof(GameObject) ? oChild : tField == typeof(Transform) || tField == typeof(RectTransform) ? oChild.transform : (object)oChild.AddComponent(tField));
                 }
             }
+        }
+
+        /// <summary>The commentator as the scene holds it: its narrator has an English dictionary.</summary>
+        public static void narrator(CommentatorManager _o)
+        {
+            NarratorLanguageSelector oSelector = ScriptableObject.CreateInstance<NarratorLanguageSelector>();
+            set(oSelector, "oNarrationDictionary", new List<Pair<string, NarrationDicctionary>> { new Pair<string, NarrationDicctionary>("enUS", ScriptableObject.CreateInstance<NarrationDicctionary>()) });
+            set(_o, "oNarratorLanguageSelector", oSelector);
         }
 
         static bool isPlain(Type _t)
