@@ -30,6 +30,7 @@ namespace bounce
                 sLanguage = Localization.getCurrentLanguage();
             Localization.setLanguage(sLanguage);
             SceneSingleton<CommentatorManager>.Instance.SwitchAndSetLanguage(sLanguage);
+            RemapKeyboardBehavior.ApplySavedInputs();
 
             SceneSingleton<AvatarManager>.Instance.load();
             SceneSingleton<BasketTeamManager>.Instance.load();

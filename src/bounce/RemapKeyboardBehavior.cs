@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using RTLTMPro;
@@ -101,6 +102,22 @@ namespace bounce
 			}
             return player.controllers.maps.GetMap(controller.type, controller.id, category, "Default");
         }
+
+		/// <summary>
+		/// Binds each key set in the save to its control, replacing the control's binding of the
+		/// same pole, as a remapping pass does.
+		/// </summary>
+		public static void ApplySavedInputs()
+		{
+			List<KeyCode> aeKeys = SceneSingleton<SaveManager>.Instance.m_oSaveData.m_aeInputs;
+			for (int i = 0; i < aeKeys.Count; i++)
+			{
+				if (aeKeys[i] == KeyCode.None) continue;
+				Pole ePole = m_inputAxis[i] == AxisRange.Positive ? Pole.Positive : Pole.Negative;
+				ActionElementMap oOld = GetControllerMap().GetElementMapsWithAction(m_inputs[i]).FirstOrDefault(aem => aem.axisContribution == ePole);
+				GetControllerMap().ReplaceOrCreateElementMap(new ElementAssignment(aeKeys[i], ModifierKeyFlags.None, ReInput.mapping.GetAction(m_inputs[i]).id, ePole, oOld == null ? -1 : oOld.id));
+			}
+		}
 
 		private bool m_remapping;
 		private int m_remappingIndex;

@@ -8,6 +8,7 @@ namespace Rewired
     public enum ControllerType { Keyboard, Joystick }
     public enum AxisRange { Positive, Negative }
     public enum Pole { Positive, Negative }
+    public enum ModifierKeyFlags { None }
 
     public abstract class Controller
     {
@@ -135,13 +136,43 @@ namespace Rewired
             int iId = ReInput.mapping.GetAction(_sAction).id;
             return m_aoElementMaps.FindAll(o => o.m_iActionId == iId);
         }
+
+        /// <summary>Binds the assignment's key to its action and pole in the binding of its elementMapId, else in a new one.</summary>
+        public bool ReplaceOrCreateElementMap(ElementAssignment _oAssignment)
+        {
+            ActionElementMap o = m_aoElementMaps.Find(m => m.id == _oAssignment.elementMapId);
+            if (o == null) m_aoElementMaps.Add(o = new ActionElementMap());
+            o.m_iActionId = _oAssignment.actionId;
+            o.keyCode = _oAssignment.keyboardKey;
+            o.axisContribution = _oAssignment.axisContribution;
+            return true;
+        }
+    }
+
+    /// <summary>A binding to make in a map: a keyboard key (modifiers are not kept) to an action's pole, replacing the binding elementMapId.</summary>
+    public struct ElementAssignment
+    {
+        internal readonly KeyCode keyboardKey;
+        internal readonly int actionId;
+        internal readonly Pole axisContribution;
+        internal readonly int elementMapId;
+
+        public ElementAssignment(KeyCode keyboardKey, ModifierKeyFlags modifierKeyFlags, int actionId, Pole axisContribution, int elementMapId)
+        {
+            this.keyboardKey = keyboardKey;
+            this.actionId = actionId;
+            this.axisContribution = axisContribution;
+            this.elementMapId = elementMapId;
+        }
     }
 
     /// <summary>One binding: a keyboard key to an action, on the positive or negative side of it.</summary>
     public sealed class ActionElementMap
     {
+        static int s_iNextId;
         internal int m_iActionId;
 
+        public int id { get; } = s_iNextId++;
         public KeyCode keyCode { get; internal set; }
         public Pole axisContribution { get; internal set; }
         public string elementIdentifierName { get { return keyCode.ToString(); } }

@@ -97,6 +97,26 @@ namespace bounce.Tests
         }
 
         [Fact]
+        public void SavedKeyboardRemapIsAppliedAtStart()
+        {
+            run();
+            KeyCode[] aeKeys = { KeyCode.I, KeyCode.K, KeyCode.J, KeyCode.L, KeyCode.F, KeyCode.G, KeyCode.H, KeyCode.R, KeyCode.LeftShift, KeyCode.Space };
+            for (int i = 0; i < aeKeys.Length; i++) SaveManager.saveData.SetInput(i, aeKeys[i]);
+            SaveManager.save();
+
+            Boot oBoot = run();
+            Player oKeyboard = RemapKeyboardBehavior.player;
+            Input.press(KeyCode.F);
+            oBoot.run(1);
+            Assert.True(oKeyboard.GetButtonDown("action1"));
+            Input.release(KeyCode.F);
+            Input.press(KeyCode.J);
+            oBoot.run(1);
+            Assert.False(oKeyboard.GetButton("action1"));
+            Assert.Equal(-1f, oKeyboard.GetAxis("left horizontal"));
+        }
+
+        [Fact]
         public void CheatRunsOnlyWhileItsCombinationIsHeld()
         {
             Boot oBoot = run();
