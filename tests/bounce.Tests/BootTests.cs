@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using bounce;
@@ -121,12 +122,18 @@ namespace bounce.Tests
         {
             Boot oBoot = run();
             CheatManager oCheats = SceneSingleton<CheatManager>.Instance;
+            Unlockable oUnlockable = new Unlockable { m_bEnabled = true, m_sID = "Unlock 01" };
+            Scene.get<List<Unlockable>>(StateMachineSingleton<UnlockablesManager>.Instance, "m_aoUnlockables").Add(oUnlockable);
 
-            // DebugManager's time-scale cheat: alone, or with half the combination, nothing.
+            // DebugManager's time-scale cheat and UnlockablesManager's unlock-all: alone, or with
+            // half the combination, nothing.
             tap(oBoot, "UIRight");
+            tap(oBoot, "Action4");
             oBoot.m_oPad.press("UIPageLeft");
             tap(oBoot, "UIRight");
+            tap(oBoot, "Action4");
             Assert.Equal(1f, Time.timeScale);
+            Assert.False(oUnlockable.m_bUnlocked);
             Assert.False(oCheats.m_oWindow.activeSelf);
 
             oBoot.m_oPad.press("UIPageRight");
@@ -135,6 +142,9 @@ namespace bounce.Tests
             tap(oBoot, "UIRight");
             Assert.Equal(1.2f, Time.timeScale);
             Assert.Equal("UIRight", oCheats.m_oText.text);
+            tap(oBoot, "Action4");
+            Assert.True(oUnlockable.m_bUnlocked);
+            Assert.Contains("Unlock 01", SaveManager.saveData.m_aoUnlockedUnlockables);
 
             oBoot.m_oPad.release("UIPageLeft");
             oBoot.run(1);
