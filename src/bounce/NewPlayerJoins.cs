@@ -35,9 +35,8 @@ public class NewPlayerJoins : MonoBehaviour
         {
             for (int i = 0; i < playerIndexes.Count; i++)
             {
-                // This stores list positions, not the stored values, so the indexes 0..Count-1 all
-                // count as already joined.
-                m_aiPlayerIndexes.Add(i);
+                if (playerIndexes[i] != -1)
+                    m_aiPlayerIndexes.Add(playerIndexes[i]);
             }
         }
 

@@ -71,10 +71,11 @@ namespace bounce.Tests
             ui();
 
             // The game's root machine, apart from the scene so that the scene's machines are not its
-            // states: it boots, then enters the match state.
+            // states: it reads the inputs, boots, then enters the match state.
             m_oGame = new GameObject("game");
             m_oGame.SetActive(false);
             Scene.gameStateManager(m_oGame);
+            Scene.add<UpdateInputs>(m_oGame);
             State oBoot = Scene.state(m_oGame, "boot");
             Scene.add<InitializeBasic>(oBoot.gameObject);
             m_oMatchState = Scene.state(m_oGame, "match");

@@ -87,6 +87,24 @@ namespace bounce.Tests
         }
 
         [Fact]
+        public void PadJoiningDuringPlayTakesOverACpuPlayer()
+        {
+            using var oMatch = new MatchScene();
+            oMatch.settings.m_aoPlayerInputsForTeam1 = new BasketMatchSettings.PlayerInput[0];
+            Scene.add<NewPlayerJoins>(Scene.child(oMatch.m_oScene, "joins"), o => { o.m_bAllowJoins = true; Scene.fill(o); });
+            oMatch.start();
+            Assert.True(play(oMatch, () => oMatch.m_oGameplay.BallInPlay, 10f));
+            Assert.False(oMatch.player(1, 0).isHuman());
+
+            Rewired.Joystick oPad = Rewired.ReInput.players.GetPlayer(1).controllers.attachJoystick();
+            oPad.press("UISubmit");
+            EngineLoop.Run(2);
+            Assert.True(oMatch.player(1, 0).isHuman());
+            Assert.Equal(1, oMatch.player(1, 0).m_iPlayerId);
+            Assert.Equal(1, oMatch.settings.m_aoPlayerInputsForTeam1[0].m_iPlayerId);
+        }
+
+        [Fact]
         public void BasketFromBeyondTheArcScoresThree()
         {
             using var oMatch = new MatchScene();
