@@ -279,8 +279,7 @@ namespace bounce
 
         public void SetSeasonEndedAndAddNotificationType(eSeasonNotificationType oNotificationType)
         {
-            // Always adds SeasonLostInPlayOffs and ignores the parameter passed in.
-            m_oPlayingSeasonTournament.m_oPendingSeasonNotificationTypes.Add(eSeasonNotificationType.SeasonLostInPlayOffs);
+            m_oPlayingSeasonTournament.m_oPendingSeasonNotificationTypes.Add(oNotificationType);
             m_oPlayingSeasonTournament.m_eSeasonTournamentState = eSeasonTournamentState.Ended;
             endActivityPS5();
         }

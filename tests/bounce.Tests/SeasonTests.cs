@@ -408,6 +408,21 @@ namespace bounce.Tests
             Assert.Equal((eSeasonTournamentState.Ended, true), (oLoaded.m_eSeasonTournamentState, oLoaded.m_bHasWonTheSeason));
         }
 
+        [Fact]
+        public void LostFinalEndsTheSeasonInSecondPlace()
+        {
+            using var oLeague = new League();
+            SeasonTournament oSeason = oLeague.newSeason();
+            oLeague.endRegularSeasonAt(1);
+            for (int i = 0; i < 12; i++) oLeague.play(true);
+            Assert.Equal(eSeasonGamesType.PlayoffsFinalsGame, oLeague.nextMatch.m_eSeasonGamesType);
+
+            for (int i = 0; i < 4; i++) oLeague.play(false);
+            Assert.Equal(eSeasonTournamentState.Ended, oSeason.m_eSeasonTournamentState);
+            Assert.Contains(eSeasonNotificationType.PlayoffsSecondPlace, oSeason.m_oPendingSeasonNotificationTypes);
+            Assert.DoesNotContain(eSeasonNotificationType.SeasonLostInPlayOffs, oSeason.m_oPendingSeasonNotificationTypes);
+        }
+
         [Theory]
         [InlineData(6)]
         [InlineData(10)]
