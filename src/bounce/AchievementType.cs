@@ -28,7 +28,7 @@ namespace bounce
         PLAYERS_ONLY,
         CLEAN_SWEEP,
 
-        // Single events
+        // Single events, from TAKE_THE_LEAD on (AchievementsManager.checkAchievements counts on it)
         TAKE_THE_LEAD,
         OT,
         BALLIN,

@@ -52,16 +52,16 @@ namespace bounce
         // ================================================================ //
 
         /// <summary>
-        /// Completes the achievements of the type not completed yet: a single-step one (requirement
-        /// 1 or less) because its event happened, one with progress once its total reaches the
-        /// requirement.
+        /// Completes the achievements of the type not completed yet: a single-event one because its
+        /// event happened, a counted one (a saved total of Achievement.getProgress) once its total
+        /// reaches the requirement, at least 1.
         /// </summary>
         public void checkAchievements(AchievementType _eType)
         {
             foreach (Achievement oAchievement in m_achievements)
             {
                 if (oAchievement.m_achievementType == _eType && !oAchievement.isCompleted()
-                    && (!oAchievement.hasProgress() || oAchievement.getProgress() >= oAchievement.m_requirement))
+                    && (_eType >= AchievementType.TAKE_THE_LEAD || oAchievement.getProgress() >= Mathf.Max(oAchievement.m_requirement, 1)))
                 {
                     oAchievement.complete();
                 }

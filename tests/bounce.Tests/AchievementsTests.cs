@@ -36,32 +36,36 @@ namespace bounce.Tests
                 new Achievement { m_id = 1, m_achievementType = AchievementType.DROPPING_DIMES, m_requirement = 3 },
                 new Achievement { m_id = 2, m_achievementType = AchievementType.LEAGUE_LOVE, m_requirement = 2 },
                 new Achievement { m_id = 3, m_achievementType = AchievementType.BEAST_OF_THE_EAST, m_requirement = 1 },
-                new Achievement { m_id = 4, m_achievementType = AchievementType.CLEAN_SWEEP, m_requirement = 2 } },
+                new Achievement { m_id = 4, m_achievementType = AchievementType.CLEAN_SWEEP, m_requirement = 2 },
+                new Achievement { m_id = 5, m_achievementType = AchievementType.POSTERIZE, m_requirement = 1 } },
                 new List<Unlockable>()));
             AchievementsManager oManager = w.m_oAchievements;
 
-            // Two passes, two wins with the same team (it counts once) and a sweep.
+            // Two passes, two wins with the same team (it counts once), a sweep and two jump shots.
+            oManager.scored(2, false);
+            oManager.scored(3, false);
             oManager.pass();
             oManager.pass();
             oManager.matchWon(-1);
             oManager.matchWon(-1);
             oManager.playOffsBestOf7();
             Assert.Empty(SaveManager.saveData.m_aiAchievementsCompleted);
-            Assert.Equal(new[] { 2, 1, 0, 1 }, oManager.m_achievements.Select(o => o.getProgress()));
+            Assert.Equal(new[] { 2, 1, 0, 1, 0 }, oManager.m_achievements.Select(o => o.getProgress()));
 
             oManager.pass();
             oManager.matchWon(-2);
             oManager.regularSeasonEastFirstPosition(BasketTeam.eConference.EASTERN);
             oManager.playOffsBestOf7();
-            Assert.Equal(new[] { 1, 2, 3, 4 }, SaveManager.saveData.m_aiAchievementsCompleted);
-            Assert.Equal(new[] { 1, 2, 3, 4 }, platformUnlocks().OrderBy(i => i));
+            oManager.scored(2, true);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, SaveManager.saveData.m_aiAchievementsCompleted);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, platformUnlocks().OrderBy(i => i));
 
             // Each notice shows in turn.
             Assert.Equal(oManager.m_achievements.Select(o => o.getName()), shown(w.m_oNotice, 300));
 
             // The save on disk holds them with the totals.
             SceneSingleton<SaveManager>.Instance.Load();
-            Assert.Equal(new[] { 1, 2, 3, 4 }, SaveManager.saveData.m_aiAchievementsCompleted);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, SaveManager.saveData.m_aiAchievementsCompleted);
             Assert.Equal((3, 2), (SaveManager.saveData.m_iPasses, SaveManager.saveData.m_iBestOf7PlayOffsWon));
         }
 
