@@ -1,7 +1,7 @@
 // Stand-in for the engine's player loop (no such class in the engine): the live objects, the
 // messages the engine sends by name (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
-// OnDisable, OnDestroy), coroutines and deferred Destroy. The host and the tests drive it with
-// Frame() or Run(frames).
+// OnDisable, OnDestroy), coroutines, deferred Destroy and the playing audio's position. The host
+// and the tests drive it with Frame() or Run(frames).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +28,8 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.beginFrame(frameTime);
+            AudioSource.s_aoPlayed.RemoveAll(o => o == null || !o.isPlaying);
+            foreach (AudioSource o in AudioSource.s_aoPlayed.ToList()) if (o.gameObject.activeInHierarchy) o.advance(Time.unscaledDeltaTime);
             foreach (MonoBehaviour o in snapshot()) if (o.m_bOn && !o.m_bStarted) { o.m_bStarted = true; send(o, "Start"); }
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
@@ -48,7 +50,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject o in s_aoObjects.Where(o => o.transform.parent == null).ToList()) destroyNow(o);
-            s_aoObjects.Clear(); s_aoBehaviours.Clear(); s_aoCoroutines.Clear(); s_aoPendingDestroy.Clear();
+            s_aoObjects.Clear(); s_aoBehaviours.Clear(); s_aoCoroutines.Clear(); s_aoPendingDestroy.Clear(); AudioSource.s_aoPlayed.Clear();
             Time.reset();
             Application.quitRequested = false;
         }

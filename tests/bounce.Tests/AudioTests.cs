@@ -197,7 +197,9 @@ namespace bounce.Tests
             Scene.add<TransitionBetweenThemes>(oEditor.gameObject, o => Scene.set(o, "m_oThemeOnEnter", eMusicThemesType.AvatarEditorTheme));
             oRoot.SetActive(true);
 
-            // Each ramp takes 2 s: the menu theme fades in.
+            // Each ramp takes 2 s: the menu theme fades in, playing from its start.
+            while (!oB.isPlaying) EngineLoop.Frame();
+            float fStart = Time.realtimeSinceStartup;
             EngineLoop.Run(50);
             Assert.Same(oMenuTheme, oB.clip);
             Assert.InRange(oB.volume, 0.4f, 0.6f);
@@ -209,18 +211,18 @@ namespace bounce.Tests
             EngineLoop.Run(50);
             Assert.InRange(oB.volume, 0.4f, 0.6f);
             Assert.False(oA.isPlaying);
-            float fCut = 0f;
-            while (oB.isPlaying) { fCut = Time.realtimeSinceStartup; EngineLoop.Frame(); }
+            while (oB.isPlaying) EngineLoop.Frame();
             Assert.Same(oEditorTheme, oA.clip);
             Assert.True(oA.isPlaying);
 
-            // Back 3 s later, well within the theme's length: it goes on from where it would be.
+            // Back 3 s later, well within the theme's length: it goes on from where it was cut plus
+            // the time away, as if it had played on.
             EngineLoop.Run(150);
             oMenu.changeToMe();
             while (!oB.isPlaying) EngineLoop.Frame();
             Assert.Same(oMenuTheme, oB.clip);
             Assert.False(oA.isPlaying);
-            Assert.Equal(Time.realtimeSinceStartup - fCut, oB.time, 3);
+            Assert.Equal(Time.realtimeSinceStartup - fStart, oB.time, 3);
         }
 
         // ================================================================ //
