@@ -94,6 +94,8 @@ namespace bounce
                     m_oLastDLCButtonSelected = m_aoDLCButtons[m_iSelectedSlot];
                     setButtons(false);
                     m_oPopUpDLC.SetActive(true);
+                    m_oActualButton = m_aoAcceptCancelButtons[1];
+                    m_oActualButton.animator.Play("Highlighted");
                 }
             }
 

@@ -346,9 +346,16 @@ namespace bounce.Tests
             Assert.True(aoImages[1].gameObject.activeSelf);
             Assert.False(aoImages[0].gameObject.activeSelf);
 
+            // The popup opens on its accept button ([1]); right moves to cancel ([0]), whose submit
+            // closes it.
+            bool highlighted(int _i) { return aoAcceptCancel[_i].animator.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Highlighted"); }
             press(oPad, "UISubmit");
             Assert.True(oPopUp.activeSelf);
             Assert.False(aoButtons[0].enabled);
+            Assert.True(highlighted(1));
+            press(oPad, "UIRight");
+            Assert.True(highlighted(0));
+            Assert.False(highlighted(1));
 
             press(oPad, "UISubmit");
             Assert.False(oPopUp.activeSelf);
