@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -235,12 +237,36 @@ namespace bounce
             m_oData.setPosition(iMirrorZoneIndex, iMirrorPlayerIndex, vPostion, bAttack, m_bSnapToGrid);
         }
 
+        /// <summary>
+        /// Reads the file of the typed name (see buttonSave) into the formation and moves the
+        /// markers to its positions.
+        /// </summary>
         public void buttonLoad()
         {
+            m_sPath = Path.Combine(Application.persistentDataPath, m_oFormationName.text + ".formation");
+            FormationData oLoaded = ScriptableObject.CreateInstance<FormationData>();
+            using (FileStream oStream = File.OpenRead(m_sPath))
+            {
+                object[] aoData = (object[])new BinaryFormatter().Deserialize(oStream);
+                oLoaded.m_aoZones = (FormationData.Zone[])aoData[0];
+                oLoaded.name = (string)aoData[1];
+                oLoaded.m_playersInCourt = (int)aoData[2];
+            }
+            m_oData.copyDataFrom(oLoaded);
+            updateSelectedZone();
         }
 
+        /// <summary>
+        /// Writes the formation's zones, the typed name and its players in court, what
+        /// FormationData.copyDataFrom takes, to a file of that name.
+        /// </summary>
         public void buttonSave()
         {
+            m_sPath = Path.Combine(Application.persistentDataPath, m_oFormationName.text + ".formation");
+            using (FileStream oStream = File.Create(m_sPath))
+            {
+                new BinaryFormatter().Serialize(oStream, new object[] { m_oData.m_aoZones, m_oFormationName.text, m_oData.m_playersInCourt });
+            }
         }
 
         /// <summary>

@@ -521,6 +521,32 @@ namespace bounce.Tests
             near(new[] { new Vector3(1f / 15f, 0f, 1f / 15f) }, avSpots.Take(1));
         }
 
+        [Fact]
+        public void FormationSavedUnderANameIsLoadedBackIntoTheEditor()
+        {
+            GameObject oRoot = Scene.root("formation editor");
+            FormationEditor oEditor = formationEditor(oRoot);
+            oRoot.SetActive(true);
+            EngineLoop.Run(1);
+            FormationData oData = Scene.get<FormationData>(oEditor, "m_oData");
+            Vector3[] markers() { return Enumerable.Range(0, 5).Select(i => oEditor.m_oPlayersParent.GetChild(i).localPosition).ToArray(); }
+
+            // Player 1 dragged in the middle zone, saved as "Press", then dragged again.
+            Transform oMarker = oEditor.m_oPlayersParent.GetChild(0);
+            oMarker.localPosition = oEditor.positionUpdated(0, new Vector3(2f, 0f, 1f), false);
+            oEditor.m_oFormationName.text = "Press";
+            oEditor.buttonSave();
+            Vector3 vSaved = oData.getPlayerRelativePosition(4, 0, true);
+            Vector3[] avSaved = markers();
+            oMarker.localPosition = oEditor.positionUpdated(0, new Vector3(-3f, 0f, -2f), false);
+            Assert.NotEqual(avSaved, markers());
+
+            oEditor.buttonLoad();
+            Assert.Equal(vSaved, oData.getPlayerRelativePosition(4, 0, true));
+            Assert.Equal(avSaved, markers());
+            Assert.Equal("Press", oData.name);
+        }
+
         // ================================================================ //
         // RULES
         // ================================================================ //
