@@ -110,12 +110,13 @@ namespace bounce
 		public static void ApplySavedInputs()
 		{
 			List<KeyCode> aeKeys = SceneSingleton<SaveManager>.Instance.m_oSaveData.m_aeInputs;
+			ControllerMap oMap = GetControllerMap();
 			for (int i = 0; i < aeKeys.Count; i++)
 			{
 				if (aeKeys[i] == KeyCode.None) continue;
 				Pole ePole = m_inputAxis[i] == AxisRange.Positive ? Pole.Positive : Pole.Negative;
-				ActionElementMap oOld = GetControllerMap().GetElementMapsWithAction(m_inputs[i]).FirstOrDefault(aem => aem.axisContribution == ePole);
-				GetControllerMap().ReplaceOrCreateElementMap(new ElementAssignment(aeKeys[i], ModifierKeyFlags.None, ReInput.mapping.GetAction(m_inputs[i]).id, ePole, oOld == null ? -1 : oOld.id));
+				ActionElementMap oOld = oMap.GetElementMapsWithAction(m_inputs[i]).FirstOrDefault(aem => aem.axisContribution == ePole);
+				oMap.ReplaceOrCreateElementMap(new ElementAssignment(aeKeys[i], ModifierKeyFlags.None, ReInput.mapping.GetAction(m_inputs[i]).id, ePole, oOld == null ? -1 : oOld.id));
 			}
 		}
 
