@@ -1,1 +1,1 @@
-using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class TransitionOnBool : StateTransition{public FENVERIXPrimitive<bool> m_oBool;public bool m_bTriggerValue = true;public override bool update(){return m_bTriggerValue && m_oBool.get();}}}
+using UnityEngine;using System.Collections;using System.Collections.Generic;namespace bounce{public class TransitionOnBool : StateTransition{public FENVERIXPrimitive<bool> m_oBool;public bool m_bTriggerValue = true;public override bool update(){return m_oBool.get() == m_bTriggerValue;}}}
