@@ -15,7 +15,7 @@ namespace bounce
 
             PlayerEntity oPlayer = _agent.m_oPlayer;
             // reset the direction
-            oPlayer.m_vSavedHitDirection = (Vector3)(GameUtils.getRivalGoalPosition(oPlayer) - oPlayer.m_vPosXZ).normalized;
+            oPlayer.m_vSavedHitDirection = Utils.toVector3xz((GameUtils.getRivalGoalPosition(oPlayer) - oPlayer.m_vPosXZ).normalized);
             oPlayer.m_vMoveVector.setManually(UnityUtils.toVector2xz(oPlayer.m_vSavedHitDirection));
 
 
