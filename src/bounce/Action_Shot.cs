@@ -11,8 +11,7 @@ namespace bounce
 
 			PlayerEntity player = _agent.m_oPlayer;
 
-			// The direction is built on XY from the XZ difference and then read back as XZ.
-			player.m_vSavedHitDirection = (Vector3)(GameUtils.getRivalGoalPosition(player) - player.m_vPosXZ).normalized;
+			player.m_vSavedHitDirection = Utils.toVector3xz((GameUtils.getRivalGoalPosition(player) - player.m_vPosXZ).normalized);
 			player.m_vMoveVector.setManually(UnityUtils.toVector2xz(player.m_vSavedHitDirection));
 			player.toShoot(player.DifficultyStats);
 		}
