@@ -105,8 +105,11 @@ public class AssetButton : MonoBehaviour {
                     else
                     {
                         // A null texture clears only a MeshRenderer. A target with a Projector or
-                        // RawImage and no MeshRenderer throws here.
-                        go.GetComponent<MeshRenderer>().material.SetTexture(m_shaderParam, null);
+                        // RawImage and no MeshRenderer is left as it is.
+                        if (go.GetComponent<MeshRenderer>())
+                        {
+                            go.GetComponent<MeshRenderer>().material.SetTexture(m_shaderParam, null);
+                        }
                     }
                 }
                 break;
