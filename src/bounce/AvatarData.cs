@@ -92,8 +92,11 @@ namespace bounce
 			clone.m_iNumber = m_iNumber;
 			clone.m_eAvatarType = m_eAvatarType;
 			clone.m_bFavorite = m_bFavorite;
-			// Copies the array but not the ControlValue elements; unlock, super fan, edited and
-			// team fields are not cloned.
+			clone.m_sAvatarUnlock = m_sAvatarUnlock;
+			clone.m_bSuperFan = m_bSuperFan;
+			clone.m_bEdited = m_bEdited;
+			clone.m_iTeamExclusive = m_iTeamExclusive;
+			// Copies the array but not the ControlValue elements.
 			clone.values = new ControlValue[ values.Length ];
 			values.CopyTo( clone.values, 0 );
 			return clone;

@@ -388,6 +388,7 @@ namespace bounce.Tests
         {
             AvatarWorld oWorld = new AvatarWorld();
             State oEditorState = oWorld.editor(out GameObject oHair, out GameObject oBody);
+            SelectAvatarUI oList = oWorld.selectAvatar(Scene.state(oWorld.m_oGame, "list").gameObject, eAvatarFilter.BUNDLED);
             oWorld.start();
             AvatarEditor oEditor = SceneSingleton<AvatarEditor>.Instance;
             SuperAvatar oAvatar = oEditor.m_oAvatarPlayer;
@@ -432,6 +433,20 @@ namespace bounce.Tests
 
             oEditor.OnSavePressed();
             Assert.False(oEditor.isDirty());
+
+            // The unlocked third bundled avatar, picked in the list and saved from the editor,
+            // keeps its unlock.
+            SaveManager.saveData.m_aoUnlockedUnlockables.Add("Unlock 01");
+            oList.GetComponentInParent<State>().changeToMe();
+            oList.gameObject.SetActive(true);
+            EngineLoop.Run(2);
+            oWorld.tap("UIRight");
+            oWorld.tap("UIRight");
+            oWorld.tap("UISubmit");
+            oEditorState.changeToMe();
+            EngineLoop.Run(2);
+            oEditor.OnSavePressed();
+            Assert.Equal("Unlock 01", oWorld.avatars.getAvatar(-3).m_sAvatarUnlock);
 
             // Found again after a reload, with what was changed.
             oWorld = new AvatarWorld();
