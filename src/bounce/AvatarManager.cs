@@ -84,6 +84,7 @@ namespace bounce
 
                 // Get avatar list from the save file
                 m_aoAvatars = SceneSingleton<SaveManager>.Instance.m_oSaveData.m_aoSavedAvatars;
+                m_dAvatarsById.Clear();
 
 				// If the list is empty, initialize the default avatars
 				if(m_aoAvatars.Count == 0)
@@ -325,7 +326,7 @@ namespace bounce
         public AvatarData getAvatar(string _sUnlockableId)
         {
             // Returns the first match, or null when none matches.
-            return m_aoAvatars.Find(oAvatar => oAvatar.m_sAvatarUnlock.Equals(_sUnlockableId));
+            return m_aoAvatars.Find(oAvatar => string.Equals(oAvatar.m_sAvatarUnlock, _sUnlockableId));
         }
 
 		//-------------------------------------------------------------------------//
