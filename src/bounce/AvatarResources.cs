@@ -289,10 +289,10 @@ namespace bounce{
 					for (int j = 0; j < oResource.m_dependantResources.Length; j++)
 					{
 						DependantResource dependantResource = oResource.m_dependantResources[j];
-						if (oResource.m_allowEmptyOption)
+						if (oResource.m_allowEmptyOption && !m_bLoadDone)
 						{
-							// Inserts into the serialized list each time this runs, so a second
-							// load adds a second blank entry at index 0.
+							// Inserts into the serialized list on the first load only, so later
+							// loads keep a single blank entry at index 0.
 							dependantResource.m_aoResources.Insert(0, new Resource());
 						}
 
@@ -394,10 +394,17 @@ namespace bounce{
 				{
 					if (iAssetInParentIndex > -1)
 					{
-						// Throws ArgumentOutOfRange when the new parent's list is shorter than the
-						// old index.
-						Object oAsset = m_dAvatarResourcesByControlName[_sControlName].getResourceList(false, true)[iAssetInParentIndex].m_oResource;
-						_oAvatar.SetAsset(_sControlName, oAsset == null ? "" : oAsset.name, null);
+						// Resets to empty when the new parent's list is shorter than the old index.
+						List<Resource> aoNewResources = m_dAvatarResourcesByControlName[_sControlName].getResourceList(false, true);
+						if (iAssetInParentIndex < aoNewResources.Count)
+						{
+							Object oAsset = aoNewResources[iAssetInParentIndex].m_oResource;
+							_oAvatar.SetAsset(_sControlName, oAsset == null ? "" : oAsset.name, null);
+						}
+						else
+						{
+							_oAvatar.SetAsset(_sControlName, "", null);
+						}
 					}
 				}
 			}
