@@ -785,7 +785,8 @@ namespace bounce
                     m_v3Velocity.x *= m_fSXZNetRestitution;
                     m_v3Velocity.z *= m_fSXZNetRestitution;
 
-                    executeShot(null);
+                    executeShot(null, false, false);
+                    resetHit(m_oTransform.position, m_v3Velocity);
 
                     m_bScoreInPrediction = true;
                 }
