@@ -37,6 +37,8 @@ namespace bounce
             oPreset = m_oBallPresets
                 .OrderBy(v => Vector3.Distance(v3point, new Vector3(v.m_v3Source.x * iXSideMultiplier, v.m_v3Source.y, v.m_v3Source.z * iZSideMultiplier)))
                 .FirstOrDefault();
+            if (oPreset == null)
+                return false;
             var bDone = Vector3.Distance(v3point, Vector3.Scale(oPreset.m_v3Source, new Vector3(iXSideMultiplier, 1, iZSideMultiplier))) < 1.5f;
             if (!bDone)
                 DebugManager.log("Demasiado lejos de un preset", eLogFlags.TALREFEN);
