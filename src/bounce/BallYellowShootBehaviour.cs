@@ -152,8 +152,8 @@ public class BallYellowShootBehaviour : ShootBehaviour
         // the shooter.
         float fNormalAngle = Vector2.Angle(v3Source.toVector2xz() - vecCenter, Vector3.right.toVector2xz() * -1);
         bool bResult = false;
-        // Every loop adds more angle and radius jitter; the shot succeeds only if every
-        // iteration's calculateShot succeeds, stopping at the first failure.
+        // Every loop adds more angle and radius jitter; the shot succeeds as soon as one
+        // iteration's calculateShot succeeds, stopping at the first success.
         for ( int i = 0; i < iLoops; i++ )
         {
             fAngleRad += Random.Range(m_oYellowShootSettings.AngleVariationMin, m_oYellowShootSettings.AngleVariationMax);
@@ -168,7 +168,7 @@ public class BallYellowShootBehaviour : ShootBehaviour
             Vector3 targetPosition = oHoopTransform.position + v3Rotated;
             Debug.DrawLine( targetPosition, targetPosition + Vector3.up * 2, Color.yellow, 5 );
             bResult = oBall.calculateShot(v3Source, targetPosition);
-            if ( !bResult )
+            if ( bResult )
                 break;
         }
 
