@@ -55,12 +55,12 @@ namespace bounce
         public Dictionary<eDivision, List<BasketTeam>> GetEasternTeamsByDivision => m_oEasternTeamsByDivision;
 
         /// <summary>
-        /// Calling it again adds every team to m_aoTeams again, because that list is never cleared
-        /// here.
+        /// Calling it again rebuilds m_aoTeams from the bundled teams.
         /// </summary>
         public void load()
         {
             m_bLoadDone = false;
+            m_aoTeams.Clear();
 
             // First add all bundled teams to the list of teams and to the dictionary
             for (int i = 0; i < m_aoBundledTeams.Count; i++)
