@@ -109,13 +109,13 @@ namespace bounce
 
         public override void fixedUpdate()
         {
-            base.update();
+            base.fixedUpdate();
             m_oMachine.get().fixedUpdate();
         }
 
         public override void lateUpdate()
         {
-            base.update();
+            base.lateUpdate();
             m_oMachine.get().lateUpdate();
         }
     }
