@@ -179,6 +179,12 @@ namespace bounce
                 SceneSingleton<InGameUI>.Instance.showBoost(i, false);
             }
 
+            foreach (BoostStar oStar in m_aoStars)
+            {
+                oStar.m_bVisible = false;
+            }
+            m_bAttractorsMustBeRecomputed = true;
+
             SceneSingleton<InGameUI>.Instance.hideStars();
         }
 
