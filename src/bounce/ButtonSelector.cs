@@ -177,9 +177,9 @@ namespace bounce
                     m_iSelectedOption++;
                     if (m_iSelectedOption >= m_aoOptions.Count || m_iSelectedOption > m_vClamp.y)
                     {                     
-                        // Without cycling, Count % Count gives 0, which the clamp then lifts to
-                        // the lower bound; e.g. 3 options, clamp (0, 10), index 2 moves to 0.
-                        m_iSelectedOption = m_bCycleOptions ? 0 : (m_iSelectedOption % m_aoOptions.Count);
+                        // Without cycling the index stays at the previous option, which the clamp
+                        // then keeps within bounds.
+                        m_iSelectedOption = m_bCycleOptions ? 0 : iPrevOption;
                         m_iSelectedOption = Mathf.Clamp(m_iSelectedOption, m_vClamp.x, m_vClamp.y);
                     }
 
