@@ -82,7 +82,6 @@ public class CameraManager : SceneSingleton<CameraManager>
 		// Time since the last fixed step; the ball is moved ahead by this for rendering, so it
 		// does not judder between physics steps.
 		var fDeltaTime = Time.timeSinceLevelLoad - m_fFixedTimePassed;
-		m_fFixedTimePassed = Time.timeSinceLevelLoad;
         {
             // The real position is saved and put back after rendering by onCameraPostRender.
             m_vBallPositionBackup =
