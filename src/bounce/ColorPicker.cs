@@ -157,8 +157,8 @@ namespace bounce
 					Navigation navigation = m_aoColorButtons[i].navigation;
 					// Left and right wrap within the row. With 4 columns, left from 4 goes to 7,
 					// and right from 7 goes to 4.
-					navigation.selectOnLeft = m_aoColorButtons[(i%m_iNumCols == 0) ? (i + m_iNumCols - 1) : (i - 1)];
-					navigation.selectOnRight = m_aoColorButtons[((i+1) % m_iNumCols == 0) ? (i - m_iNumCols + 1) : (i + 1)];
+					navigation.selectOnLeft = m_aoColorButtons[(i%m_iNumCols == 0) ? Mathf.Min(i + m_iNumCols - 1, m_aoColorButtons.Count - 1) : (i - 1)];
+					navigation.selectOnRight = m_aoColorButtons[((i+1) % m_iNumCols == 0 || i + 1 == m_aoColorButtons.Count) ? (i - i % m_iNumCols) : (i + 1)];
 					// Up and down wrap over the whole list. With 12 buttons and 4 columns, up from
 					// 1 goes to 9.
 					navigation.selectOnUp = m_aoColorButtons[((i- m_iNumCols + m_aoColorButtons.Count) % m_aoColorButtons.Count)];
