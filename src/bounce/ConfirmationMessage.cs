@@ -89,8 +89,10 @@ namespace bounce {
 
 			// The listener is invoked before the next message is shown, so the result flags still
 			// belong to this dialog.
-			m_event.Invoke();
-			m_event.RemoveAllListeners ();
+			UnityEvent oEvent = m_event;
+			m_event = new UnityEvent();
+			oEvent.Invoke();
+			oEvent.RemoveAllListeners ();
 
 			CheckMoreMessages ();
 		}
