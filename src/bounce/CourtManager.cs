@@ -229,15 +229,14 @@ namespace bounce
 
 			m_rLeftPaint.xMin = m_oPaintLeftTopLeft.position.x;
 			m_rLeftPaint.xMax = m_oPaintLeftBottomRight.position.x;
-			// The paint rects use the world y of their markers, unlike the court rect, which uses
-			// z.
-			m_rLeftPaint.yMax = m_oPaintLeftTopLeft.position.y;
-			m_rLeftPaint.yMin = m_oPaintLeftBottomRight.position.y;
+			// The paint rects use the world z of their markers, like the court rect.
+			m_rLeftPaint.yMax = m_oPaintLeftTopLeft.position.z;
+			m_rLeftPaint.yMin = m_oPaintLeftBottomRight.position.z;
 
 			m_rRightPaint.xMin = m_oPaintRightTopLeft.position.x;
 			m_rRightPaint.xMax = m_oPaintRightBottomRight.position.x;
-			m_rRightPaint.yMax = m_oPaintRightTopLeft.position.y;
-			m_rRightPaint.yMin = m_oPaintRightBottomRight.position.y;
+			m_rRightPaint.yMax = m_oPaintRightTopLeft.position.z;
+			m_rRightPaint.yMin = m_oPaintRightBottomRight.position.z;
 		}
 
         public void AddShape(ThreePointShape oShape, bool bLeft)
@@ -581,7 +580,7 @@ namespace bounce
 
 		/// <summary>
 		/// The ray is intersected with the four infinite edge lines of the expanded court. It keeps
-		/// the nearest hit that lies ahead of the origin and within 0.01 of the unexpanded court.
+		/// the nearest hit that lies ahead of the origin and within 0.01 of the expanded court.
 		/// It returns null when no edge is hit ahead.
 		/// </summary>
 		public Vector2? getLineCutPoint(Vector2 _v2OriginPoint, Vector2 _v2Direction, float _fExpandSize = 0.0f)
@@ -603,7 +602,7 @@ namespace bounce
 				Vector2? vIntersectionPoint = Math2D.getLineIntersection(_v2OriginPoint, vEndPos, line.First, line.Second);
 				if (vIntersectionPoint != null)
 				{
-					if (isInsideCourt(vIntersectionPoint.Value, 0.01f))
+					if (isInsideCourt(vIntersectionPoint.Value, _fExpandSize + 0.01f))
 					{
 						float fDistanceBetweenPointAndLine = Math2D.projectPointInLineDistance(vIntersectionPoint.Value, _v2OriginPoint, _v2Direction);
 						if (fDistanceBetweenPointAndLine > 0.0f && fDistanceBetweenPointAndLine < fMinDist)

@@ -332,10 +332,10 @@ namespace bounce.Tests
                 o.m_oFreeThrowRight = point("freeThrowRight", 8.2f, 0f, 0f);
                 o.m_oBaselineThrowLeft = point("baselineThrowLeft", -14.5f, 0f, 0f);
                 o.m_oBaselineThrowRight = point("baselineThrowRight", 14.5f, 0f, 0f);
-                o.m_oPaintLeftTopLeft = point("paintLeftTopLeft", -14f, 2.45f, 0f);
-                o.m_oPaintLeftBottomRight = point("paintLeftBottomRight", -8.2f, -2.45f, 0f);
-                o.m_oPaintRightTopLeft = point("paintRightTopLeft", 8.2f, 2.45f, 0f);
-                o.m_oPaintRightBottomRight = point("paintRightBottomRight", 14f, -2.45f, 0f);
+                o.m_oPaintLeftTopLeft = point("paintLeftTopLeft", -14f, 0f, 2.45f);
+                o.m_oPaintLeftBottomRight = point("paintLeftBottomRight", -8.2f, 0f, -2.45f);
+                o.m_oPaintRightTopLeft = point("paintRightTopLeft", 8.2f, 0f, 2.45f);
+                o.m_oPaintRightBottomRight = point("paintRightBottomRight", 14f, 0f, -2.45f);
                 set(o, "m_oBoardLeftParent", point("boardLeft", -12.75f, 3.5f, 0f));
                 set(o, "m_oBoardRightParent", point("boardRight", 12.75f, 3.5f, 0f));
                 set(o, "m_oLeftSetColliders", Scene.child(oCourt, "leftColliders"));
