@@ -21,13 +21,13 @@ public class DarkRedShootBehaviourBehaviour : ShootBehaviour
 
         Vector2 v2HoopPosition = oHoopTransform.position.toVector2xz();
         
-        m_fShootValue *= 0.01f;
+        float fShootValue = m_fShootValue * 0.01f;
 
         Vector3 v3RandomSquareInHoop = Utils.toVector3xz(v2HoopPosition) + Vector3.up * (oHoopTransform.position.y);
 
         // Distance from the hoop grows with the value; e.g. 0.3 targets 1.8 above hoop height,
         // -0.3 targets 1.3 below.
-        Vector3 v3FailTargetShoot = m_fShootValue > 0 ? v3RandomSquareInHoop + Vector3.up * (1.5f + m_fShootValue) : v3RandomSquareInHoop + Vector3.down + Vector3.down * (m_fShootValue * -1);
+        Vector3 v3FailTargetShoot = fShootValue > 0 ? v3RandomSquareInHoop + Vector3.up * (1.5f + fShootValue) : v3RandomSquareInHoop + Vector3.down + Vector3.down * (fShootValue * -1);
 
         bool bResult = false;
         // Five random targets within a unit sphere must all compute; any failure stops the loop.
@@ -40,7 +40,7 @@ public class DarkRedShootBehaviourBehaviour : ShootBehaviour
         
         // The final target overrides the jittered ones only if all five succeeded.
         if ( bResult )
-            bResult = oBall.calculateShot(v3BallPosition, m_fShootValue > 0 ? v3RandomSquareInHoop + Vector3.up * (2.5f) : v3RandomSquareInHoop + Vector3.down + Vector3.down);
+            bResult = oBall.calculateShot(v3BallPosition, fShootValue > 0 ? v3RandomSquareInHoop + Vector3.up * (2.5f) : v3RandomSquareInHoop + Vector3.down + Vector3.down);
 
         return bResult;
     }
