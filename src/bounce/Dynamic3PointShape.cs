@@ -110,6 +110,13 @@ namespace bounce
             // activation starts from it.
             Utils.play(this.m_animators[1], "3pointLine_base");
             
+            //Se quitan las esferas de ambos lados
+            for (int i = 0; i < this.m_afCurrentTimesToChange.Length; i++)
+            {
+                SceneSingleton<CourtManager>.Instance.RemoveShape(this.m_aoSphereShapes[i], i != 0);
+                this.m_oSpehereTransform[i].gameObject.SetActive(false);
+            }
+            
             //Se resetean los line Setters
             this.m_oLeftLineSetter.gameObject.SetActive(false);
             this.m_oRightLineSetter.gameObject.SetActive(false);
