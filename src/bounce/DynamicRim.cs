@@ -71,6 +71,14 @@ namespace bounce
         public override void deactivate()
         {
             base.deactivate();
+            for(int i = 0; i < this.m_afCurrentSize.Length; i++)
+            {
+                // Rims go back to blend weight 0, the size activate() starts from.
+                if(SceneSingleton<CourtManager>.Instance.m_aoBlendshapeRim[i] != null)
+                    SceneSingleton<CourtManager>.Instance.m_aoBlendshapeRim[i].SetBlendShapeWeight(0, 0);
+                if(SceneSingleton<CourtManager>.Instance.m_aoBlendshapeRimCollider[i] != null)
+                    SceneSingleton<CourtManager>.Instance.m_aoBlendshapeRimCollider[i].SetBlendShapeWeight(0, 0);
+            }
         }
 
         [SerializeField] private Vector2 m_afTimeToChange = new Vector2(3, 7);
