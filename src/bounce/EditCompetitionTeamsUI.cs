@@ -84,10 +84,12 @@ namespace bounce {
 		//================================================================================
 		private void setSelecTeamUITeamFilter() {
 			List<int> aTeamFilter = new List<int>();
-			// This assumes slots below the current count are the filled ones. It passes the picked
-			// ids so the select screen can filter them.
-			for(int i = 0; i < m_iCurrentTeamCount; i++) {
-				aTeamFilter.Add(m_aiTeamIds[i]);
+			// This collects every filled slot and passes the picked ids so the select screen can
+			// filter them.
+			for(int i = 0; i < m_iRequiredTeamCount; i++) {
+				if(m_aiTeamIds[i] != 0) {
+					aTeamFilter.Add(m_aiTeamIds[i]);
+				}
 			}
 			SelectTeamUI.m_aoTeamFilter = aTeamFilter;
 		}
@@ -98,7 +100,7 @@ namespace bounce {
 		public void onAddTeam() {
 			// A new team goes into the first empty slot. For example, with 3 of 8 filled it lands
 			// at index 3.
-			iAddTeamAtIndex = m_iCurrentTeamCount;
+			iAddTeamAtIndex = Array.IndexOf(m_aiTeamIds, 0);
 			setSelecTeamUITeamFilter();
 			SceneSingleton<EventManager>.Instance.TriggerEvent("AddTeam");
 		}
@@ -145,7 +147,7 @@ namespace bounce {
 		private void onRandomTeam(CompetitionTeamsUITemplateItem oItem) {
 			// When the add button is selected, no item is found, so the target is the first empty
 			// slot.
-			int iTargetIndex = (oItem != null) ? oItem.m_iIndex : m_iCurrentTeamCount;
+			int iTargetIndex = (oItem != null) ? oItem.m_iIndex : Array.IndexOf(m_aiTeamIds, 0);
 			int random = getUnusedRandomTeamId();
 			//All used
 			if(random == 0) {
