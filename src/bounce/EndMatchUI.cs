@@ -365,6 +365,7 @@ namespace bounce
             StateMachineSingleton<GameplayManager>.Instance?.resetFacing();
             SceneSingleton<InGameUI>.Instance?.setScoreBoardVisibility(true);
             SceneSingleton<MenuNavigation>.Instance?.setEnabled(false);
+            SceneSingleton<EventManager>.Instance?.StopListening("rewards", showUnlockables);
 
             resetUI();
         }
