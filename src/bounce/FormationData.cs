@@ -439,6 +439,8 @@ namespace bounce
                 Zone oSourceZone = m_aoZones[getZoneIndexFor(AUTO_ZONE)];
                 oAutoZone.m_oBounds = oSourceZone.m_oBounds;
                 vAutoZoneCenter = oAutoZone.m_oBounds.center;
+                oAutoZone.m_aoAttack = new Vector3[oSourceZone.m_aoAttack.Length];
+                oAutoZone.m_aoDefense = new Vector3[oSourceZone.m_aoDefense.Length];
                 Array.Copy(oSourceZone.m_aoAttack, oAutoZone.m_aoAttack, oAutoZone.m_aoAttack.Length);
                 Array.Copy(oSourceZone.m_aoDefense, oAutoZone.m_aoDefense, oAutoZone.m_aoDefense.Length);
             }
@@ -448,7 +450,7 @@ namespace bounce
                 // Each zone gets the template spots shifted by the distance between zone centres.
                 v3Difference = m_aoZones[iIndex].m_oBounds.center - vAutoZoneCenter;
 
-                for (int jIndex = 0; jIndex < POSITIONS_MAX; ++jIndex)
+                for (int jIndex = 0; jIndex < oAutoZone.m_aoAttack.Length; ++jIndex)
                 {
                     Vector3 v3NewZonePositionAttack = oAutoZone.m_aoAttack[jIndex];
                     Vector3 v3NewZonePositionDefense = oAutoZone.m_aoDefense[jIndex];
@@ -473,7 +475,7 @@ namespace bounce
                 fAmountRelative *= Mathf.Min(ZONE_SIZE.x, ZONE_SIZE.z);
                 foreach (Zone oZone in m_aoZones)
                 {
-                    for (int i = 0; i < POSITIONS_MAX; ++i)
+                    for (int i = 0; i < oZone.m_aoAttack.Length; ++i)
                     {
                         Vector3 v3ZoneOffset = new Vector3(UnityEngine.Random.Range(-1.0f, 1.0f), 0.0f, UnityEngine.Random.Range(-1.0f, 1.0f));
                         // Normalising gives every spot the full offset length; attack and defence
