@@ -1060,7 +1060,7 @@ namespace bounce
                 // The court is shrunk by the player radius so the clamped target keeps the whole
                 // body inside. It applies only to receivers kept inside the field.
                 Rect rCourtReduced = UnityUtils.expand(SceneSingleton<CourtManager>.Instance.m_rCourt, -_oReceivingPlayer.m_oStats.m_fPlayerRadius);
-                if (_oReceivingPlayer.m_bKeepInsideField && !rCourtReduced.Contains(vProjectedPos))
+                if (_oReceivingPlayer.m_bKeepInsideField && !rCourtReduced.Contains(vClampedPos))
                 {
                     vClampedPos = UnityUtils.clamp(vClampedPos, rCourtReduced);
                     vProjectedPos = vClampedPos.toVector3xz() + Vector3.up * vProjectedPos.y;
@@ -1176,7 +1176,7 @@ namespace bounce
                 Vector2 v2Board = SceneSingleton<CourtManager>.Instance.getBoardPosition(bIsLeftHoop).toVector2xz();
                 // Pulls X back to the board's X minus player and ball radii, keeping the player's
                 // side sign.
-                v2PlayerPosition.x = Mathf.Sign(v2PlayerPosition.x) * Mathf.Abs(v2Board.x - _oPlayer.m_oStats.m_fPlayerRadius - ms_oBall.m_fRadius);
+                v2PlayerPosition.x = Mathf.Sign(v2PlayerPosition.x) * (Mathf.Abs(v2Board.x) - _oPlayer.m_oStats.m_fPlayerRadius - ms_oBall.m_fRadius);
             }
 
             if (isUnderHoop(v2PlayerPosition, bIsLeftHoop, 1f))
