@@ -90,7 +90,7 @@ namespace bounce
                 }
                 else if (m_vFacingDirection.z > .5f)
                 {
-                    vVelocity.z = vVelocity.z - m_vDepth01ToVelocityOpposition.Evaluate(1f - vPosition01.z) * m_fVelocityOppositionMax;
+                    vVelocity.z = vVelocity.z - m_vDepth01ToVelocityOpposition.Evaluate(1f - vPosition01.z) * -m_fVelocityOppositionMax;
 
                     if (vVelocity.z > 10)
                         vVelocity.z = 10;
