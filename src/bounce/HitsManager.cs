@@ -295,7 +295,7 @@ namespace bounce
 				do {
 					fTotalProbability -= _aoChunckProbabilities[i].m_fValue;
 					++i;
-				} while (fTotalProbability > 0f || i > _aoChunckProbabilities.Count);
+				} while (fTotalProbability > 0f && i < _aoChunckProbabilities.Count);
 
 				ChargingBarChunk oUsedChunk = _oChargingBar.m_aoChunks[i - 1];
 				float fChunkPercent = _oChargingBarPercentages != null ? _oChargingBarPercentages.m_fChunkPercent : RandomUtils.value();
