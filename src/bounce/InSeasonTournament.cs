@@ -564,7 +564,7 @@ namespace bounce
 
 			// The semifinal reuses the opponent's next unplayed game, in the same way as the
 			// quarterfinal, and is then moved right after the current game.
-			SeasonMatch oSemiFinal = m_oPlayingSeasonTournament.m_oSeasonMatches.FirstOrDefault(match => (match.m_iTeamAId == iEnemyId || match.m_iTeamBId == iEnemyId) && match.m_iGameIndex > m_oPlayingSeasonTournament.m_iPlayingTeamID + 1 && match.m_iTeamBScore == 0 && match.m_iTeamAScore == 0);
+			SeasonMatch oSemiFinal = m_oPlayingSeasonTournament.m_oSeasonMatches.FirstOrDefault(match => (match.m_iTeamAId == iEnemyId || match.m_iTeamBId == iEnemyId) && match.m_iGameIndex > m_oPlayingSeasonTournament.m_iPlayingGameIndex + 1 && match.m_iTeamBScore == 0 && match.m_iTeamAScore == 0);
 			if (oSemiFinal.m_iTeamAScore > 0 || oSemiFinal.m_iTeamBScore > 0)
 				DebugManager.logError("SE ESTA USANDO UN GAME YA CREADO PARA CONVERTIRLO EN SEMIS ", eLogFlags.TALREFEN);
 			oSemiFinal.m_iTeamAId = m_oPlayingSeasonTournament.m_iPlayingTeamID;
