@@ -309,8 +309,8 @@ namespace bounce
                     }
                     else
                     {
-                        Instance.m_oSpriteAsset.fallbackSpriteAssets[0] = Instance.m_oSpriteAssetGameCore;
-                        Instance.m_oSpriteAsset.fallbackSpriteAssets[1] = Instance.getCurrentJoystick();
+                        Instance.m_oSpriteAsset.fallbackSpriteAssets[0] = Instance.getCurrentJoystick();
+                        Instance.m_oSpriteAsset.fallbackSpriteAssets[1] = Instance.m_oKeyboard;
                     }
                 }
 
