@@ -25,10 +25,13 @@ namespace bounce
         }
 
         /// <summary>
-        /// Unlike Update, this runs without a null check on target.
+        /// Like Update, this runs only when target is set.
         /// </summary>
         private void OnEnable() {
-            updateRotation();
+            if (target != null)
+            {
+                updateRotation();
+            }
         }
 
         void Update()
@@ -42,8 +45,10 @@ namespace bounce
         private void updateRotation() {
             if (limitToXZ)
             {
-                // Uses the target's own up as the up vector.
-                transform.LookAt(target, target.up);
+                // Looks at the target's position projected onto this object's height.
+                Vector3 lookPos = target.position;
+                lookPos.y = transform.position.y;
+                transform.LookAt(lookPos);
             }
             else
             {

@@ -149,6 +149,7 @@ namespace UnityEngine
 
         public void LookAt(Transform _oTarget) { LookAt(_oTarget.position, Vector3.up); }
         public void LookAt(Transform _oTarget, Vector3 _vWorldUp) { LookAt(_oTarget.position, _vWorldUp); }
+        public void LookAt(Vector3 _vWorldPosition) { LookAt(_vWorldPosition, Vector3.up); }
         public void LookAt(Vector3 _vWorldPosition, Vector3 _vWorldUp)
         {
             Vector3 vForward = _vWorldPosition - position;
