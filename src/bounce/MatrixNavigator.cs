@@ -344,7 +344,7 @@ namespace bounce
 
         /// <summary>
         /// Loops until it draws an element other than the current one. With a single element that
-        /// is the current one, it never ends.
+        /// is the current one, it keeps that element.
         /// </summary>
         public INavigable NavigateRandom()
         {
@@ -357,7 +357,7 @@ namespace bounce
             do
             {
                 navigable = m_aoNavegables[UnityEngine.Random.Range(0, m_aoNavegables.Count)];
-            } while (m_oCurrentNavigable == navigable);
+            } while (m_oCurrentNavigable == navigable && m_aoNavegables.Any(o => o != m_oCurrentNavigable));
 
             m_oCurrentNavigable = navigable;
             navigable.Hovered();
