@@ -20,10 +20,13 @@ namespace bounce
         void Update()
         {
             float fTime = Time.time * m_fSpeed;
-            // Camera.current depends on which camera is rendering, so the orbit plane follows that
-            // camera.
-            transform.position = m_v3InitialPos + Camera.current.transform.right * Mathf.Sin(fTime) * m_fRadius +
-                Camera.current.transform.up * Mathf.Cos(fTime) * m_fRadius;
+            // Camera.current is only set while a camera is rendering, so the orbit plane falls back
+            // to the main camera.
+            Camera cam = Camera.current != null ? Camera.current : Camera.main;
+            if (cam == null)
+                return;
+            transform.position = m_v3InitialPos + cam.transform.right * Mathf.Sin(fTime) * m_fRadius +
+                cam.transform.up * Mathf.Cos(fTime) * m_fRadius;
         }
     }
 }
