@@ -30,11 +30,13 @@ namespace bounce
                 m_oNarrationDictionary.TryAdd(behaviour.GetNarrationType(), behaviour);
                 behaviour.Initialize();
             }
-            // Priority behaviours are not initialized here, so they only have check methods if the
-            // same asset also sits in the ordinary list.
+            // Priority behaviours that also sit in the ordinary list were initialized above and
+            // are not initialized again.
             foreach (var behaviour in m_oPriorityNarrationBehaviours)
             {
                 m_oPriorityDictionary.TryAdd(behaviour.GetNarrationType(), behaviour);
+                if (!m_oNarrationBehaviours.Contains(behaviour))
+                    behaviour.Initialize();
             }
         }
 
