@@ -45,6 +45,9 @@ namespace bounce {
 			// In manual finals no pairing is browsed, so the selectors are hidden.
 			if (m_oNextMatchUps.Count == 0 || (m_oTournament.m_bFinals && m_oTournament.m_ePlayOffsType == ePlayOffsType.MANUAL))
 			{
+				if (m_oNextMatchUps.Count > 0 && (m_iSelectedHumaMatchIndex >= m_oNextMatchUps.Count || m_iSelectedHumaMatchIndex == -1))
+					m_iSelectedHumaMatchIndex = m_oNextMatchUps.Count - 1;
+
 				ActivateDeactivateTeamElements (false);
 				return;
 			}
