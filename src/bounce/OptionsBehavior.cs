@@ -241,7 +241,7 @@ namespace bounce {
 
             // maxValue is set before value so a saved index above the old maximum is not clamped
             // down.
-            m_resolutions.maxValue = Screen.resolutions.Length;
+            m_resolutions.maxValue = Screen.resolutions.Length - 1;
             m_resolutions.value = m_iResoutionIndex;
 
 

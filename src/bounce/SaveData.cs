@@ -171,7 +171,7 @@ namespace bounce
 
         /// <summary>
         /// Keeps and applies the size at that index of SaveManager.getResolutions; an index out
-        /// of the list (the options slider reaches Count) keeps the saved size.
+        /// of the list keeps the saved size.
         /// </summary>
         public void setResolutionIndex(int _iIndex, bool _bFullscreen)
         {
