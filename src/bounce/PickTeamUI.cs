@@ -96,7 +96,7 @@ namespace bounce
         private bool m_bPlayOffsOneHumanGame = false;
 
         /// <summary>
-        /// True until player 0 first shows as joined after enabling, so player 0's season or
+        /// True until player 0 is first seen, joined or not, after enabling, so player 0's season or
         /// play-offs side is not counted twice, since OnEnable already counted it.
         /// </summary>
         private bool m_bJustEnabled;
@@ -438,6 +438,11 @@ namespace bounce
                     }
 
                     m_aoPlayerData[i].m_iGroup = Group.None;
+
+                    if (i == 0)
+                    {
+                        m_bJustEnabled = false;
+                    }
                 }
 
                 MoveToGroup(i);
