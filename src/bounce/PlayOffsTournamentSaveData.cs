@@ -35,9 +35,8 @@ namespace bounce
             iWinnerID = -1;
 
             PlayOffsBracketMatches[] oPlayOffsBracketMatches = eConference == BasketTeam.eConference.EASTERN ? m_EasternPlayOffsMatches : m_WesternPlayOffsMatches;
-            // The null-conditional covers a null array, but an empty array would still index at -1
-            // and throw.
-            if (oPlayOffsBracketMatches?[oPlayOffsBracketMatches.Length - 1] == null)
+            // A null or empty array, or a null last round, reports no result.
+            if (oPlayOffsBracketMatches == null || oPlayOffsBracketMatches.Length == 0 || oPlayOffsBracketMatches[oPlayOffsBracketMatches.Length - 1] == null)
             {
                 return false;
             }
