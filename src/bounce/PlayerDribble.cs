@@ -65,7 +65,7 @@ namespace bounce {
             base.update();
 
             // Only if we are in contact or owning the ball, we perform the dribble
-            if( !m_oBall.PlayerOwner == m_oPlayer ) return;
+            if( m_oBall.PlayerOwner != m_oPlayer ) return;
 
             updateConditions();
 
