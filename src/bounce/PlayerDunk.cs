@@ -206,7 +206,7 @@ namespace bounce {
 		public Vector3 getPositionInTime(float _fTime) {
 			Vector3 v3Position;
 
-			if (this.m_oAllieOopFail.m_oState.enabled) {
+			if (this.m_oAllieOopFail != null && this.m_oAllieOopFail.m_oState.enabled) {
 				v3Position = this.m_oAllieOopFail.getPositionInTime(_fTime);
 			}
 			else if (this.m_oFall.m_oState.enabled || (this.m_oState.m_fTimer + _fTime > this.m_fDurationJump + this.m_fDurationDunk + this.m_fDurationHang)) {
@@ -295,26 +295,26 @@ namespace bounce {
 			bool bDistanceOk = fDistanceFromHoopToPlayer >= v2MinMaxDistance.x && fDistanceFromHoopToPlayer <= v2MinMaxDistance.y;
 
 			float fAngleBetweenAttackAndPlayer = Vector2.SignedAngle(this.m_oPlayer.m_oMyTeam.getRivalTeam().getAttackDirection(), v2HoopToPlayer);
-			fAngleBetweenAttackAndPlayer = fAngleBetweenAttackAndPlayer < 0f ? 360 + fAngleBetweenAttackAndPlayer : fAngleBetweenAttackAndPlayer;
+			fAngleBetweenAttackAndPlayer = fAngleBetweenAttackAndPlayer < this.m_v2MinMaxAnglePosition.x ? 360 + fAngleBetweenAttackAndPlayer : fAngleBetweenAttackAndPlayer;
 			bool bAngleOk = fAngleBetweenAttackAndPlayer >= this.m_v2MinMaxAnglePosition.x && fAngleBetweenAttackAndPlayer <= this.m_v2MinMaxAnglePosition.y;
 
 			// If only the distance is wrong, the angle is good, so we do circle projection
 			if (bAngleOk && !bDistanceOk) {
 				// Angle is inside the range, so the point is moved along the same angle to the
 				// clamped distance, reaching the ring.
-				v2PointToMove = Math2D.getPointInCircle(v2HoopPosition, Mathf.Clamp(fDistanceFromHoopToPlayer, v2MinMaxDistance.x, v2MinMaxDistance.y), fAngleBetweenAttackAndPlayer * Mathf.Deg2Rad);
+				v2PointToMove = Math2D.getPointInCircle(v2HoopPosition, Mathf.Clamp(fDistanceFromHoopToPlayer, v2MinMaxDistance.x, v2MinMaxDistance.y), Mathf.Atan2(v2HoopToPlayer.y, v2HoopToPlayer.x));
 			}
 			else if(!bAngleOk) {
 				// Project to the closest of both angle limits
 				Vector2 v2Pt1 = Math2D.getPointInUnitCircle(this.m_v2MinMaxAnglePosition.x * Mathf.Deg2Rad);
-				Vector2 v2RaySource1 = v2HoopPosition + this.m_v2MinMaxAnglePosition.x * v2Pt1;
-				Vector2 v2RayDest1 = v2HoopPosition + this.m_v2MinMaxAnglePosition.x * v2Pt1;
+				Vector2 v2RaySource1 = v2HoopPosition + v2MinMaxDistance.x * v2Pt1;
+				Vector2 v2RayDest1 = v2HoopPosition + v2MinMaxDistance.y * v2Pt1;
 
 				Vector2 v2PlayerToLine1 = Math2D.getClosestPointInSegment(_v2PlayerPosition, v2RaySource1, v2RayDest1);
 				
 				Vector2 v2Pt3 = Math2D.getPointInUnitCircle(this.m_v2MinMaxAnglePosition.y * Mathf.Deg2Rad);
-				Vector2 v2RaySource2 = v2HoopPosition + this.m_v2MinMaxAnglePosition.y * v2Pt3;
-				Vector2 v2RayDest2 = v2HoopPosition + this.m_v2MinMaxAnglePosition.y * v2Pt3;
+				Vector2 v2RaySource2 = v2HoopPosition + v2MinMaxDistance.x * v2Pt3;
+				Vector2 v2RayDest2 = v2HoopPosition + v2MinMaxDistance.y * v2Pt3;
 
 				Vector2 v2PlayerToLine2 = Math2D.getClosestPointInSegment(_v2PlayerPosition, v2RaySource2, v2RayDest2);
 
