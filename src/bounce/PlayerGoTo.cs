@@ -83,9 +83,9 @@ namespace bounce
             m_bFinalForward = false;
             m_bIgnoreObstacles = _bIgnoreObstacles;
             m_vDestination = UnityUtils.toVector2xz(_vDestination);
-            // A requested speed below the player's own maximum is ignored; the default of -1
-            // always resolves to the player's maximum.
-            m_fMaxSpeed = Mathf.Max(_fMaxSpeed, m_oPlayer.getMaxSpeed(m_oPlayer.hasTheBall(), m_bSprint));
+            // A positive requested speed is used as given; the default of -1 always resolves to
+            // the player's maximum.
+            m_fMaxSpeed = _fMaxSpeed > 0 ? _fMaxSpeed : m_oPlayer.getMaxSpeed(m_oPlayer.hasTheBall(), m_bSprint);
             m_bAllowTouchBall = _bAllowTouchBall;
 
             m_oOrientToTarget.BodyOrientationEnabled = true;

@@ -401,16 +401,17 @@ namespace bounce.Tests
             }
             Assert.Equal("3 / 3", Scene.get<RTLTMPro.RTLTextMeshPro>(oMatch.m_oScene.GetComponentInChildren<InGameUI>(), "m_oPracticeCounterCountsText").text);
 
-            // Alley-oop: team-mate 1 takes his place, then runs to the hoop to dunk; each arrival
-            // is counted, and the third goes on to the last step.
+            // Alley-oop: team-mate 1 takes his place, then goes to the hoop at the step's pace
+            // of 2 to dunk; each arrival is counted, and the third goes on to the last step.
             PlayerEntity oMate = oPractice.player(0, 1);
             for (int i = 1; i <= 3; i++)
             {
                 Assert.True(oPractice.runUntil(() => oPractice.isIn("alleyOop")));
                 Assert.Same(oUser, oMatch.m_oBall.PlayerOwner);
-                Assert.True(oPractice.runUntil(() => oMate.posXZ().sqrDistance(new Vector2(10f, 0f)) < 0.1f));
+                Assert.True(oPractice.runUntil(() => oMate.m_vVelocity.magnitude > 2.01f || oMate.posXZ().sqrDistance(new Vector2(10f, 0f)) < 0.1f));
+                Assert.True(oMate.m_vVelocity.magnitude <= 2.01f);
                 Assert.Equal(i - 1, oPractice.m_oProData.m_iAlleyOops);
-                Assert.True(oPractice.runUntil(() => oPractice.m_oProData.m_iAlleyOops == i, 0.1f));
+                Assert.True(oPractice.runUntil(() => oPractice.m_oProData.m_iAlleyOops == i, 0.3f));
             }
             Assert.True(oPractice.isIn("back"));
             Assert.True(oMate.isInDunk());
