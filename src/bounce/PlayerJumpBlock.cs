@@ -287,7 +287,7 @@ namespace bounce {
 
                 // An interception point below the ball's current height is too low to meet the
                 // ball, so that player is skipped.
-                if (v3WantedBallInterceptionPoint.y < fBallPositionY) continue;
+                if (!bCanReachInterceptionPoint || v3WantedBallInterceptionPoint.y < fBallPositionY) continue;
 
                 float fSqrDistance = Utils.sqrDistance(v2InitialPosition, v3WantedBallInterceptionPoint.toVector2xz());
                 if (fSqrDistance < fClosestDistance) {
