@@ -52,7 +52,7 @@ namespace bounce
                 m_v2FinalPosition = getFinalPosition(m_v2InitialPosition, v3BallOrigin, bIsBallLaunched,
                                                      oShooter, out Vector3 _, out bool _);
                 Vector2 v2DirectionFromInitialToBallOrigin = (UnityUtils.toVector2xz(v3BallOrigin) - m_v2InitialPosition).normalized;
-                m_oPlayer.setWantedForward(v2DirectionFromInitialToBallOrigin, true);
+                m_oPlayer.setWantedForward(v2DirectionFromInitialToBallOrigin.toVector3xz(), true);
             }
         }
 
@@ -161,7 +161,7 @@ namespace bounce
             // line; zero when the line is beyond reach.
             float fSqrPlayerMovementMinusForwardDistance = Mathf.Max(0, (fCurrentMaxLateralMovement * fCurrentMaxLateralMovement) - fDiffBetweenDistancesToShootStartAndInterceptionPoint);
             // Offset the delta of the trajectory
-            float fForwardMinusLateralMovement = Mathf.Max(0, fProjectPointInLineDistance - fSqrPlayerMovementMinusForwardDistance);
+            float fForwardMinusLateralMovement = Mathf.Max(0, fProjectPointInLineDistance - Mathf.Sqrt(fSqrPlayerMovementMinusForwardDistance));
 
             Vector3 v3ShootTarget = getShootTarget(_oShooter);
             _v3WantedBallInterceptionPoint = _bIsBallLaunched ? m_oBall.calculateShotPositionAtDistance(fForwardMinusLateralMovement) :
