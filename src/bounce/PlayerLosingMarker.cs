@@ -47,9 +47,14 @@ namespace bounce
 			// point 10 units ahead lies outside the court shrunk by 5.
 			if (m_bOffensive)
 			{
-				m_vDirection = SceneSingleton<AIManager>.Instance.getFreeestDirection(m_oPlayer, vToCourtDir, 90.0f, 10.0f, 5.0f, 10);
-				Vector2 vLookingPos = m_oPlayer.m_vPosXZ + m_vDirection * 10.0f;
-				return (SceneSingleton<CourtManager>.Instance.isInsideCourt(vLookingPos, -5.0f));
+				Vector2 vNewDirection = SceneSingleton<AIManager>.Instance.getFreeestDirection(m_oPlayer, vToCourtDir, 90.0f, 10.0f, 5.0f, 10);
+				Vector2 vLookingPos = m_oPlayer.m_vPosXZ + vNewDirection * 10.0f;
+				if (!SceneSingleton<CourtManager>.Instance.isInsideCourt(vLookingPos, -5.0f))
+				{
+					return false;
+				}
+				m_vDirection = vNewDirection;
+				return true;
 			}
 			else
 			{
