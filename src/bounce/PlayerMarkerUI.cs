@@ -90,13 +90,13 @@ namespace bounce
                         Vector3 pivotOffset = new Vector3(worldPosition.x, worldPosition.y, 0);
 
 
-                        marker.transform.position = pivotOffset;
+                        marker.transform.position = m_aoCanvas.TransformPoint(pivotOffset);
                         // Hidden by default. It is only shown again when the player is off screen.
                         marker.gameObject.SetActive(false);
 
                         // Alpha is based on the marker's distance from the canvas centre (origin),
                         // so far-off players fade in.
-                        CheckDistanceToPlayer(marker, Vector3.zero, marker.transform.position);
+                        CheckDistanceToPlayer(marker, Vector3.zero, pivotOffset);
 
                         if (!IsEntityOnScreen(pivotOffset))
                         {
@@ -130,12 +130,12 @@ namespace bounce
                                 marker.RotateMarker(Constants.UIdownRotation);
                             }
 
-                            marker.transform.position = borderPos;
+                            marker.transform.position = m_aoCanvas.TransformPoint(borderPos);
 
                         }
                         else
                         {
-                            marker.transform.position = pivotOffset;
+                            marker.transform.position = m_aoCanvas.TransformPoint(pivotOffset);
                             marker.gameObject.SetActive(false);
                         }
 
