@@ -69,6 +69,7 @@ namespace bounce
 
 
             m_bJustStolen = !m_oPlayer.canShootAfterSteal();
+            m_bWasShotReleased = null;
 
             m_oPlayer.disableCollider();
             m_oPlayer.m_oPlayerBallRotator.setMoveBall(true);
