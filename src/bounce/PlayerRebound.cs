@@ -145,7 +145,7 @@ namespace bounce
             }
             
             // Calculate the maximum distance that the direction allows and is below the max movement
-            float fLateralMovementWantedByDirection = vectorFromInitialPositionToBallLocationMagnitude / (1.0f - fLateralCurveTime);
+            float fLateralMovementWantedByDirection = vectorFromInitialPositionToBallLocationMagnitude / fLateralCurveTime;
 
             m_v2FinalPosition = SceneSingleton<CourtManager>.Instance.clampPositionInsideCourt
                     ( (m_v2InitialPosition + vDirection * Mathf.Min(fLateralMovementWantedByDirection, m_fMaxLateralMovement)).toVector3xz()
@@ -325,10 +325,10 @@ namespace bounce
                 PlayerEntity oNearestRivalToBallTrajectory = GameUtils.getNearestRivalToSegment(
                     oPassTarget, v3PassStartPosition, v3PassEndPosition, 0, out _, out _);
 
-                // Acceptable only when there is a nearest rival and its capsule overlaps the
+                // Acceptable when there is no nearest rival or its capsule does not overlap the
                 // ball's swept capsule along the pass.
-                bIsAcceptable = oNearestRivalToBallTrajectory != null &&
-                    isPassTargetAcceptable(oNearestRivalToBallTrajectory, v3PassStartPosition, v3PassEndPosition);
+                bIsAcceptable = oNearestRivalToBallTrajectory == null ||
+                    !isPassTargetAcceptable(oNearestRivalToBallTrajectory, v3PassStartPosition, v3PassEndPosition);
             }
 
             return bIsAcceptable;
