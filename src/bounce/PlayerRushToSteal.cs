@@ -59,7 +59,7 @@ namespace bounce
 
         public bool canRushToSteal(PlayerEntity _oTargetRival)
         {
-            Vector2 v2RivalToPlayer = _oTargetRival.posXZ() - m_oPlayer.posXZ();
+            Vector2 v2RivalToPlayer = m_oPlayer.posXZ() - _oTargetRival.posXZ();
 
             // Allowed only within range and when the player is at least the minimum angle from the
             // rival's facing, i.e. mostly from behind.
