@@ -72,9 +72,9 @@ namespace bounce
 
         private bool CanNarrate()
         {
-            // Returns true when the roll is above the value. With 30, about 70% of rolls narrate,
-            // and 100 only lets an exact 100 roll through.
-            return !(Random.Range(0, 100f) <= chanceToNarrate);
+            // Returns true when the roll is below the value. With 30, about 30% of rolls narrate,
+            // and 100 lets every roll through except an exact 100.
+            return Random.Range(0, 100f) < chanceToNarrate;
         }
     }
 
