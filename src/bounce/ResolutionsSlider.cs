@@ -41,8 +41,8 @@ namespace bounce
 				sb.Append(r.width);
 				sb.Append("x");
 				sb.Append(r.height);
-				// m_texts is never cleared and drops duplicates, so slider positions can drift
-				// from the resolutions list indices used for currentResolutionIdx.
+				// m_texts is never cleared and drops duplicates, so currentResolutionIdx is taken
+				// from the m_texts position rather than the resolutions list index.
 				if (!m_texts.Contains(sb.ToString()))
 				{
 					m_texts.Add(sb.ToString());
@@ -51,7 +51,7 @@ namespace bounce
 				{
 					// Stays 0 when the saved size is not in the list, so the first resolution is
 					// selected.
-					currentResolutionIdx = i;
+					currentResolutionIdx = m_texts.IndexOf(sb.ToString());
 				}
 			}
 
