@@ -109,7 +109,7 @@ namespace bounce
             {
                 pointsInAquarter = shootScoredEvent.TeamPoints;
             }
-            else if (teamPointsByQuarter.TryGetValue(currentQuarter - 1, out pointsInAquarter))
+            else if (teamPointsByQuarter.TryGetValue(currentQuarter - 1, out pointsInAquarter) && pointsInAquarter > 0)
             {
                 // Example: if period 1 stored 30 and the team now has 38 in period 2, the lookup
                 // key is 8.
@@ -122,7 +122,7 @@ namespace bounce
                 int previousQuarter = -1;
                 for (int i = currentQuarter - 1; i >= 0; --i)
                 {
-                    if (teamPointsByQuarter.TryGetValue(i, out int lastPoints))
+                    if (teamPointsByQuarter.TryGetValue(i, out int lastPoints) && lastPoints > 0)
                     {
                         previousQuarter = i;
                         pointsInAquarter = teamPointsByQuarter[currentQuarter] - lastPoints;
@@ -151,7 +151,13 @@ namespace bounce
                 return false;
             }
 
-            return Random.Range(0, 100) <= m_fQuarterScoreChance && m_oNarrationsForQuarters.TryGetAudioList(currentQuarter, out narrationSound);
+            bool narrated = Random.Range(0, 100) <= m_fQuarterScoreChance && m_oNarrationsForQuarters.TryGetAudioList(currentQuarter, out narrationSound);
+            if (narrated)
+            {
+                m_oNarratedQuarters[currentQuarter] = true;
+            }
+
+            return narrated;
         }
         
         
@@ -337,7 +343,7 @@ namespace bounce
         [NarrationCheck]
         private bool TryGenericScoreSound(ShootScoredEvent shootScoredEvent, out AudioList narrationSound)
         {
-            if (Random.Range(0f, 100f) >= _genericScoreSoundChance)
+            if (Random.Range(0f, 100f) < _genericScoreSoundChance)
             {
                 narrationSound = _scoreGeneric;
                 return true;
