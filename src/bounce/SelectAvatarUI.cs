@@ -135,7 +135,7 @@ namespace bounce
             {
                 SceneSingleton<ConfirmationMessage>.Instance.AddMessage(m_oDeleteMessage.getText(), onMessageClosed, ConfirmationMessage.ConfirmationButtons.YesNo);
             }
-            else if (m_bAvatarEditor && getActionDown("UIRandom"))
+            else if (m_bAvatarEditor && m_aoCurrentAvatars.Count > 0 && getActionDown("UIRandom"))
             {
                 // Index into the full filtered list: page times rows times columns plus slot, e.g.
                 // page 1 with a 2x3 grid and slot 4 gives 10.
@@ -186,10 +186,14 @@ namespace bounce
             if (SceneSingleton<ConfirmationMessage>.Instance.GetResult())
             {
                 // Deletes the avatar whose portrait was last highlighted, then saves and redraws
-                // with the first slot highlighted.
+                // the first page with the first slot highlighted.
                 SceneSingleton<AvatarManager>.Instance.deleteAvatar(m_iCurrentAvatarId);
                 SceneSingleton<AvatarManager>.Instance.saveAvatars();
+                hightlightButton(-1);
+                m_iCurrentPage = 0;
+                m_iCurrentIndex = 0;
                 updateAvatars(0);
+                m_aoPortraits[0].SetHovered(true);
             }
         }
 
@@ -264,6 +268,7 @@ namespace bounce
                 if (iNextPage >= 0 && iNextPage < m_iNumPages)
                 {
                     changePage(iNextPage);
+                    iNextIndex = Mathf.Min(iNextIndex, m_iButtonCount - 1);
                     // Called after changePage so the highlight applies to the reloaded portraits.
                     hightlightButton(iNextIndex);
                 }
