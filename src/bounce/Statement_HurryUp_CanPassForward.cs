@@ -30,10 +30,10 @@ namespace bounce
                 if (oReceiver != oPlayer)
                 {
                     float fDistanceSquared = Utils.sqrDistance(oReceiver.m_vPosXZ, v2ShootPosition);
-                    // The pass time compares receiver-to-spot distance with pass speed; the first
+                    // The pass time compares carrier-to-receiver distance with pass speed; the first
                     // teammate passing every test is stored and wins.
                     if (fDistanceSquared < fShootDistanceSquared &&
-                        fMyShotTime > UnityEngine.Mathf.Sqrt(fDistanceSquared) / fPassTime &&
+                        fMyShotTime > Utils.distance(oPlayer.m_vPosXZ, oReceiver.m_vPosXZ) / fPassTime &&
                         hasPassLine(oPlayer, oReceiver))
                     {
                         (SceneSingleton<PartyManager>.Instance.PartyModifier as HurryUp).ForwardPassTarget = oReceiver;
