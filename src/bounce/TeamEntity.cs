@@ -576,7 +576,7 @@ namespace bounce
 				for (int i = 0; !found && i < m_aoPlayers.Length; ++i)
 				{
 					var player = m_aoPlayers[i];
-					found = player.m_oStats.m_fAllieOopMinBallInHandsTime >= ballInHandsTime && player.CanDunk();
+					found = ballInHandsTime >= player.m_oStats.m_fAllieOopMinBallInHandsTime && player.CanDunk();
 				}
 			}
 
