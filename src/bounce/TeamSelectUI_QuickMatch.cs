@@ -309,7 +309,7 @@ public class TeamSelectUI_QuickMatch : MonoBehaviour
 		{
 			GoBack();
 		}
-		else if(cancelRandom)
+		else if(cancelRandom && mySelected != null)
 		{
 			myNavigator.m_bCanNavigate = true;
 			m_oRandomElement.setHighlighted(true);
@@ -331,6 +331,7 @@ public class TeamSelectUI_QuickMatch : MonoBehaviour
 		else if (!_bLeftOrRight)
 		{
 			m_oFirstSelectedTeam.Press(false, true);
+			m_oFirstSelectedTeam.m_bCanHover = true;
 			myNavigator.currentNavigable = m_oFirstSelectedTeam;
 			myNavigator.currentNavigable.Hovered(true, true);
 			m_oFirstSelectedTeam = null;
@@ -343,6 +344,7 @@ public class TeamSelectUI_QuickMatch : MonoBehaviour
 				return;
 			}
 			m_oSecondSelectedTeam.Press(false, true);
+			m_oSecondSelectedTeam.m_bCanHover = true;
 			myNavigator.currentNavigable = m_oSecondSelectedTeam;
 			myNavigator.currentNavigable.Hovered(true, true);
 			m_oSecondSelectedTeam = null;
