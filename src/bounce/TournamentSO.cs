@@ -553,9 +553,14 @@ public class SeasonPlayOffsTournamentSaveData
                 SimulateRound(new SeasonPlayOffsKnockOut[] { m_oWesternThridRound }, new SeasonPlayOffsKnockOut[] { m_oEasternThridRound }, iPlayinId, simulateAll);
                 return;
             case 4:
-                // The finals object is passed as both the western and eastern entry, so in
-                // single-step mode it can advance twice in one call.
-                SimulateRound(new SeasonPlayOffsKnockOut[] { m_oSeasonFinals }, new SeasonPlayOffsKnockOut[] { m_oSeasonFinals }, iPlayinId, simulateAll);
+                // The finals is a single series, so it is stepped here directly rather than
+                // through SimulateRound.
+                while (m_oSeasonFinals.CanSimulate(iPlayinId))
+                {
+                    m_oSeasonFinals.SimulateNextRound();
+                    if (!simulateAll)
+                        break;
+                }
                 return;
             default:
                 break;
