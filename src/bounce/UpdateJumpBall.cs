@@ -130,13 +130,12 @@ namespace bounce
 			
 			if (m_oTimeoutTimer.isFinished())
 			{
-				// Jumpers who never pressed get the distance at timeout, which is the worst
-				// possible score.
+				// Jumpers who never pressed get the worst possible score.
 				for (int i = 0; i < JUMPERS_COUNT; ++i)
 				{
 					if (m_afJumpScore[i] == null)
 					{
-						m_afJumpScore[i] = fDist;
+						m_afJumpScore[i] = float.MaxValue;
 					}
 				}
 

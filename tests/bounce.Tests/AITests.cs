@@ -104,11 +104,13 @@ namespace bounce.Tests
                 var aoWeights = aoTiers[i].m_aoChargingBarChunksProbabilities[0].m_afChunkProbabilities;
                 aoWeights.Clear();
                 foreach (float f in aafWeights[i]) aoWeights.Add(new AIDifficulty.ChargingBarChunkProbabilities.ChunkProbability(f));
+                aoTiers[i].m_v2JumpBallOffsetFromBestTime = new Vector2(-0.3f, -0.3f);
             }
             oMatch.start();
 
-            // The computer's team wins the jump ball; half a second into play, the first
-            // evaluation sends its holder to shoot and his team-mates to their spots.
+            // The computer's team wins the jump ball, though it jumps 0.3 s early, as the user
+            // does not jump at all; half a second into play, the first evaluation sends its
+            // holder to shoot and his team-mates to their spots.
             TeamEntity oCpu = oMatch.m_aoTeams[1];
             Assert.True(oMatch.runUntil(() => oMatch.m_oGameplay.BallInPlay, 15f));
             PlayerEntity oHolder = oMatch.m_oBall.PlayerOwner;
