@@ -361,6 +361,7 @@ namespace bounce
                         if (SceneSingleton<RewiredManager>.Instance.GetMenuPlayerActionDown("UICancel") || 
                             Input.GetKeyDown(KeyCode.Escape))
                         {
+                            m_sText = m_sTextBackup;
                             SceneSingleton<EventManager>.Instance.TriggerEvent("NameCancel");
                             m_bExit = true;
                         }
