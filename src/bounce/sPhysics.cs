@@ -266,9 +266,11 @@ namespace bounce
 			}
 
 			//low speed collider Vs high speed collider
-			if(QuadraticFormula(fA, fB, fC))
+			if(fA > 0.0f && QuadraticFormula(fA, fB, fC))
 			{
-				return true;
+				float t0 = (-fB - Mathf.Sqrt(fB * fB - 4.0f * fA * fC)) / (2.0f * fA);
+				if (t0 >= 0.0f && t0 <= 1.0f)
+					return true;
 			}
 
 			return false;
