@@ -13,7 +13,7 @@ namespace bounce
         {
             base.onStart(_agent);
             PlayerEntity oPlayer = _agent.m_oPlayer;
-            oPlayer.m_vSavedHitDirection = (Vector3)(GameUtils.getRivalGoalPosition(oPlayer) - oPlayer.m_vPosXZ).normalized;
+            oPlayer.m_vSavedHitDirection = (GameUtils.getRivalGoalPosition(oPlayer) - oPlayer.m_vPosXZ).normalized.toVector3xz();
             oPlayer.m_vMoveVector.setManually(oPlayer.m_vSavedHitDirection.toVector2xz());
             BoomBallDifficultyState oDifState = oPlayer.m_oMyTeam.AIDifficultyState.m_oPatyModeDifficultyState.m_oBoomBallDifficultyState;
             float fShootCharge = oDifState.m_fShootChargeTime;
