@@ -392,7 +392,7 @@ namespace bounce
 				{
 					oPlayer.toIdle(false);
 					oPlayer.stop(false);
-					oPlayer.setWantedForward(GameUtils.posXZ(m_oBall) - GameUtils.posXZ(oPlayer), true);
+					oPlayer.setWantedForward(Utils.toVector3xz(GameUtils.posXZ(m_oBall) - GameUtils.posXZ(oPlayer)), true);
 				}
 			}
 			int iPeriod = m_oMatchState.m_iPeriod;

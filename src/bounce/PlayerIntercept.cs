@@ -73,7 +73,7 @@ namespace bounce
             // deflects.
             m_bStealOrThrow = bDistanceOk && bTimeOk && getStealOrThrow(fDistance);
 
-            m_oPlayer.setWantedForward((m_v2FinalPlayerPosition - m_v2InitialPlayerPosition).normalized, true);
+            m_oPlayer.setWantedForward(Utils.toVector3xz((m_v2FinalPlayerPosition - m_v2InitialPlayerPosition).normalized), true);
 
             float fRelativeAngle = Utils.signedAngle(m_oBall.m_vLastPlayerTouchedPosition - m_v2InitialPlayerPosition, m_v2FinalPlayerPosition - m_v2InitialPlayerPosition);
             // Side is taken from where the passer last touched the ball relative to the lunge
