@@ -139,12 +139,11 @@ public class BallYellowShootBehaviour : ShootBehaviour
         float fRadius = SceneSingleton<CourtManager>.Instance.getHoopRadius(oHoopTransform) + Random.Range(m_oYellowShootSettings.AddedHoopRadius, m_oYellowShootSettings.SubtractedHoopRadius);
         Vector2 vecCenter = oHoopTransform.position.toVector2xz();
 
-        // Scales the shoot value by 0.01 in place, so calling again compounds the scaling; e.g. 50
-        // becomes 0.5.
-        m_fShootValue *= 0.01f;
+        // Scales the shoot value by 0.01; e.g. 50 becomes 0.5.
+        float fShootValue = m_fShootValue * 0.01f;
         
         // The value maps linearly to an angle up to ±90 degrees; e.g. 0.5 gives 45 degrees.
-        float fAngleRad = Mathf.Lerp(0, m_fShootValue < 0f ? -90f : 90f, Mathf.Abs(m_fShootValue)) * Mathf.Deg2Rad;
+        float fAngleRad = Mathf.Lerp(0, fShootValue < 0f ? -90f : 90f, Mathf.Abs(fShootValue)) * Mathf.Deg2Rad;
         // Random sign mirrors the target to either side of the hoop on the cosine axis.
         float nSingBitch = Random.Range(0, 2) == 1 ? 1 : -1;
 
