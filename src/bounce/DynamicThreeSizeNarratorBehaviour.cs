@@ -49,9 +49,9 @@ namespace bounce
 
         bool CanNarrate()
         {
-            // Returns true when the roll is above the configured value. With 30, a roll of 30 or
-            // less stays silent, about 70% of rolls narrate.
-            return !(Random.Range(0, 100f) <= _chanceToNarrate);
+            // Returns true when the roll is below the configured value. With 30, about 30% of
+            // rolls narrate.
+            return Random.Range(0, 100f) < _chanceToNarrate;
         }
         bool CheckAnyPlayerShooting()
         {
