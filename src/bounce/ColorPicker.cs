@@ -54,7 +54,7 @@ namespace bounce
 			m_aoColorButtons = new List<Button>();
 			for( int i = 0; i < m_aoAllowedColors.Count; ++i )
 			{
-				Button oColorButton = Instantiate(m_oReferenceButton, m_oReferenceButton.transform.parent) as Button;
+				Button oColorButton = Instantiate(m_oReferenceButton, m_oReferenceButton.transform.parent);
 				oColorButton.GetComponent<Image>().color = m_aoAllowedColors[i];
 				m_aoColorButtons.Add(oColorButton);
 			}

@@ -1318,7 +1318,7 @@ namespace bounce
 			for(int iPlayer = 0; iPlayer < m_aoPlayers.Count; ++iPlayer)
 			{
 				var oPlayer = m_aoPlayers[iPlayer];
-				oPlayer.DifficultyState.m_fReceiveReactionTime = (float)RandomUtils.range(oPlayer.DifficultyStats.m_vReceiveReaction);
+				oPlayer.DifficultyState.m_fReceiveReactionTime = RandomUtils.range(oPlayer.DifficultyStats.m_vReceiveReaction);
 			}
 		}
 

@@ -280,7 +280,7 @@ namespace bounce {
             m_bFullScreen = m_fullscreen.value > 0 ? true : false;
             m_iResoutionIndex = (int)m_resolutions.value;
             
-           SaveManager.saveData.setResolutionIndex((int)m_iResoutionIndex, m_bFullScreen);
+           SaveManager.saveData.setResolutionIndex(m_iResoutionIndex, m_bFullScreen);
             
         }
 

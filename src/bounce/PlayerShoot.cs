@@ -211,7 +211,7 @@ namespace bounce
 			{
 				// Latched once, the first frame the rise ends, so later height samples use a fixed
 				// apex; IsJumping turns false from here on.
-				m_fJumpingEndTime = ((float)Mathf.Min(m_vMinMaxTimeJump.y, m_oState.m_fTimer));
+				m_fJumpingEndTime = Mathf.Min(m_vMinMaxTimeJump.y, m_oState.m_fTimer);
 			}
 		}
 		private void updateLanding()

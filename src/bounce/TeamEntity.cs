@@ -971,7 +971,7 @@ namespace bounce
 			int k = 0;
 			PlayerEntity next3ptShooter1 = StateMachineSingleton<GameplayManager>.Instance.getThrowInThrower();
 			bool bIsNext3ptShooter1 = next3ptShooter1 != null && next3ptShooter1.m_oMyTeam == this;
-			int iNext3ptShooterIn1 = bIsNext3ptShooter1 ? (int)next3ptShooter1.m_iIndexInTeam : -1;
+			int iNext3ptShooterIn1 = bIsNext3ptShooter1 ? next3ptShooter1.m_iIndexInTeam : -1;
 			if (bIsNext3ptShooter1)
 			{
 				// The throw-in thrower is pinned to formation slot 0. The remaining players then
@@ -1031,7 +1031,7 @@ namespace bounce
 					// 0.8 times the old slot's distance. For example, if the old slot is 10 units
 					// away (squared 100), the bar becomes 64, so a new slot must be nearer than 8
 					// units. This damps flip-flopping between slots of near-equal distance.
-					float bestIndexDist = bestIndex != null ? 0.8f * 0.8f * forEachPlayerDistToFormationIndex[iPly, (int)iFormationIndexLast] : float.PositiveInfinity;
+					float bestIndexDist = bestIndex != null ? 0.8f * 0.8f * forEachPlayerDistToFormationIndex[iPly, iFormationIndexLast] : float.PositiveInfinity;
 
 					for (int j = k; j < len; ++j)
 					{
@@ -1322,7 +1322,7 @@ namespace bounce
 			// The previous player is returned to CPU before the input is rebound to the new one.
 			m_aoPlayerInputData[_iInputDataIndex].m_oPlayer?.setCpuControl();
 			m_aoPlayerInputData[_iInputDataIndex].m_oPlayer = _oPlayer;
-			_oPlayer.setHumanControl((int)m_aoPlayerInputData[_iInputDataIndex].m_iPlayerId);
+			_oPlayer.setHumanControl(m_aoPlayerInputData[_iInputDataIndex].m_iPlayerId);
 			// Only the Preset_1 control mode sets the standard-or-evo flag to true.
 			_oPlayer.m_bStandardOrEvo = m_aoPlayerInputData[_iInputDataIndex].m_iControlMode == BasketMatchSettings.eControlMode.Preset_1;
 			_oPlayer.m_bSprintToggle = m_aoPlayerInputData[_iInputDataIndex].m_bSprintToggle;
