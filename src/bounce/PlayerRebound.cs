@@ -328,7 +328,7 @@ namespace bounce
                 // Acceptable when there is no nearest rival or its capsule does not overlap the
                 // ball's swept capsule along the pass.
                 bIsAcceptable = oNearestRivalToBallTrajectory == null ||
-                    !isPassTargetAcceptable(oNearestRivalToBallTrajectory, v3PassStartPosition, v3PassEndPosition);
+                    !isPassBlockedBy(oNearestRivalToBallTrajectory, v3PassStartPosition, v3PassEndPosition);
             }
 
             return bIsAcceptable;
@@ -339,7 +339,7 @@ namespace bounce
             return _oNearestRivalToBallTrajectory.m_oStats.m_fContactRadius + m_oBall.m_fRadius;
         }
 
-        private bool isPassTargetAcceptable(PlayerEntity _oNearestRivalToBallTrajectory, Vector3 _v3PassStartPosition, Vector3 _v3PassEndPosition)
+        private bool isPassBlockedBy(PlayerEntity _oNearestRivalToBallTrajectory, Vector3 _v3PassStartPosition, Vector3 _v3PassEndPosition)
         {
             Vector3 v3RivalPosition = _oNearestRivalToBallTrajectory.transform.position;
             float fPlayerRadius = _oNearestRivalToBallTrajectory.m_oStats.m_fContactRadius,
