@@ -396,15 +396,8 @@ namespace bounce{
 					{
 						// Resets to empty when the new parent's list is shorter than the old index.
 						List<Resource> aoNewResources = m_dAvatarResourcesByControlName[_sControlName].getResourceList(false, true);
-						if (iAssetInParentIndex < aoNewResources.Count)
-						{
-							Object oAsset = aoNewResources[iAssetInParentIndex].m_oResource;
-							_oAvatar.SetAsset(_sControlName, oAsset == null ? "" : oAsset.name, null);
-						}
-						else
-						{
-							_oAvatar.SetAsset(_sControlName, "", null);
-						}
+						Object oAsset = iAssetInParentIndex < aoNewResources.Count ? aoNewResources[iAssetInParentIndex].m_oResource : null;
+						_oAvatar.SetAsset(_sControlName, oAsset == null ? "" : oAsset.name, null);
 					}
 				}
 			}
