@@ -42,24 +42,21 @@ namespace bounce {
 			
 			m_oNextMatchUps = oNextMatchUps;
 
+			// An out-of-range or unset index falls back to the last pairing, also when the
+			// selectors are hidden below. For example, with 4 pairings an index of 6 becomes 3.
+			if (m_oNextMatchUps.Count > 0 && (m_iSelectedHumaMatchIndex >= m_oNextMatchUps.Count || m_iSelectedHumaMatchIndex == -1))
+			{
+				m_iSelectedHumaMatchIndex = m_oNextMatchUps.Count - 1;
+			}
+
 			// In manual finals no pairing is browsed, so the selectors are hidden.
 			if (m_oNextMatchUps.Count == 0 || (m_oTournament.m_bFinals && m_oTournament.m_ePlayOffsType == ePlayOffsType.MANUAL))
 			{
-				if (m_oNextMatchUps.Count > 0 && (m_iSelectedHumaMatchIndex >= m_oNextMatchUps.Count || m_iSelectedHumaMatchIndex == -1))
-					m_iSelectedHumaMatchIndex = m_oNextMatchUps.Count - 1;
-
 				ActivateDeactivateTeamElements (false);
 				return;
 			}
 
 			ActivateDeactivateTeamElements(true);
-
-			// An out-of-range or unset index falls back to the last pairing. For example, with 4
-			// pairings an index of 6 becomes 3.
-			if (m_iSelectedHumaMatchIndex >= m_oNextMatchUps.Count || m_iSelectedHumaMatchIndex == -1)
-			{
-				m_iSelectedHumaMatchIndex = m_oNextMatchUps.Count - 1;
-			}
 
 			PlayOffsMatchUp oPlayOffsMatchUp = m_oNextMatchUps[m_iSelectedHumaMatchIndex];
 
