@@ -18,6 +18,10 @@ namespace bounce.Tests
             oMarker.SetActive(false);
             Scene.add<ActivateObject>(oSecond.gameObject, o => o.m_oObject = oMarker);
             CountingEvent oDelayed = Scene.add<CountingEvent>(oSecond.gameObject, o => o.m_fTime = 0.3f);
+            // An OR transition starts its timed child, kept off the state, when its state is entered.
+            State oThird = Scene.state(oRoot, "third");
+            TransitionTimed oChild = Scene.add<TransitionTimed>(new GameObject("timer"), o => o.m_fTime = 0.5f);
+            Scene.add<TransitionOnOtherTransitionsOR>(oSecond.gameObject, o => { o.m_aoOthers = new StateTransition[] { oChild }; o.m_oTargetState = oThird; });
             oRoot.SetActive(true);
 
             EngineLoop.Run(20);
@@ -39,6 +43,7 @@ namespace bounce.Tests
             EngineLoop.Run(50);
             Assert.Equal(1, oDelayed.m_iPlays);
             Assert.Empty(oManager.m_aoDelayedEvents);
+            Assert.Same(oThird, oManager.getActiveChildState());
         }
 
         [Fact]
