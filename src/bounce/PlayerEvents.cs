@@ -204,6 +204,7 @@ public class ExecutePass: PlayerEvent
 				// The shot position is marked and the ball released from the hands before the
 				// result is rolled.
 				m_oPlayer.markShotPosition();
+				m_fShotDistance = Utils.distance(m_oPlayer.m_vShotPosition.toVector2xz(), m_oPlayer.m_oMyTeam.getRivalTeam().getHoopTransform().posXZ());
 				m_oPlayer.m_oPlayerBallRotator.ballInHands(false);
 
 				// The integer overload gives a whole number from 0 to 100 inclusive, so the

@@ -342,6 +342,18 @@ namespace bounce.Tests
             oMatch.player(1, 1).transform.position = new Vector3(5f, 0f, -1f);
             oMatch.player(1, 2).transform.position = new Vector3(-5f, 0f, 0f);
             Assert.Equal(0.15f, oHits.getMolestersFactor(oShooter), 4);
+
+            // A missed shot counts for the catch-up only from closer than the stats' 9 to the hoop.
+            foreach ((float fX, int iCounted) in new[] { (5f, 1), (0f, 0) })
+            {
+                Assert.True(play(oMatch, () => oShooter.hasTheBall() && oShooter.isInMoveBall() && oMatch.m_oGameplay.BallInPlay, 60f));
+                int iFailed = oMatch.m_aoTeams[0].getFailedShots();
+                oShooter.transform.position = new Vector3(fX, 0f, 0f);
+                oShooter.setShootProbabilityManually(-1f);
+                oMatch.tap("action3");
+                Assert.True(oMatch.runUntil(() => !oShooter.hasTheBall(), 3f));
+                Assert.Equal(iFailed + iCounted, oMatch.m_aoTeams[0].getFailedShots());
+            }
         }
     }
 }
