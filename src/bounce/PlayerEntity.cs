@@ -994,10 +994,9 @@ namespace bounce
                     vPos = m_oPlayerFollowFormation.LastDestination;
                     //time to reach initial dest
                     float fTime = timeToReachTargetCheap(vPos, m_vVelocity.magnitude);
-                    // If the formation destination is reached before _fTime, _fTime / fTime is
-                    // above 1 and Lerp clamps it, so the result is that destination; otherwise the
-                    // destination itself is returned unchanged.
-                    if (fTime < _fTime)
+                    // If the formation destination is reached before _fTime, that destination is
+                    // returned; otherwise the position is blended by the part of the way covered.
+                    if (fTime > _fTime)
                     {
                         //proportionally blend position
                         vPos = Vector2.Lerp(Utils.posXZ(transform), vPos, _fTime / fTime);

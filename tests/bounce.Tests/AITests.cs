@@ -137,7 +137,11 @@ namespace bounce.Tests
             Assert.True(oMatch.runUntil(() => oMatch.m_oGameplay.BallInPlay && oMatch.m_oBall.PlayerOwner?.m_oMyTeam == oMatch.m_aoTeams[0], 15f));
             EngineLoop.Run(25);
             foreach (PlayerEntity oPlayer in oCpu.m_aoPlayers) oPlayer.setPosition(oPlayer.GetFormationPosition() + (oPlayer.transform.position.x > 0f ? Vector3.left : Vector3.right) * 5f);
-            EngineLoop.Run(150);
+            // On his way back, where a player will be a tenth of a second ahead lies on that way.
+            EngineLoop.Run(5);
+            PlayerEntity oWalker = oCpu.m_aoPlayers[0];
+            Assert.InRange(Vector2.Distance(oWalker.getPositionInTimeFormationAware(0.1f), oWalker.m_vPosXZ), 0.01f, 1f);
+            EngineLoop.Run(145);
             foreach (PlayerEntity oPlayer in oCpu.m_aoPlayers)
             {
                 Assert.True(oPlayer.isInFollowFormation());
