@@ -2161,8 +2161,7 @@ namespace bounce
         }
 
         /// <summary>
-        /// The player nearer the ball sorts first. Equal distances return -1 both ways, so this is
-        /// not a strict ordering and a sort may order ties either way.
+        /// The player nearer the ball sorts first; equal distances compare as equal.
         /// </summary>
         public int CompareTo(PlayerEntity other)
         {
@@ -2170,7 +2169,7 @@ namespace bounce
             float fWeight0 = (v2Ball - GameUtils.posXZ(this)).sqrMagnitude;
             float fWeight1 = (v2Ball - GameUtils.posXZ(other)).sqrMagnitude;
 
-            return fWeight0 > fWeight1 ? 1 : -1;
+            return fWeight0.CompareTo(fWeight1);
         }
 
         public bool justDribbled()
