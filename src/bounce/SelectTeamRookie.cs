@@ -36,8 +36,8 @@ namespace bounce
 
 			List<BasketTeam> aoTeams = SceneSingleton<BasketTeamManager>.Instance.getTeams();
 
-			// Order teams alphabetically
-			aoTeams.Sort( (first, second) => (string.Compare( first.m_sTeam, second.m_sTeam, System.StringComparison.InvariantCultureIgnoreCase )) );
+			// Order teams alphabetically, the special teams last
+			aoTeams.Sort( (first, second) => first.isSpecial() != second.isSpecial() ? first.isSpecial().CompareTo( second.isSpecial() ) : (string.Compare( first.m_sTeam, second.m_sTeam, System.StringComparison.InvariantCultureIgnoreCase )) );
 
 			for (int i = 0; i < aoTeams.Count; ++i)
 			{
@@ -52,8 +52,8 @@ namespace bounce
 			}
 
 			List<INavigable> converted = m_aoSelectTeamElements.Cast<INavigable>().ToList();
-			// Assumes at least 32 teams; tiles 30 and 31 are hidden and made unhoverable so
-			// navigation skips them.
+			// Assumes at least 32 teams; tiles 30 and 31, the two special teams, are hidden and made
+			// unhoverable so navigation skips them.
 			m_aoSelectTeamElements[30].gameObject.SetActive(false);
 			m_aoSelectTeamElements[31].gameObject.SetActive(false);
 

@@ -54,7 +54,14 @@ namespace bounce.Tests
         [Fact]
         public void FirstRunWritesTheDefaultSaveAndReachesTheRookiePickThenTheSavedFavouriteLeadsToTheMainMenu()
         {
-            Boot oBoot = run();
+            // The two special teams, without a division, are named to sort first; the pick still shows them last, hidden.
+            Boot oBoot = new Boot();
+            foreach (BasketTeamContainer o in Scene.get<List<BasketTeamContainer>>(oBoot.m_oScene.GetComponentInChildren<BasketTeamManager>(true), "m_aoBundledTeams"))
+            {
+                if (o.m_oTeam.isSpecial()) o.m_oTeam.m_sTeam = "A" + o.m_oTeam.m_sTeam;
+            }
+            oBoot.start();
+            oBoot.run(50);
             Assert.True(File.Exists(Path.Combine(m_oFolder.m_sPath, "save.dat")));
             Assert.Equal(3, SceneSingleton<AvatarManager>.Instance.getAvatars(eAvatarFilter.BUNDLED).Count);
             Assert.Equal(32, SceneSingleton<BasketTeamManager>.Instance.getTeams().Count);
